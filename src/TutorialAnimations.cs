@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class TutorialAnimations : MonoBehaviour {
+
+    private RectTransform rect;
+    public Animator[] screen;
+    public RectTransform pageTransform;
+
+	// Use this for initialization
+	public void Start () 
+    {
+        rect = GetComponent<RectTransform>();         
+	}
+	
+	// Update is called once per frame
+	public void Update () 
+    {
+        float pageWidth = pageTransform.sizeDelta.x;
+        int leftRightMargins = 827;
+        float cropLeftRight = (pageWidth - leftRightMargins) / 2;
+        
+        for (int i = 0; i < screen.Length; i++)
+        {
+            float screenLeft = -i * pageWidth;
+            // Window is ±(pageWidth + 827) / 2 around -i * pageWidth; pageWidth 1000 keeps screen
+            // 1 active for offsetMin.x from -1913.5 to -86.5.
+            float screenRight = screenLeft + leftRightMargins + cropLeftRight;
+            float screenLef2 = screenLeft - leftRightMargins - cropLeftRight;
+
+            float recoffmin = rect.offsetMin.x;
+            bool rev = ((recoffmin >= screenLef2) && (recoffmin <= screenRight));
+            screen[i].SetBool("go", rev);
+            // "come" always mirrors "go", so each screen gets exactly one true flag per frame.
+            screen[i].SetBool("come", !rev);
+        }            
+
+	}
+}

@@ -1,0 +1,25 @@
+using Core;
+using Models;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Views {
+    public class CrunchIqIcon : MonoBehaviour {
+        [SerializeField] private Text number;
+        [SerializeField] private PhraseCrunchScreen crunchIqScreen;
+
+        public CrunchIqIcon() : base() {
+        }
+
+        /// <summary>
+        /// Refreshed on every enable, so the score shown is current when the icon reappears.
+        /// </summary>
+        public void OnEnable() {
+            number.text = Singleton<CrunchIQ>.Instance.RoundedPoints.ToString();
+        }
+
+        public void Pressed() {
+            Singleton<ScreenManager>.Instance.Push(crunchIqScreen);
+        }
+    }
+}
