@@ -1,0 +1,353 @@
+// Stand-in for the Unity engine: the host side that does the engine's part headless. It sends the
+// messages, runs frames and coroutines, and lets the example and tests run frames, reset the engine
+// and fill unset serialized references with blank objects. Used by the example and tests only.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public sealed class Coroutine
+	{
+		internal MonoBehaviour owner;
+		internal IEnumerator routine;
+		internal object waitingOn;
+		internal int yieldFrame;
+		internal float yieldTime;
+		internal bool done;
+	}
+
+	public static class Host
+	{
+		/// <summary>Game seconds per frame at a time scale of 1.</summary>
+		public const float FrameStep = 1f / 30f;
+
+		internal static readonly List<GameObject> objects = new List<GameObject>();
+		private static readonly List<Behaviour> behaviours = new List<Behaviour>();
+		private static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+		private static List<Action> nextFrame = new List<Action>();
+		private static bool endOfFrame;
+
+		/// <summary>Raised by Reset, so stand-ins clear their state between tests.</summary>
+		public static event Action OnReset;
+
+		/// <summary>Runs an action at the start of the next frame, as a reply from a device or a network would arrive.</summary>
+		public static void NextFrame(Action action)
+		{
+			nextFrame.Add(action);
+		}
+
+		public static void RunFrame()
+		{
+			Time.Advance();
+			List<Action> actions = nextFrame;
+			nextFrame = new List<Action>();
+			foreach (Action action in actions)
+			{
+				action();
+			}
+			foreach (Behaviour b in Live())
+			{
+				if (!b.started && b.isActiveAndEnabled)
+				{
+					b.started = true;
+					Send(b, "Start");
+				}
+			}
+			foreach (Behaviour b in Live())
+			{
+				if (b.started && b.isActiveAndEnabled)
+				{
+					Send(b, "Update");
+				}
+			}
+			ResumeCoroutines();
+			foreach (IAnimated animated in objects.ToList().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<IAnimated>()))
+			{
+				animated.Advance(Time.deltaTime);
+			}
+			foreach (Behaviour b in Live())
+			{
+				if (b.started && b.isActiveAndEnabled)
+				{
+					Send(b, "LateUpdate");
+				}
+			}
+			endOfFrame = true;
+			ResumeCoroutines();
+			endOfFrame = false;
+		}
+
+		public static void RunFrames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				RunFrame();
+			}
+		}
+
+		/// <summary>Runs frames for the given number of game seconds.</summary>
+		public static void RunSeconds(float seconds)
+		{
+			float end = Time.time + seconds;
+			while (Time.time < end - 0.0001f)
+			{
+				RunFrame();
+			}
+		}
+
+		/// <summary>Runs frames until the condition holds; false if it still doesn't after maxFrames.</summary>
+		public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+		{
+			for (int i = 0; i < maxFrames && !condition(); i++)
+			{
+				RunFrame();
+			}
+			return condition();
+		}
+
+		/// <summary>Sends OnApplicationPause to every active behaviour, as the device does.</summary>
+		public static void SendApplicationPause(bool paused)
+		{
+			foreach (Behaviour b in Live().Where(b => b.isActiveAndEnabled))
+			{
+				Send(b, "OnApplicationPause", paused);
+			}
+		}
+
+		/// <summary>Destroys every object and clears time, input, prefs in memory and the stand-ins' state.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in objects.ToList())
+			{
+				if (go.transform.parent == null)
+				{
+					Object.Destroy(go);
+				}
+			}
+			objects.Clear();
+			behaviours.Clear();
+			coroutines.Clear();
+			nextFrame.Clear();
+			Time.Reset();
+			Input.Reset();
+			PlayerPrefs.Reload();
+			if (OnReset != null)
+			{
+				OnReset();
+			}
+		}
+
+		/// <summary>
+		/// Fills each serialized reference of the component that is still unset, as a scene would
+		/// hold it: engine objects with blank children, events, lists and arrays empty, strings empty.
+		/// References to the game's own components stay for the caller to set.
+		/// </summary>
+		public static void Fill(Component component)
+		{
+			for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && IsUnset(field.GetValue(component)))
+					{
+						object blank = Blank(field.FieldType, field.Name, component);
+						if (blank != null)
+						{
+							field.SetValue(component, blank);
+						}
+					}
+				}
+			}
+		}
+
+		private static bool IsUnset(object value)
+		{
+			return value == null || (value is Object o && Object.IsNull(o));
+		}
+
+		private static object Blank(Type type, string name, Component owner)
+		{
+			if (type == typeof(string))
+			{
+				return string.Empty;
+			}
+			if (type.IsArray)
+			{
+				return Array.CreateInstance(type.GetElementType(), 0);
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				return Activator.CreateInstance(type);
+			}
+			if (type.Assembly != typeof(Host).Assembly)
+			{
+				return null;
+			}
+			if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				return Activator.CreateInstance(type);
+			}
+			if (type == typeof(GameObject))
+			{
+				GameObject go = new GameObject(name);
+				go.transform.SetParent(owner.transform);
+				return go;
+			}
+			if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				GameObject go = new GameObject(name);
+				go.transform.SetParent(owner.transform);
+				return type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
+			}
+			if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
+			{
+				Object asset = (Object)Activator.CreateInstance(type, true);
+				asset.name = name;
+				return asset;
+			}
+			return null;
+		}
+
+		internal static void Register(Behaviour b)
+		{
+			if (!behaviours.Contains(b))
+			{
+				behaviours.Add(b);
+			}
+		}
+
+		private static List<Behaviour> Live()
+		{
+			behaviours.RemoveAll(b => b.destroyed);
+			return behaviours.ToList();
+		}
+
+		internal static void Send(Behaviour target, string message, params object[] args)
+		{
+			if (target.destroyed)
+			{
+				return;
+			}
+			Type type = target.GetType();
+			MethodInfo method;
+			if (!messages.TryGetValue((type, message), out method))
+			{
+				for (Type t = type; t != null && t != typeof(MonoBehaviour) && method == null; t = t.BaseType)
+				{
+					method = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(m => m.Name == message && m.GetParameters().Length == args.Length && !m.IsGenericMethod);
+				}
+				messages[(type, message)] = method;
+			}
+			if (method == null)
+			{
+				return;
+			}
+			try
+			{
+				object result = method.Invoke(target, args.Length == 0 ? null : args);
+				if (result is IEnumerator routine && target is MonoBehaviour mb)
+				{
+					mb.StartCoroutine(routine);
+				}
+			}
+			catch (TargetInvocationException e)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			}
+		}
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+		{
+			Coroutine coroutine = new Coroutine { owner = owner, routine = routine };
+			coroutines.Add(coroutine);
+			Step(coroutine);
+			return coroutine;
+		}
+
+		internal static void StopCoroutine(MonoBehaviour owner, Coroutine coroutine, IEnumerator routine)
+		{
+			foreach (Coroutine c in coroutines.ToList())
+			{
+				if (c.owner == (object)owner && (coroutine == null || c == coroutine) && (routine == null || c.routine == routine))
+				{
+					c.done = true;
+					coroutines.Remove(c);
+				}
+			}
+		}
+
+		private static void Step(Coroutine c)
+		{
+			while (!c.done)
+			{
+				bool more;
+				more = c.routine.MoveNext();
+				if (!more)
+				{
+					c.done = true;
+					coroutines.Remove(c);
+					return;
+				}
+				object current = c.routine.Current;
+				c.yieldFrame = Time.frameCount;
+				c.yieldTime = Time.time;
+				if (current is IEnumerator nested)
+				{
+					current = StartCoroutine(c.owner, nested);
+				}
+				c.waitingOn = current;
+				if (!Ready(c, false))
+				{
+					return;
+				}
+			}
+		}
+
+		private static bool Ready(Coroutine c, bool atEndOfFrame)
+		{
+			object w = c.waitingOn;
+			if (w == null)
+			{
+				return Time.frameCount > c.yieldFrame;
+			}
+			if (w is WaitForSeconds seconds)
+			{
+				return Time.time >= c.yieldTime + seconds.seconds - 0.0001f && Time.frameCount > c.yieldFrame;
+			}
+			if (w is WaitForEndOfFrame)
+			{
+				return atEndOfFrame;
+			}
+			if (w is Coroutine nested)
+			{
+				return nested.done;
+			}
+			if (w is CustomYieldInstruction custom)
+			{
+				return !custom.keepWaiting;
+			}
+			return Time.frameCount > c.yieldFrame;
+		}
+
+		private static void ResumeCoroutines()
+		{
+			foreach (Coroutine c in coroutines.ToList())
+			{
+				if (!c.done && (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy))
+				{
+					c.done = true;
+					coroutines.Remove(c);
+				}
+				else if (!c.done && (endOfFrame ? c.waitingOn is WaitForEndOfFrame : !(c.waitingOn is WaitForEndOfFrame)) && Ready(c, endOfFrame))
+				{
+					Step(c);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,224 @@
+// Stand-in for the Unity engine: animation, audio and rendering are not rebuilt. Animation and
+// Animator keep the clip or state played and for how long; a clip asked for by name is a blank
+// placeholder with a short, finite length; AudioSource records Play; sprites and textures are blank.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	/// <summary>Host side: components whose state moves with the frames.</summary>
+	internal interface IAnimated
+	{
+		void Advance(float deltaTime);
+	}
+
+	public class AnimationClip : Object
+	{
+		/// <summary>Length in seconds of every placeholder clip.</summary>
+		public const float PlaceholderLength = 0.25f;
+
+		public float length = PlaceholderLength;
+
+		/// <summary>Poses the object as the clip would at that time: a blank clip has nothing to pose.</summary>
+		public void SampleAnimation(GameObject go, float time)
+		{
+		}
+	}
+
+	public class AnimationState
+	{
+		public string name;
+		public float speed = 1f;
+		public float time;
+		public float length;
+		internal bool playing;
+	}
+
+	public class Animation : Behaviour, IAnimated
+	{
+		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+
+		public AnimationState this[string name]
+		{
+			get
+			{
+				if (!states.TryGetValue(name, out AnimationState state))
+				{
+					state = new AnimationState { name = name, length = AnimationClip.PlaceholderLength };
+					states[name] = state;
+				}
+				return state;
+			}
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			return new AnimationClip { name = name, length = this[name].length };
+		}
+
+		public bool Play(string name)
+		{
+			foreach (AnimationState other in states.Values.Where(s => s.name != name))
+			{
+				other.playing = false;
+				other.time = 0f;
+			}
+			this[name].playing = true;
+			return true;
+		}
+
+		public bool IsPlaying(string name)
+		{
+			return states.TryGetValue(name, out AnimationState state) && state.playing;
+		}
+
+		public bool isPlaying
+		{
+			get { return states.Values.Any(s => s.playing); }
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in states.Values)
+			{
+				state.playing = false;
+				state.time = 0f;
+			}
+		}
+
+		void IAnimated.Advance(float deltaTime)
+		{
+			if (!enabled)
+			{
+				return;
+			}
+			foreach (AnimationState state in states.Values.Where(s => s.playing))
+			{
+				state.time += deltaTime * state.speed;
+				if ((state.speed >= 0f && state.time >= state.length) || (state.speed < 0f && state.time <= 0f))
+				{
+					// A clip that ends stops and rewinds, forwards or backwards.
+					state.playing = false;
+					state.time = 0f;
+				}
+			}
+		}
+	}
+
+	public class Animator : Behaviour, IAnimated
+	{
+		/// <summary>The state last played, and how long it has played.</summary>
+		public string state { get; private set; }
+		public float stateTime { get; private set; }
+		public readonly List<string> triggers = new List<string>();
+		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+		public void Play(string stateName)
+		{
+			Play(stateName, 0, 0f);
+		}
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			state = stateName;
+			stateTime = normalizedTime * AnimationClip.PlaceholderLength;
+		}
+
+		public void SetTrigger(string name)
+		{
+			triggers.Add(name);
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			parameters[name] = value;
+		}
+
+		public void Stop()
+		{
+			state = null;
+		}
+
+		void IAnimated.Advance(float deltaTime)
+		{
+			if (enabled && state != null)
+			{
+				stateTime += deltaTime;
+			}
+		}
+	}
+
+	public class AudioClip : Object
+	{
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public int playCount { get; private set; }
+		public bool isPlaying { get; private set; }
+		public bool mute;
+		public AudioClip clip;
+
+		public void Play()
+		{
+			playCount++;
+			isPlaying = true;
+		}
+
+		public void Stop()
+		{
+			isPlaying = false;
+		}
+	}
+
+	public class AudioListener : Behaviour
+	{
+		public static float volume = 1f;
+		public static bool pause;
+	}
+
+	public class CanvasGroup : Component
+	{
+		public float alpha = 1f;
+		public bool interactable = true;
+		public bool blocksRaycasts = true;
+	}
+
+	public class Sprite : Object
+	{
+	}
+
+	public class Texture : Object
+	{
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+	}
+
+	public enum TextureFormat
+	{
+		RGB24
+	}
+
+	/// <summary>A blank image: reading the screen gives black pixels of the size asked for.</summary>
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGB24, bool mipChain = false)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+		}
+
+		public void Apply()
+		{
+		}
+	}
+}
