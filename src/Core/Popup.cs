@@ -44,7 +44,7 @@ namespace Core
 			ScreenManager.Instance.onAboutToChange += () => Hide();
 		}
 
-		public void Show(Type type, string title, string message = null, bool showSpinner = false, Action onClose = null, string button1Label = "", Action onTapButton1 = null, string button2Label = "", Action onTapButton2 = null, PopupView view = null)
+		public void Show(Type type, string title = null, string message = null, bool showSpinner = false, Action callback = null, string yesText = "", Action yesCallback = null, string noText = "", Action noCallback = null, PopupView view = null)
 		{
 			// Only one popup is shown; a showing popup is destroyed before the next one.
 			if (IsShowing())
@@ -53,7 +53,7 @@ namespace Core
 			}
 
 			currentView = view != null ? view : defaultView;
-			currentView.Show(type, title, message, showSpinner, onClose, button1Label, onTapButton1, button2Label, onTapButton2);
+			currentView.Show(type, title, message, showSpinner, callback, yesText, yesCallback, noText, noCallback);
 		}
 
 		/// <summary>
@@ -81,11 +81,30 @@ namespace Core
 			return currentView != null && currentView.IsShowing();
 		}
 
-		public void Alert(Type type, string title, string message = null, Action onClose = null, string buttonText = null, Action onButton = null, bool showCloseButton = true)
+		/// <summary>
+		/// With delay set, the alert waits until the popup being hidden has gone. shouldAdjustOffset
+		/// changes nothing here.
+		/// </summary>
+		public void Alert(Type type, string title = null, string message = null, Action callback = null, string buttonText = null, Action onButton = null, bool showCancel = true, bool delay = false, bool shouldAdjustOffset = false)
 		{
-			// With showCloseButton set and no onClose, an empty action is passed, presumably so
+			if (delay && IsShowing())
+			{
+				StartCoroutine(AlertWhenHidden(() => Alert(type, title, message, callback, buttonText, onButton, showCancel)));
+				return;
+			}
+
+			// With showCancel set and no callback, an empty action is passed, presumably so
 			// the close button still appears; false passes null.
-			Singleton<Popup>.Instance.Show(type, title, message, showSpinner: false, onClose: showCloseButton ? onClose != null ? onClose : () => { } : (Action)null, button1Label: buttonText, onTapButton1: onButton);
+			Singleton<Popup>.Instance.Show(type, title, message, showSpinner: false, callback: showCancel ? callback != null ? callback : () => { } : (Action)null, yesText: buttonText, yesCallback: onButton);
+		}
+
+		private IEnumerator AlertWhenHidden(Action alert)
+		{
+			while (IsShowing())
+			{
+				yield return null;
+			}
+			alert();
 		}
 
 		public void Processing(string message = null, Action onCancel = null, string button1Label = null, Action button1Callback = null)

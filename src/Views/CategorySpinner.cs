@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Models.Phrases;
+using static Models.Phrases;
 using UnityEngine;
 using UnityEngine.UI;
 

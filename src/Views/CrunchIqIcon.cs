@@ -15,7 +15,7 @@ namespace Views {
         /// Refreshed on every enable, so the score shown is current when the icon reappears.
         /// </summary>
         public void OnEnable() {
-            number.text = Singleton<CrunchIQ>.Instance.RoundedPoints.ToString();
+            number.text = Singleton<Models.CrunchIQ>.Instance.RoundedPoints.ToString();
         }
 
         public void Pressed() {

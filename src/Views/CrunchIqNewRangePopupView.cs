@@ -30,7 +30,7 @@ namespace Views
     {
       // The flag is cleared before showing, so the popup appears at most once per new range.
       User.Data.DeleteNewCrunchIqRangeReachedFlag();
-      Singleton<Popup>.Instance.Alert(Popup.Type.SmallFontSize, "Brainy!", "Your Crunch IQ has increased!\n\nYou are now a\n<b>" + Singleton<CrunchIQ>.Instance.Range() + "</b>.", callback, delay: true);
+      Singleton<Popup>.Instance.Alert(Popup.Type.SmallFontSize, "Brainy!", "Your Crunch IQ has increased!\n\nYou are now a\n<b>" + Singleton<Models.CrunchIQ>.Instance.Range() + "</b>.", callback, delay: true);
     }
   }
 }

@@ -10,8 +10,8 @@ namespace Views
   public class DailyChallengeGameplay : Gameplay
   {
     [SerializeField] MainMenu mainMenuScreen;
-    [SerializeField] Screen categoryScreen;
-    [SerializeField] Screen endScreen;
+    [SerializeField] Core.Screen categoryScreen;
+    [SerializeField] Core.Screen endScreen;
 
     DailyChallengeProgress progress;
 

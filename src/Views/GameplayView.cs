@@ -272,7 +272,7 @@ namespace Views
     {
       StopShowingLetters();
       crunchPhraseButton.GrayOut();
-      phraseView.PrepareToType(Singleton<Settings>.Instance.TypeFullPhrasesEnabled);
+      phraseView.PrepareToType(Singleton<Models.Settings>.Instance.TypeFullPhrasesEnabled);
       keyboard.Hide(AutocompletePhrase);
     }
 
@@ -387,7 +387,7 @@ namespace Views
         TapjoyUnity.Tapjoy.TrackEvent(null, "crunch-phrase-pressed", TapjoyEventsShared.RangeForAmountOfCharacters(phrase.Length) + " Characters", phraseView.LettersLeft() + " Letters Left Blank");
         StopShowingLetters();
         timeBar.CrunchPhrase();
-        phraseView.PrepareToType(Singleton<Settings>.Instance.TypeFullPhrasesEnabled);
+        phraseView.PrepareToType(Singleton<Models.Settings>.Instance.TypeFullPhrasesEnabled);
         // After a continue the saved score is kept, so this press doesn't change it.
         if(!wasScoreSaved)
         {

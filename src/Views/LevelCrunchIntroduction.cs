@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Linq;
 using Core;
+using Models;
 
 namespace Views
 {

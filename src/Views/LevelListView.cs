@@ -111,9 +111,9 @@ namespace Views {
 			if(showPopup) {
 				introductionScreen.Initialize(
 					title: "WELCOME TO\nLEVEL CRUNCH",
-					text: "Advance through levels to\nunlock categories. In no time,\nyou'll be a Crunch Genius!",
-					showTimeCrunchDescription: !userData.WasLevelCrunchOrTimeCrunchPopupShown(),
-					screenToShowAfter: categoryScreen
+					message: "Advance through levels to\nunlock categories. In no time,\nyou'll be a Crunch Genius!",
+					showTutorial: !userData.WasLevelCrunchOrTimeCrunchPopupShown(),
+					nextScreen: categoryScreen
 				);
 				userData.LevelCrunchPopupWasShown();
 

@@ -44,7 +44,7 @@ namespace Views
 #pragma warning restore 0162
     }
 
-    public void ShareWithDefaultMethod(string message, string alternativeMessage, string url, Action onTransition, Action onShareSucceeded, Action onShareFailed,
+    public void ShareWithDefaultMethod(string message, string alternativeMessage, string url, Action onTransition, Action onShareSucceeded, Action onShareFailed = null,
         int livesToAward = 0, bool disableShared = false, byte[] smsImage = null)
     {
       switch (DefaultMethod())
@@ -69,12 +69,12 @@ namespace Views
       textShareView.Share(Process(message), Process(alternativeMessage), url, smsImage, onTransition, onShareSucceeded, onShareFailed, livesToAward, disableShared);
     }
 
-    public void ShareOnFacebook(string message, string url, int livesToAward, Action onShareSucceeded, Action onShareFailed)
+    public void ShareOnFacebook(string message, string url, int livesToAward, Action onShareSucceeded, Action onShareFailed = null)
     {
       ValidateSocialShareAnd(() => socialShareView.ShareOnFacebook(Process(message), url, livesToAward, onShareSucceeded, onShareFailed), onShareFailed);
     }
 
-    public void ShareOnTwitter(string message, string url, int livesToAward, Action onShareSucceeded, Action onShareFailed)
+    public void ShareOnTwitter(string message, string url, int livesToAward, Action onShareSucceeded, Action onShareFailed = null)
     {
       ValidateSocialShareAnd(() => socialShareView.ShareOnTwitter(Process(message), url, livesToAward, onShareSucceeded, onShareFailed), onShareFailed);
     }

@@ -52,7 +52,7 @@ namespace Views
 
 		public void Update()
 		{
-			UpdateKeyboardOffset(usernameAndPasswordInput: "Sign in without keyboard", noInput: "Sign in with keyboard");
+			UpdateKeyboardOffset("Sign in without keyboard", "Sign in with keyboard");
 		}
 
 		public void SignInWithUsernameAndPassword()

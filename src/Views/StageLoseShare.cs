@@ -51,11 +51,12 @@ namespace Views
 
 			ShareView.Instance.ShareWithDefaultMethod
 			(
-				messageBase: text,
+				message: text,
+				alternativeMessage: null,
 				url: BranchIoManager.Instance.Url,
-				beforeShow: () => container.SetReentering(true),
-				afterShare: Shared,
-				lifeToAward: shareHeart.activeSelf ? livesToAward : 0
+				onTransition: () => container.SetReentering(true),
+				onShareSucceeded: Shared,
+				livesToAward: shareHeart.activeSelf ? livesToAward : 0
 			);
 		}
 

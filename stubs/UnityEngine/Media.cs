@@ -221,4 +221,34 @@ namespace UnityEngine
 		{
 		}
 	}
+
+	public static class ImageConversion
+	{
+		/// <summary>
+		/// A baseline greyscale JPEG of the texture's size. Nothing is rendered, so every 8x8 block
+		/// is the same flat grey: a DC difference of 0 and an end of block, one bit each.
+		/// </summary>
+		public static byte[] EncodeToJPG(this Texture2D texture, int quality = 75)
+		{
+			List<byte> jpg = new List<byte> { 0xFF, 0xD8 };
+			jpg.AddRange(new byte[] { 0xFF, 0xDB, 0x00, 0x43, 0x00 });
+			jpg.AddRange(Enumerable.Repeat((byte)1, 64));
+			jpg.AddRange(new byte[] { 0xFF, 0xC0, 0x00, 0x0B, 0x08, (byte)(texture.height >> 8), (byte)texture.height, (byte)(texture.width >> 8), (byte)texture.width, 0x01, 0x01, 0x11, 0x00 });
+			// One Huffman table each for DC and AC, holding a single one-bit code for symbol 0.
+			foreach (byte tableClass in new byte[] { 0x00, 0x10 })
+			{
+				jpg.AddRange(new byte[] { 0xFF, 0xC4, 0x00, 0x14, tableClass, 0x01 });
+				jpg.AddRange(new byte[15]);
+				jpg.Add(0x00);
+			}
+			jpg.AddRange(new byte[] { 0xFF, 0xDA, 0x00, 0x08, 0x01, 0x01, 0x00, 0x00, 0x3F, 0x00 });
+			int blocks = ((texture.width + 7) / 8) * ((texture.height + 7) / 8);
+			int bytes = (blocks * 2 + 7) / 8;
+			jpg.AddRange(Enumerable.Repeat((byte)0, bytes - 1));
+			int bitsInLast = blocks * 2 - (bytes - 1) * 8;
+			jpg.Add((byte)(0xFF >> bitsInLast));
+			jpg.AddRange(new byte[] { 0xFF, 0xD9 });
+			return jpg.ToArray();
+		}
+	}
 }

@@ -302,6 +302,13 @@ namespace UnityEngine
 		public static bool visible;
 	}
 
+	/// <summary>The device's screen in pixels; the host may set another size.</summary>
+	public static class Screen
+	{
+		public static int width = 1080;
+		public static int height = 1920;
+	}
+
 	public static class SystemInfo
 	{
 		public static string deviceModel = Environment.MachineName;

@@ -1,0 +1,38 @@
+using System;
+using System.Collections;
+using Core;
+using UnityEngine;
+
+namespace Views
+{
+	/// <summary>
+	/// Uploads a file and hands back the short public address the server answers.
+	/// </summary>
+	public class DataUploader : Singleton<DataUploader>
+	{
+		[SerializeField]
+		private string baseUrl = "https://images.example/";
+
+		public void UploadAndShortenUrl(string filename, byte[] data, Action<string> onSuccess, Action<string> onFailure)
+		{
+			WWWForm form = new WWWForm();
+			form.AddBinaryData("file", data, filename, "image/jpeg");
+			StartCoroutine(Upload(new WWW(baseUrl + "upload", form), onSuccess, onFailure));
+		}
+
+		private IEnumerator Upload(WWW www, Action<string> onSuccess, Action<string> onFailure)
+		{
+			yield return www;
+
+			string url = www.text.Trim();
+			if (string.IsNullOrEmpty(www.error) && url.Length > 0)
+			{
+				onSuccess(url);
+			}
+			else
+			{
+				onFailure(www.error ?? "The server answered no address.");
+			}
+		}
+	}
+}
