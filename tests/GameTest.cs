@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using Core;
+using Example;
+using Stubs.Web;
 using UnityEngine;
 using Xunit;
 
@@ -8,11 +11,14 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Each test starts on a fresh engine with an empty device (its own PlayerPrefs folder).
+	/// Each test starts on a fresh engine with an empty device (its own PlayerPrefs folder) and a
+	/// loopback web server for the game's downloads and uploads.
 	/// </summary>
 	public abstract class GameTest : IDisposable
 	{
 		protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		protected readonly LoopbackServer web = new LoopbackServer();
+		protected ScreenManager screens;
 
 		protected GameTest()
 		{
@@ -20,10 +26,56 @@ namespace Game.Tests
 			Host.Reset();
 		}
 
+		/// <summary>
+		/// Builds the game's scene as the example does and runs frames until the start has settled.
+		/// </summary>
+		protected ScreenManager StartGame()
+		{
+			screens = Scene.Game(web.BaseUrl);
+			Settle(60);
+			return screens;
+		}
+
+		/// <summary>
+		/// The game quits and starts again on the same device.
+		/// </summary>
+		protected ScreenManager RestartGame()
+		{
+			PlayerPrefs.Save();
+			Host.Restart();
+			return StartGame();
+		}
+
+		/// <summary>
+		/// Runs frames until no screen change is under way, then the given number more.
+		/// </summary>
+		protected void Settle(int frames = 30)
+		{
+			Host.RunUntil(() => screens == null || !screens.IsTransitioning());
+			Host.RunFrames(frames);
+		}
+
+		protected Core.Screen Current
+		{
+			get { return screens.CurrentScreen(); }
+		}
+
+		/// <summary>
+		/// The popup's title and message as the player reads them, or null when none shows.
+		/// </summary>
+		protected string PopupText
+		{
+			get { return Example.Program.Watcher.PopupText(); }
+		}
+
 		public void Dispose()
 		{
 			Host.Reset();
-			Directory.Delete(dataPath, true);
+			web.Dispose();
+			if (Directory.Exists(dataPath))
+			{
+				Directory.Delete(dataPath, true);
+			}
 		}
 	}
 }

@@ -11,7 +11,8 @@ namespace Models
     /// </summary>
     public class DailyChallengeBonusData : Core.Singleton<DailyChallengeBonusData>
 	{
-        const string url = "http://content.example/bonuscontent.csv";
+        [SerializeField]
+        string url = "http://content.example/bonuscontent.csv";
         bool isFetching;
 
         public class ClueAnswerPair

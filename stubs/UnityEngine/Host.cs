@@ -109,6 +109,29 @@ namespace UnityEngine
 			return condition();
 		}
 
+		/// <summary>
+		/// Loads a scene's inactive root objects as Unity does: all of them become active first,
+		/// then each active behaviour gets Awake and OnEnable, in order.
+		/// </summary>
+		public static void LoadScene(IEnumerable<GameObject> roots)
+		{
+			List<GameObject> loaded = roots.ToList();
+			foreach (GameObject go in loaded)
+			{
+				go.active = true;
+			}
+			foreach (GameObject go in loaded.SelectMany(root => root.Subtree()).ToList())
+			{
+				foreach (Behaviour b in go.components.OfType<Behaviour>().ToList())
+				{
+					if (go.activeInHierarchy && !b.destroyed)
+					{
+						b.Activated();
+					}
+				}
+			}
+		}
+
 		/// <summary>Sends OnApplicationPause to every active behaviour, as the device does.</summary>
 		public static void SendApplicationPause(bool paused)
 		{
@@ -120,6 +143,20 @@ namespace UnityEngine
 
 		/// <summary>Destroys every object and clears time, input, prefs in memory and the stand-ins' state.</summary>
 		public static void Reset()
+		{
+			Restart();
+			if (OnReset != null)
+			{
+				OnReset();
+			}
+		}
+
+		/// <summary>
+		/// The game quits and starts again on the same device: every object is destroyed, time and
+		/// input start over and the prefs are what the last Save wrote. The outside services keep
+		/// their state.
+		/// </summary>
+		public static void Restart()
 		{
 			foreach (GameObject go in objects.ToList())
 			{
@@ -135,10 +172,6 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Reload();
-			if (OnReset != null)
-			{
-				OnReset();
-			}
 		}
 
 		/// <summary>

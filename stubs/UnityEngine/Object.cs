@@ -103,7 +103,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		private readonly RectTransform rectTransform;
-		private bool active = true;
+		internal bool active = true;
 		internal bool destroying;
 
 		public GameObject(string name = "GameObject")
