@@ -234,7 +234,13 @@ namespace UnityEngine
 			{
 				GameObject go = new GameObject(name);
 				go.transform.SetParent(owner.transform);
-				return type == typeof(Transform) || type == typeof(RectTransform) ? go.transform : go.AddComponent(type);
+				if (type == typeof(Transform) || type == typeof(RectTransform))
+				{
+					return go.transform;
+				}
+				Component blank = go.AddComponent(type);
+				Fill(blank);
+				return blank;
 			}
 			if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
 			{
