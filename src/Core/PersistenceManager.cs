@@ -86,6 +86,7 @@ namespace Core
 
             InitializeUserData(userData);
             InitializeStatistics(statistics);
+            Singleton<Missions>.Instance.ReapplyUnlocks();
 
             if (this.userId != null)
             {

@@ -826,7 +826,7 @@ namespace Core
                         FunctionName = "getNews", 
                         FunctionParameter = new
                         {
-                            offset = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime()).TotalMinutes
+                            offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes
                         },
                         GeneratePlayStreamEvent = true,
                     };

@@ -119,7 +119,7 @@ namespace Models
                 // inactive, so a stale request is not retried.
                 userData.DeleteLevelCrunchNextPhrase();
 
-                var nextPhraseObject = Singleton<Phrases>.Instance.FromString(nextPhrase);
+                var nextPhraseObject = Singleton<Phrases>.Instance.Exists(nextPhrase) ? Singleton<Phrases>.Instance.FromString(nextPhrase) : null;
                 if (
                     Singleton<Phrases>.Instance.Exists(nextPhrase)
                     && userData.IsCategoryActive(nextPhraseObject.catSubPair.category)

@@ -23,8 +23,8 @@ namespace Models
         public void Initialize()
         {
             unlockableCategories = Singleton<Missions>.Instance.CategoriesThatCanBeUnlocked();
-            // Unlocks start empty on each Initialize. Anything unlocked earlier must be re-applied
-            // through Unlock.
+            // Unlocks start empty on each Initialize. Those of missions rewarded earlier are
+            // re-applied by Missions.ReapplyUnlocks once the player's data is loaded.
             unlockedCategories = new List<Phrases.CatSubPair>();
         }
 

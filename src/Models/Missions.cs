@@ -112,6 +112,16 @@ namespace Models
             return result;
         }
 
+        /// <summary>
+        /// Unlocks again, through Unlock, the subcategories of missions already rewarded.
+        /// </summary>
+        public void ReapplyUnlocks()
+        {
+            foreach (Mission mission in missions.Where(mission => mission.UnlocksSubcategory() && User.Data.WasMissionRewarded(mission))) {
+                Singleton<LockedSubcategories>.Instance.Unlock(mission.SubcategoryToBeUnlocked());
+            }
+        }
+
         public int IdOf(Mission mission)
         {
             // If the same Mission instance was added twice, this returns the id of its first

@@ -457,7 +457,7 @@ namespace Models
             // for the first letter of its word.
             if (lettersWithoutRepeats.Intersect(firstLetters).Count() == 0)
             {
-                int i = UnityEngine.Random.Range(0, lettersToAutocomplete.Count);
+                int i = UnityEngine.Random.Range(0, lettersWithoutRepeats.Count);
                 Symbol currentLetter = lettersWithoutRepeats[i];
                 lettersWithoutRepeats[i] = FirstLetterOfWordThatContains(currentLetter);
             }
@@ -688,7 +688,8 @@ namespace Models
         {
             UnmarkAllUnderscores();
             editableLetters.Clear();
-            correctlyTypedLettersBeforeMarkingWrongLetters = new List<Symbol>();
+            if (!hasMarkedUnderscoresAlready)
+                correctlyTypedLettersBeforeMarkingWrongLetters = new List<Symbol>();
             foreach (Symbol letter in letters)
             {
                 if (letter.State_ == Symbol.State.Typed)

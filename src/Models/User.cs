@@ -321,9 +321,8 @@ namespace Models
 			// continue.
 			while (HasPendingRequests() && !timedOut)
 			{
-				// TimeSpan.Seconds is only the seconds component (0-59), not the total elapsed
-				// time, so this compares that component against the 15-second limit.
-				if ((DateTime.Now - startTime).Seconds >= pendingRequestsTimeOut)
+				// The total elapsed time is compared against the 15-second limit.
+				if ((DateTime.Now - startTime).TotalSeconds >= pendingRequestsTimeOut)
 				{
 					timedOut = true;
 				}

@@ -240,7 +240,7 @@ namespace Models
     private string RangeForTotalCrunchPointsEvent(int points)
     {
       // The bands start on multiples of ten, so a total of 2505 matches none and comes back as the
-      // plain number. The same holds for exactly 25,000,010 and for negative totals.
+      // plain number. The same holds for negative totals.
       if (points >= 0 && points <= 2500) { return "0-2,500"; }
       if (points >= 2510 && points <= 5000) { return "2,510-5,000"; }
       if (points >= 5010 && points <= 10000) { return "5,010-10,000"; }
@@ -254,7 +254,7 @@ namespace Models
       if (points >= 2000010 && points <= 5000000) { return "2,000,010-5,000,000"; }
       if (points >= 5000010 && points <= 10000000) { return "5,000,010-10,000,000"; }
       if (points >= 10000010 && points <= 25000000) { return "10,000,010-25,000,000"; }
-      if (points > 25000010) { return "25,000,010+"; }
+      if (points >= 25000010) { return "25,000,010+"; }
       
       return points.ToString();
     }

@@ -23,7 +23,6 @@ namespace Views
 
 		public void OnEnable()
 		{
-			userData.CountCategoryScreenShow();
 			Pick(false);
 			spinEnded = false;
 			ShowSkipsLeft();
@@ -55,7 +54,7 @@ namespace Views
 			}
 			else
 			{
-				InfiniteCategorySwaps.Instance.AskToPurchase(() => { }, Skip, error => { }, "No free skips left today.\n\nPurchase <b>Infinite Skips</b>\nto skip any category!");
+				InfiniteCategorySwaps.Instance.AskToPurchase(() => { }, Skip, error => { }, "Purchase\n<b>Infinite Category Skips</b>!\n\nBonus Category: <b>'Brands'</b>");
 			}
 		}
 
@@ -76,6 +75,8 @@ namespace Views
 				popup.Alert(Popup.Type.BigFontSize, "NEW CATEGORY?", "Click below to skip to\nanother category.\n\n<b>3 free skips</b> are awarded\nevery day.", () => { }, null, null, true);
 				userData.CategoryPopupWasShown();
 			}
+			// Counted after the check, so the popup shows on the second showing.
+			userData.CountCategoryScreenShow();
 		}
 
 		private void Pick(bool forceRandom)

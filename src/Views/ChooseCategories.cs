@@ -47,7 +47,6 @@ namespace Views
 			if (inactive.Count == categories.Count)
 			{
 				// The switches go back to what is saved, where one category is still on.
-				popup.UserError("Please keep at least\none category.");
 				OnEnable();
 				return;
 			}

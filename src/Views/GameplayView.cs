@@ -350,7 +350,6 @@ namespace Views
     {
       // Erases what was typed and resets the bar and button before more letters show, so the stage
       // starts over.
-      Singleton<LevelCrunchProgress>.Instance.Replay();
       phraseView.EraseEditableLetters();
       phraseView.CleanUpEditabeLetters();
       timeBar.Initialize(ShowLettersTimedOut, RedTimeBarStarts, InputPhraseTimedOut, phraseView);

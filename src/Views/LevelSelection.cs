@@ -52,8 +52,7 @@ namespace Views {
 				// starts.
 				Core.Util.DoNextFrame(this, () => 
 					worldListView.PlayUnlockAnimationFor(world, () => {
-						Expand(world, false, level);
-						UnlockAndSelectLevel(level);
+						Expand(world, false, level, () => UnlockAndSelectLevel(level));
 					})
 				);
 			} else if(justUnlockedALevel && !Core.Singleton<Models.LevelCrunchProgress>.Instance.WasLevelCrunchBeat()) {

@@ -68,6 +68,7 @@ namespace Views
 				this.AskUserToReview(callback, this.reviewPopupView);
 			}, noText : null, noCallback : delegate {
 			    Tapjoy.TrackEvent("enjoying-the-game-clicked-no");
+				this.callback = callback;
 				this.AskUserForFeedback();
 			}, view : this.ratePopupView);
 		}

@@ -139,8 +139,9 @@ namespace Views
             else
             {
                 var sharedPhoneNumbers = usedContactsTracker.Tracked();
-                // Only a contact's first number is checked, the same one that gets texted.
-                return allContacts.Where(contact => sharedPhoneNumbers.Contains(contact.PhoneNumberList[0])).ToList();
+                // Only a contact's first number is checked, the same one that gets texted, in the
+                // standardized form it was tracked in.
+                return allContacts.Where(contact => sharedPhoneNumbers.Contains(Contacts.Instance.Standarize(contact.PhoneNumberList[0]))).ToList();
             }
         }
 
@@ -267,8 +268,7 @@ namespace Views
 
             if (disableShared)
             {
-                // Stored in standardized form; ContactsToDisable compares against the raw first
-                // number.
+                // Stored in standardized form, the form ContactsToDisable compares.
                 usedContactsTracker.Track(destinationPhoneNumbers);
             }
             

@@ -26,8 +26,8 @@ namespace Views
 		{
 			model = Models.Settings.Instance;
 
-			// Shown only when the debug toggle is on; the button's handler wipes every PlayerPrefs
-			// key.
+			// Shown only when the debug toggle is on; the button's handler signs out and wipes every
+			// stored key through User.
 			clearLocalDataIcon.SetActive(DebugToggles.Instance.showCleanDataIconOnSettingsOnAndroid);
 		}
 
@@ -186,9 +186,7 @@ namespace Views
 
 		public void ClearLocalData()
 		{
-			// Save right after DeleteAll so the wipe survives if the app is killed before restart.
-			PlayerPrefs.DeleteAll();
-			PlayerPrefs.Save();
+			user.ClearLocalData();
 			Popup.Instance.Show(Popup.Type.Alert2, "Local data cleared", "Please restart the game.");
 		}
 

@@ -53,6 +53,7 @@ namespace Views
       }, () =>
       {
         // Failing to read contacts also calls neither share callback.
+        Singleton<Popup>.Instance.Hide();
         Singleton<Popup>.Instance.Alert(Popup.Type.Alert1, null, "Please enable contacts for\nPhrase Crunch within your\nphone settings.", delay: true);
       });
     }

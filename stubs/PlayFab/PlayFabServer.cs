@@ -39,6 +39,8 @@ namespace PlayFab
 		public static bool Unreachable;
 		/// <summary>What getNews reports as "store-sale".</summary>
 		public static bool StoreSale;
+		/// <summary>The parameter of each getNews call, as sent.</summary>
+		public static readonly List<JsonElement> NewsRequests = new List<JsonElement>();
 		public static readonly List<PlayFabAccount> Accounts = new List<PlayFabAccount>();
 		/// <summary>The address of each account recovery email sent, in order.</summary>
 		public static readonly List<string> RecoveryEmailsSent = new List<string>();
@@ -52,11 +54,18 @@ namespace PlayFab
 			{
 				Unreachable = false;
 				StoreSale = false;
+				NewsRequests.Clear();
 				Accounts.Clear();
 				RecoveryEmailsSent.Clear();
 				Player = null;
 				sessionExpired = false;
 				lastId = 0;
+			};
+			// The client's session ends with the game's process; the server keeps its accounts.
+			Host.OnRestart += () =>
+			{
+				Player = null;
+				sessionExpired = false;
 			};
 		}
 
@@ -277,6 +286,7 @@ namespace PlayFab
 			JsonObject result = new JsonObject();
 			if (name == "getNews")
 			{
+				NewsRequests.Add(JsonSerializer.SerializeToElement(parameter));
 				result["store-sale"] = StoreSale;
 				return result;
 			}

@@ -34,6 +34,9 @@ namespace UnityEngine
 		/// <summary>Raised by Reset, so stand-ins clear their state between tests.</summary>
 		public static event Action OnReset;
 
+		/// <summary>Raised by Restart (and Reset), so stand-ins drop what lives in the game's process, such as a session.</summary>
+		public static event Action OnRestart;
+
 		/// <summary>Runs an action at the start of the next frame, as a reply from a device or a network would arrive.</summary>
 		public static void NextFrame(Action action)
 		{
@@ -144,6 +147,7 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears time, input, prefs in memory and the stand-ins' state.</summary>
 		public static void Reset()
 		{
+			SystemInfo.Reset();
 			Restart();
 			if (OnReset != null)
 			{
@@ -171,7 +175,12 @@ namespace UnityEngine
 			nextFrame.Clear();
 			Time.Reset();
 			Input.Reset();
+			AudioListener.volume = 1f;
 			PlayerPrefs.Reload();
+			if (OnRestart != null)
+			{
+				OnRestart();
+			}
 		}
 
 		/// <summary>

@@ -309,9 +309,18 @@ namespace UnityEngine
 		public static int height = 1920;
 	}
 
+	/// <summary>The device; the host may set another model, until the next Host.Reset.</summary>
 	public static class SystemInfo
 	{
 		public static string deviceModel = Environment.MachineName;
 		public static string operatingSystem = Environment.OSVersion.ToString();
+
+		internal static void Reset()
+		{
+			deviceModel = Environment.MachineName;
+			operatingSystem = Environment.OSVersion.ToString();
+			Screen.width = 1080;
+			Screen.height = 1920;
+		}
 	}
 }

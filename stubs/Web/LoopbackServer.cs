@@ -78,7 +78,7 @@ namespace Stubs.Web
 			get { lock (gate) return requests.ToList(); }
 		}
 
-		/// <summary>Serves the text (UTF-8) on GET of the path, before any file of the folder.</summary>
+		/// <summary>Serves the text (UTF-8) on GET of the path (a path with a query: of that path and query only), before any file of the folder.</summary>
 		public void Put(string path, string text)
 		{
 			lock (gate) files[Key(path)] = Encoding.UTF8.GetBytes(text);
@@ -170,7 +170,7 @@ namespace Stubs.Web
 			{
 				return Upload(request);
 			}
-			byte[] data = request.Method == "GET" ? Find(path) : null;
+			byte[] data = request.Method == "GET" ? Find(Uri.UnescapeDataString(request.Path)) ?? Find(path) : null;
 			return data == null ? Reply(404, "text/plain", "Not found") : (200, TypeOf(path), data);
 		}
 

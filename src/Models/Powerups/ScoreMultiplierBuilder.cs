@@ -101,11 +101,13 @@ namespace Models.Powerups
                     if (x2 < 3 || x3 >= 3)
                     {
                         letter.SetPowerup(new ScoreMultiplier(letter, new Color32(192, 192, 192, byte.MaxValue), 2));                        
+                        x2++;
                         continue;
                     }
                 }
                 
                 letter.SetPowerup(new ScoreMultiplier(letter, new Color32(255, 215, 000, byte.MaxValue),3));
+                x3++;
             }           
 
             return true;

@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Core;
+using Example;
+using Models;
+using UnityEngine;
+using UnityEngine.UI;
+using Views;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class DailyChallengeTests : PlayTest
+	{
+		private static readonly string[] titles = { "WEEKLY BONUS", "MOVIE MONDAY", "TRAVEL TUESDAY", "WORDY WEDNESDAY", "TV THURSDAY", "FOODIE FRIDAY", "SONG SATURDAY" };
+		private static readonly string[] categories = { "Movies", "Movies", "Geography", "Phrase", "TV", "Food & Drink", "Music" };
+		private static readonly bool sunday = DateTime.Now.DayOfWeek == DayOfWeek.Sunday;
+
+		private const string header = "Date,Theme,Clue 1,Answer 1,Clue 2,Answer 2,Clue 3,Answer 3,Clue 4,Answer 4,Clue 5,Answer 5\n";
+
+		private static string Date(DateTime date)
+		{
+			return date.Month + "/" + date.Day + "/" + date.Year;
+		}
+
+		private static string Row(DateTime date, string theme)
+		{
+			return Date(date) + "," + theme + ",Planet,Saturn,Galaxy,Milky Way,Space Object,Black Hole,\"Event, Historic\",Moon Landing,Star,North Star\n";
+		}
+
+		private static DailyChallengeProgress Progress
+		{
+			get { return DailyChallengeProgress.Instance; }
+		}
+
+		private static bool CanPlay(MainMenu menu)
+		{
+			return Scene.Get<Button>(menu, "dailyChallengeButton").interactable;
+		}
+
+		/// <summary>
+		/// The menu's Daily Challenge: the regular day's introduction, Play, then the category screen.
+		/// </summary>
+		private void Begin(MainMenu menu, bool weeklyBonus = false)
+		{
+			Tap(menu.DailyChallenge);
+			if (!weeklyBonus)
+			{
+				Assert.Equal(titles[(int)DateTime.Now.DayOfWeek] + " | Beat at least 3 stages to win a life!", PopupText);
+				Tap(Buttons.Button1Tapped);
+			}
+			Assert.IsType<CategorySelection>(Current);
+		}
+
+		[Fact]
+		public void TheChallengePlaysFiveStagesOfTheDaysCategoryOnceADay()
+		{
+			MainMenu menu = Guest();
+			Assert.False(CanPlay(menu));
+			User.Data.TimeCrunchPopupWasShown();
+			Tap(menu.Settings);
+			Tap(() => screens.Pop());
+			Assert.True(CanPlay(menu));
+
+			Begin(menu);
+			List<string> played = new List<string>();
+			for (int stage = 1; stage <= 5; stage++)
+			{
+				Spin();
+				Assert.Equal(stage + "/5", Label(View, "stage"));
+				played.Add(GeneralProgress.Instance.CurrentPhrase.catSubPair.category);
+				if (stage <= 3)
+				{
+					Solve();
+				}
+				else
+				{
+					TimeOut();
+				}
+			}
+			Assert.All(played, category => Assert.Equal(sunday ? category : categories[(int)DateTime.Now.DayOfWeek], category));
+			EndDailyChallenge end = Assert.IsType<EndDailyChallenge>(Current);
+			Assert.True(Progress.CrunchPointsEarnedSoFar >= 3 * 150);
+			Assert.Equal("+" + Progress.CrunchPointsEarnedSoFar.ToLocalizedString(), Label(end, "crunchPoints"));
+			Assert.True(Shown(end, "heart"));
+			Assert.Equal("+1", Label(end, "heartText"));
+			Assert.True(Shown(end, "messageNoBonus"));
+			Assert.Equal(4, User.Data.Lives());
+			Assert.Equal(1, User.Data.CrunchIqDailyChallengePlays());
+
+			Host.RunSeconds(3);
+			Tap(end.MainMenu);
+			Assert.Same(menu, Menu());
+			Assert.False(CanPlay(menu));
+			Host.RunSeconds(30);
+			Assert.False(CanPlay(Restarted()));
+		}
+
+		[Fact]
+		public void TheBonusFilePutsItsThemeAndPairsOnTheStages()
+		{
+			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week"));
+			MainMenu menu = Guest();
+			Assert.Contains(web.Requests, request => request.Path == "/bonuscontent.csv");
+
+			Begin(menu, sunday);
+			string[] clues = { "Planet", "Galaxy", "Space Object", "Event, Historic", "Star" };
+			string[] answers = { "SATURN", "MILKY WAY", "BLACK HOLE", "MOON LANDING", "NORTH STAR" };
+			for (int stage = 0; stage < 5; stage++)
+			{
+				Spin();
+				Assert.Equal("Space Week - ", Label(View, "category"));
+				Assert.Equal(clues[stage], Label(View, "subCategory"));
+				Assert.Equal(answers[stage], new string(View.GetPhraseInGameplay().Symbols().Select(symbol => symbol.character).ToArray()));
+				Solve();
+			}
+			EndDailyChallenge end = Assert.IsType<EndDailyChallenge>(Current);
+			Assert.Equal(sunday, Shown(end, "messageBonus"));
+			Assert.Equal(sunday ? "+2" : "+1", Label(end, "heartText"));
+		}
+
+		[Fact]
+		public void TheChallengeOpensAgainOnceTheLocalDateHasChanged()
+		{
+			Guest();
+			User user = User.Instance;
+			Assert.True(user.CanPlayDailyChallenge());
+			User.Data.StartedDailyChallenge();
+			Assert.False(user.CanPlayDailyChallenge());
+
+			DateTime today = DateTime.Today;
+			DateTime[] lastPlays = { today.AddDays(-1), today.AddDays(-today.Day), today.AddDays(-today.DayOfYear), today.AddDays(1) };
+			bool[] open = { true, true, true, false };
+			for (int i = 0; i < lastPlays.Length; i++)
+			{
+				PersistenceManager.Instance.SetString("daily-challenge-last-play-date", Date(lastPlays[i]));
+				Assert.Equal(open[i], user.CanPlayDailyChallenge());
+			}
+		}
+
+		[Fact]
+		public void EachWeekdayHasItsCategoryAndEachStageItsDifficulty()
+		{
+			Guest();
+			DailyChallengeParameters parameters = DailyChallengeParameters.Instance;
+			MethodInfo categoryFor = typeof(DailyChallengeParameters).GetMethod("CategoryFor", BindingFlags.Instance | BindingFlags.NonPublic);
+			MethodInfo pickRandomCategory = typeof(DailyChallengeParameters).GetMethod("PickRandomCategory", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.Equal(categories, Enum.GetValues<DayOfWeek>().Select(day => (string)categoryFor.Invoke(parameters, new object[] { day })));
+
+			// Sunday: every category once, then the fallback, until the next game starts.
+			List<string> all = Phrases.Instance.Categories.ToList();
+			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.dailyChallenge);
+			for (int game = 0; game < 2; game++)
+			{
+				Progress.NewGame();
+				List<string> sundays = all.Select(c => (string)pickRandomCategory.Invoke(parameters, null)).ToList();
+				Assert.Equal(all.OrderBy(c => c), sundays.OrderBy(c => c));
+				Assert.Equal("Movies", pickRandomCategory.Invoke(parameters, null));
+			}
+
+			int[] difficulties = { 5, 6, 7, 9, 10 };
+			int[][] ranges = { new[] { 3, 8 }, new[] { 3, 8 }, new[] { 4, 9 }, new[] { 5, 10 }, new[] { 5, 10 } };
+			for (int stage = 1; stage <= 5; stage++)
+			{
+				Assert.Equal(difficulties[stage - 1], Progress.DifficultyNumberForCurrentStage());
+				for (int i = 0; i < 20; i++)
+				{
+					int difficulty = Phrases.Instance.DifficultyOf(parameters.PickRandomPhrase(stage));
+					Assert.InRange(difficulty, ranges[stage - 1][0], ranges[stage - 1][1]);
+				}
+				Progress.Advance();
+			}
+		}
+
+		[Fact]
+		public void LivesAreEarnedForThreeWinsAndForCrossingFiftyThousandPoints()
+		{
+			Guest();
+			User.Data.SaveTimeCrunchStageWonStats(1, 49800);
+			GeneralProgress.Instance.CurrentPhrase = Phrases.Instance.FromString("Rhode Island");
+			CrunchPointsBonus bonus = CrunchPointsBonus.Instance;
+			int lives = User.Data.Lives();
+			List<bool> given = new List<bool>();
+			void Play(int wins, int points)
+			{
+				given.Clear();
+				Progress.NewGame();
+				for (int stage = 1; stage <= 5; stage++)
+				{
+					if (stage <= wins)
+					{
+						Progress.StageWon(points);
+						given.Add(bonus.HasGivenBonus());
+					}
+					else
+					{
+						Progress.StageLost();
+					}
+					if (stage < 5)
+					{
+						Progress.Advance();
+					}
+				}
+			}
+
+			Play(2, 50);
+			Assert.Equal(new[] { false, false }, given);
+			Assert.Equal(0, Progress.LivesEarned);
+			Assert.Equal(lives, User.Data.Lives());
+
+			// Lifetime 49,800 before the game: the second stage reaches 50,100.
+			Play(3, 150);
+			Assert.Equal(new[] { false, true, false }, given);
+			Assert.Equal(50000, bonus.Limit);
+			Assert.Equal(1, Progress.LivesEarned);
+			Assert.Equal(lives + 2, User.Data.Lives());
+		}
+
+		[Fact]
+		public void TheBonusFileReadsQuotedCellsKeepsTheLaterRowAndIsDroppedWhole()
+		{
+			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Old Theme") + Row(DateTime.Now.AddDays(1), "Tomorrow") + Row(DateTime.Now, "\"Space, \"\"Week\"\"\""));
+			Guest();
+			DailyChallengeBonusData data = DailyChallengeBonusData.Instance;
+			DailyChallengeBonusData.Entry entry = data.EntryForToday();
+			Assert.Equal("Space, \"Week\"", entry.theme);
+			Assert.Equal("Event, Historic", entry.clueAnswerPairs[3].clue);
+			Assert.Equal("Moon Landing", entry.clueAnswerPairs[3].answer);
+			Assert.Equal("North Star", entry.clueAnswerPairs[4].answer);
+
+			foreach (string bad in new[] { Row(DateTime.Now.AddDays(-1), "Yesterday").Replace("/", "-"), "13/40/2020,Theme\n" })
+			{
+				web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week") + bad);
+				data.Fetch();
+				Host.RunUntil(() => !data.IsFetching());
+				Assert.False(data.HasEntryForToday());
+			}
+			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week"));
+			web.Fail("/bonuscontent.csv", 500, "down");
+			data.Fetch();
+			Host.RunUntil(() => !data.IsFetching());
+			Assert.Null(data.EntryForToday());
+
+			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.dailyChallenge);
+			Progress.NewGame();
+			Assert.False(Progress.HasCustomStages());
+			Assert.False(Progress.IsWeeklyBonus());
+			Assert.Equal(5, Progress.NumStages);
+		}
+	}
+}

@@ -1,0 +1,168 @@
+using System.Linq;
+using Core;
+using Example;
+using Facebook.Unity;
+using Models;
+using PlayFab;
+using UnityEngine;
+using UnityEngine.UI;
+using Views;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class FacebookTests : GameTest
+	{
+		private void SignInWithFacebook()
+		{
+			((SignInOptions)Current).SignIn();
+			Settle();
+			((Views.SignIn)Current).SignInWithFacebook();
+			Settle();
+		}
+
+		private static PopupView PopupShown
+		{
+			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
+		}
+
+		[Fact]
+		public void SignUpWithFacebookCreatesTheAccountAndAsksForAUsername()
+		{
+			StartGame();
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			Assert.IsType<CompleteProfile>(Current);
+			PlayFabAccount account = PlayFabServer.Accounts.Single();
+			Assert.Equal(FB.LocalUser.TokenString, account.FacebookId);
+			Assert.Null(account.Username);
+			Assert.Equal(FB.LocalUser.Email, PersistenceManager.Instance.GetString("facebook-email"));
+
+			// Quitting before choosing a name asks for it again at the next launch.
+			RestartGame();
+			Assert.IsType<CompleteProfile>(Current);
+		}
+
+		[Fact]
+		public void ACancelledLoginMakesNoAccountAndAnExistingOneIsRefused()
+		{
+			StartGame();
+			FB.CancelNextLogin = true;
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			Assert.IsType<SignInOptions>(Current);
+			Assert.Null(PopupText);
+			Assert.Empty(PlayFabServer.Accounts);
+
+			PlayFabServer.CreateAccount("sam", "sam@mail.example", "secret1", "sam", FB.LocalUser.TokenString);
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			Assert.IsType<SignInOptions>(Current);
+			Assert.Equal("SIGN UP FAILED | Account already exists.", PopupText);
+			Assert.Single(PlayFabServer.Accounts);
+		}
+
+		[Fact]
+		public void SignInWithFacebookOpensTheLinkedAccount()
+		{
+			PlayFabAccount sam = PlayFabServer.CreateAccount("sam", "sam@mail.example", "secret1", "sam", FB.LocalUser.TokenString);
+			sam.Data["lives"] = "9";
+			StartGame();
+			SignInWithFacebook();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Equal("sam", User.Instance.Name());
+			Assert.Equal(9, User.Data.Lives());
+
+			RestartGame();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Equal("sam", User.Instance.Name());
+		}
+
+		[Fact]
+		public void CompletingTheProfileNamesTheAccountAndOpensTheMainMenu()
+		{
+			PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea");
+			PlayFabAccount account = PlayFabServer.CreateAccount(null, null, null, null, FB.LocalUser.TokenString);
+			StartGame();
+			SignInWithFacebook();
+			CompleteProfile profile = Assert.IsType<CompleteProfile>(Current);
+			InputField username = Scene.Get<InputField>(profile, "username");
+			username.gameObject.AddComponent<UsernameInputField>();
+			profile.Submit();
+			Settle();
+			Assert.Equal("Please enter a username.", PopupText);
+			PopupShown.CloseTapped();
+
+			username.text = "bea";
+			profile.Submit();
+			Settle();
+			Assert.Equal("SIGN UP FAILED | Username is not available.", PopupText);
+			PopupShown.CloseTapped();
+
+			username.text = "Sam";
+			profile.Submit();
+			Settle();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Equal("sam", account.Username);
+			Assert.Equal("sam", account.DisplayName);
+
+			RestartGame();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Equal("sam", User.Instance.Name());
+		}
+
+		[Fact]
+		public void AddFromFacebookLinksTheAccountListsFacebookFriendsAndAddsOne()
+		{
+			PlayFabAccount alice = PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
+			PlayFabAccount bea = PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea", "fbtoken-2");
+			PlayFabAccount cal = PlayFabServer.CreateAccount("cal", "cal@mail.example", "secret1", "cal", "fbtoken-3");
+			PlayFabServer.CreateAccount("dan", "dan@mail.example", "secret1", "dan", "fbtoken-4");
+			alice.FacebookFriends.AddRange(new[] { "fbtoken-2", "fbtoken-3" });
+			alice.Friends.Add(cal.PlayFabId);
+			StartGame();
+			((SignInOptions)Current).SignIn();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = "alice";
+			Scene.Get<InputField>(Current, "password").text = "secret1";
+			((Views.SignIn)Current).SignInWithUsernameAndPassword();
+			Settle();
+			screens.Push(Scene.Find<ManageBuddies>());
+			Settle();
+			Scene.Find<ManageBuddies>().AddFromFacebook();
+			Settle();
+			Assert.IsType<AddFromFacebook>(Current);
+			Assert.Equal(FB.LocalUser.TokenString, alice.FacebookId);
+			AddBuddyItemView[] rows = Current.GetComponentsInChildren<AddBuddyItemView>();
+			Assert.Equal(new[] { "cal", "bea" }, rows.Select(row => Scene.Get<Text>(row, "usernameLabel").text));
+			Assert.True(Scene.Get<GameObject>(rows[0], "removeButton").activeSelf);
+			Assert.True(Scene.Get<GameObject>(rows[1], "addButton").activeSelf);
+
+			Scene.Create<AddRemoveFriendView>().AddOrRemove(rows[1]);
+			Settle();
+			Assert.Equal("ADD USER | Are you sure you want to add '<b>bea</b>' as a friend?", PopupText);
+			PopupShown.Button1Tapped();
+			Settle();
+			Assert.Contains(bea.PlayFabId, alice.Friends);
+			Assert.True(Scene.Get<GameObject>(rows[1], "removeButton").activeSelf);
+		}
+
+		[Fact]
+		public void ListingFacebookFriendsFailsWhenTheLoginIsCancelled()
+		{
+			PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
+			StartGame();
+			((SignInOptions)Current).SignIn();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = "alice";
+			Scene.Get<InputField>(Current, "password").text = "secret1";
+			((Views.SignIn)Current).SignInWithUsernameAndPassword();
+			Settle();
+			FB.CancelNextLogin = true;
+			screens.Push(Scene.Find<AddFromFacebook>());
+			Settle();
+			Assert.Equal("LOADING LIST FAILED | Facebook login was canceled.", PopupText);
+			Assert.Null(PlayFabServer.Find("alice").FacebookId);
+		}
+	}
+}

@@ -1,0 +1,351 @@
+using System;
+using System.Collections.Generic;
+using Core;
+using Example;
+using Models;
+using SecPlayerPrefs;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using Views;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class PopupsTests : GameTest
+	{
+		private PopupView View
+		{
+			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
+		}
+
+		private void Tap(Action button)
+		{
+			button();
+			Host.RunSeconds(1);
+			Settle();
+		}
+
+		private void PlayAsGuest()
+		{
+			StartGame();
+			((SignInOptions)Current).PlayAsGuest();
+			Settle();
+		}
+
+		private void SignIn(string username, string password)
+		{
+			StartGame();
+			((SignInOptions)Current).SignIn();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = username;
+			Scene.Get<InputField>(Current, "password").text = password;
+			((Views.SignIn)Current).SignInWithUsernameAndPassword();
+			Settle();
+		}
+
+		/// <summary>
+		/// The level was just crunched (newly unlocked or replayed): its results screen shows.
+		/// </summary>
+		private LevelCrunched Crunched(int level, bool unlocked = true)
+		{
+			if (!(Current is MainMenu))
+			{
+				screens.PopTo(Scene.Find<MainMenu>());
+				Settle();
+			}
+			LevelCrunchProgress progress = LevelCrunchProgress.Instance;
+			progress.StartLevel(progress.GetLevelByIndex(level));
+			Scene.Set(progress, "hasJustUnlockedALevel", unlocked);
+			screens.Push(Scene.Find<LevelCrunched>());
+			Settle();
+			return (LevelCrunched)Current;
+		}
+
+		/// <summary>
+		/// The popup the results screen shows by itself after the level, if any.
+		/// </summary>
+		private string AskedAfter(int level, bool unlocked = true)
+		{
+			Crunched(level, unlocked);
+			Host.RunSeconds(5);
+			return PopupText;
+		}
+
+		[Fact]
+		public void EnjoyingTheGameLeadsToTheStoreAndALifeThenTheNavigationGoesOn()
+		{
+			PlayAsGuest();
+			int lives = User.Data.Lives();
+			Crunched(6).MainMenu();
+			Settle();
+			Assert.Equal("[RateManager ratePopupView]", PopupText);
+			Tap(View.Button1Tapped);
+			Assert.Equal("[RateManager reviewPopupView]", PopupText);
+			Tap(View.Button1Tapped);
+			Assert.Single(NPBinding.Utility.OpenedStoreLinks);
+			Assert.Equal(lives + 1, User.Data.Lives());
+			Assert.Equal("THANK YOU! | You have been awarded with <b>a life</b>!", PopupText);
+			Tap(View.CloseTapped);
+			Assert.IsType<MainMenu>(Current);
+			Assert.True(User.Data.HasRatedApp());
+		}
+
+		[Fact]
+		public void NotEnjoyingTheGameLeadsToFeedbackAndTheNavigationGoesOn()
+		{
+			PlayAsGuest();
+			int lives = User.Data.Lives();
+			Crunched(6).MainMenu();
+			Settle();
+			Tap(View.Button2Tapped);
+			Assert.Equal("[RateManager feedbackPopupView]", PopupText);
+			Tap(View.Button1Tapped);
+			Assert.IsType<MailShareComposer>(Assert.Single(NPBinding.Sharing.Shown));
+			Assert.Equal(lives + 1, User.Data.Lives());
+			Assert.Equal("THANK YOU! | You have been awarded with <b>1 lives</b>!", PopupText);
+			Tap(View.CloseTapped);
+			Assert.IsType<MainMenu>(Current);
+
+			// Declining the feedback goes on as well.
+			Crunched(6).MainMenu();
+			Settle();
+			Tap(View.Button2Tapped);
+			Tap(View.Button2Tapped);
+			Assert.IsType<MainMenu>(Current);
+			Assert.False(User.Data.HasRatedApp());
+		}
+
+		[Fact]
+		public void RatingIsAskedEveryFourLevelsOnceASessionUntilRated()
+		{
+			PlayAsGuest();
+			Assert.Null(AskedAfter(7));
+			Assert.Null(AskedAfter(10));
+			Assert.Null(AskedAfter(14, false));
+			Assert.Equal("[RateManager reviewPopupViewV2]", AskedAfter(14));
+			Tap(View.Button2Tapped);
+			Assert.Null(AskedAfter(18));
+
+			// Back from the background: a new session.
+			RateManager.Instance.OnApplicationPause(false);
+			Assert.Equal("[RateManager reviewPopupViewV2]", AskedAfter(18));
+			Tap(View.Button1Tapped);
+			Tap(View.CloseTapped);
+			RateManager.Instance.OnApplicationPause(false);
+			Assert.Null(AskedAfter(22));
+		}
+
+		[Fact]
+		public void AGuestIsAskedToCreateAUsernameOnTheThirdLogin()
+		{
+			PlayAsGuest();
+			Assert.Null(PopupText);
+			RestartGame();
+			Assert.Equal("[RecurringPopup2 popupView]", PopupText);
+			RestartGame();
+			Assert.Equal("CREATE A USERNAME | Unlock <b>Crunch Buddies</b> and sync your progress across devices.", PopupText);
+			Tap(View.Button1Tapped);
+			SignInOptions options = Assert.IsType<SignInOptions>(Current);
+			Assert.False(Scene.Get<GameObject>(options, "playAsGuest").activeSelf);
+			Assert.False(User.Instance.IsPlayingAsGuest());
+		}
+
+		/// <summary>
+		/// The title (or view) of the recurring popup the menu would show now, shown then closed.
+		/// </summary>
+		private string NextRecurringPopup(Action<PopupView> answer = null)
+		{
+			if (!RecurringPopups.Instance.MustShowAny())
+			{
+				return null;
+			}
+			RecurringPopups.Instance.ShowFirst(() => { });
+			Settle();
+			string shown = PopupText.Split(" | ")[0];
+			Tap(answer == null ? (Action)(() => Popup.Instance.Hide()) : () => answer(View));
+			return shown;
+		}
+
+		[Fact]
+		public void RecurringPopupsFollowTheirOrderConditionsAndSpacing()
+		{
+			PlayAsGuest();
+			Popup.Instance.Hide();
+			Assert.Null(NextRecurringPopup());
+			User.Data.CountLogin();
+			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
+			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+
+			// From the second run until the life is taken.
+			PlayerPrefs.SetInt("app-runs", 2);
+			int lives = User.Data.Lives();
+			Assert.Equal("[RecurringPopup8 view]", NextRecurringPopup(view => view.Button1Tapped()));
+			Assert.Equal(lives + 1, User.Data.Lives());
+			Assert.Null(NextRecurringPopup());
+
+			User.Data.CountLogin();
+			Assert.Equal("BONUS CATEGORY", NextRecurringPopup());
+			User.Data.LevelCrunchPopupWasShown();
+			User.Data.CountLogin();
+			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
+			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
+			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+
+			// The sale 30 days after it was first seen, while payments are possible and unbought.
+			SecurePlayerPrefs.SetString(PersistenceManager.Instance.GetUserKey("recurring-popup-5-last-shown"), Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
+			NPBinding.Billing.PaymentsPossible = false;
+			Assert.Null(NextRecurringPopup());
+			NPBinding.Billing.PaymentsPossible = true;
+			Assert.Equal("SUPER SALE!", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+			User.Data.CountLogin();
+			User.Data.CountLogin();
+			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
+			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
+			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
+			Assert.Equal("BONUS CATEGORY", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+
+			// After a purchase neither offer shows; the share popup now waits three logins.
+			User.Data.PurchasedInfiniteCategorySwaps("InfiniteCategorySwaps.Sale", 1.49);
+			SecurePlayerPrefs.SetString(PersistenceManager.Instance.GetUserKey("recurring-popup-5-last-shown"), Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
+			User.Data.CountLogin();
+			User.Data.CountLogin();
+			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
+			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+			User.Data.CountLogin();
+			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
+			Assert.Null(NextRecurringPopup());
+		}
+
+		[Fact]
+		public void SignedInPlayersWithoutABuddyAreAskedToAddOne()
+		{
+			PlayFab.PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
+			SignIn("alice", "secret1");
+			Popup.Instance.Hide();
+			User.Data.CountLogin();
+			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
+			Assert.Equal("CRUNCH BUDDIES", NextRecurringPopup(view => view.Button1Tapped()));
+			Assert.IsType<ManageBuddies>(Current);
+			Assert.Null(NextRecurringPopup());
+		}
+
+		[Fact]
+		public void TheReviewersAccountOnlySeesTheSale()
+		{
+			PlayFab.PlayFabServer.CreateAccount("testappreview", "review@mail.example", "secret1");
+			SignIn("testappreview", "secret1");
+			Assert.Equal("SUPER SALE! | Purchase <b>Infinite category skips</b> today for 50% off!", PopupText);
+			Popup.Instance.Hide();
+			User.Data.CountLogin();
+			User.Data.CountLogin();
+			User.Data.LevelCrunchPopupWasShown();
+			Assert.Equal("SUPER SALE!", NextRecurringPopup());
+			NPBinding.Billing.PaymentsPossible = false;
+			Assert.Null(NextRecurringPopup());
+		}
+
+		[Fact]
+		public void TheFirstModeWelcomeLeadsThroughTheTutorialToTheCategories()
+		{
+			PlayAsGuest();
+			Popup.Instance.Hide();
+			Scene.Find<MainMenu>().TimeCrunch();
+			Settle();
+			Assert.IsType<Introduction>(Current);
+			Assert.Equal("WELCOME TO TIME CRUNCH | In Time Crunch, each stage continues to increase in speed.  Try to receive a high score before getting crunched!", PopupText);
+			Assert.Equal("Begin Tutorial", Scene.Get<Text>(View, "button1Label").text);
+			Tap(View.Button1Tapped);
+			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
+			Assert.True(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
+			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
+			for (int i = 0; i < 6; i++)
+			{
+				new GameObject("Page" + i).transform.SetParent(pages.content);
+			}
+			tutorial.Next();
+			tutorial.Next();
+			tutorial.Previous();
+			Assert.Equal(1, pages.CurrentScreen());
+			tutorial.PlayPressed();
+			Settle();
+			Assert.IsType<CategorySelection>(Current);
+		}
+
+		[Fact]
+		public void LevelTipsShowOnceOnTheirLevelAndTheDailyIntroductionLeadsToPlay()
+		{
+			PlayAsGuest();
+			Popup.Instance.Hide();
+			Scene.Find<MainMenu>().LevelCrunch();
+			Settle();
+			LevelSelection levels = Assert.IsType<LevelSelection>(Current);
+			LevelCrunchProgress progress = LevelCrunchProgress.Instance;
+			LevelCrunchIntroduction tips = Scene.Find<LevelCrunchIntroduction>();
+			progress.StartLevel(progress.GetLevelByIndex(4));
+			Assert.False(tips.MustShow());
+			foreach ((int level, string title) in new[] { (2, "DON'T FORGET"), (3, "BONUS LETTERS"), (5, "WATCH OUT"), (7, "TAKE IT SLOW"), (9, "BEWARE") })
+			{
+				progress.StartLevel(progress.GetLevelByIndex(level));
+				Assert.True(tips.MustShow());
+				screens.Push(tips);
+				Settle();
+				Assert.StartsWith(title + " | ", PopupText);
+				Tap(View.Button1Tapped);
+				Assert.IsType<CategorySelection>(Current);
+				Assert.False(tips.MustShow());
+				screens.PopTo(levels);
+				Settle();
+			}
+			screens.PopTo(Scene.Find<MainMenu>());
+			Settle();
+
+			string[] titles = { "WEEKLY BONUS", "MOVIE MONDAY", "TRAVEL TUESDAY", "WORDY WEDNESDAY", "TV THURSDAY", "FOODIE FRIDAY", "SONG SATURDAY" };
+			Scene.Find<MainMenu>().DailyChallenge();
+			Settle();
+			Assert.IsType<DailyChallengeRegularDayIntroduction>(Current);
+			Assert.Equal(titles[(int)DateTime.Now.DayOfWeek] + " | Beat at least 3 stages to win a life!", PopupText);
+			Tap(View.Button1Tapped);
+			Assert.IsType<CategorySelection>(Current);
+		}
+
+		[Fact]
+		public void PopupGalleryShowsTheNextPopupOnEachSpacePress()
+		{
+			PlayAsGuest();
+			Popup.Instance.Hide();
+			Settle();
+			PopupTest gallery = Scene.Create<PopupTest>(setup: test =>
+			{
+				foreach (string view in new[] { "purchaseInfiniteSwapsPopupView", "ratePopupView", "reviewPopupView", "feedbackPopupView", "thankYou", "missionPopupView", "crunchPointsBonusView" })
+				{
+					Scene.Set(test, view, Scene.Create<PopupView>(view, test.transform, false));
+				}
+				Scene.Set(test, "missionPopupHeart", Scene.Create<HeartInPopup>());
+			});
+			int count = Scene.Get<List<Action>>(gallery, "actions").Count;
+			List<string> shown = new List<string>();
+			for (int i = 0; i < count; i++)
+			{
+				Input.PressKey(KeyCode.Space);
+				Host.RunFrames(3);
+				Assert.NotNull(PopupText);
+				shown.Add(PopupText);
+			}
+			Assert.Equal("WEEKLY BONUS | Similar to a crossword, receive clues related to a theme. Answer at least 3 to get a life!", shown[0]);
+			Assert.Equal("DAILY CHALLENGE | Are you up for a challenge? Win and receive a <b>free life</b>.", shown[1]);
+			Assert.StartsWith(Missions.Instance.At(44).Description(), shown[count - 1]);
+
+			// Only the space bar steps on.
+			Input.PressKey(KeyCode.Escape);
+			Host.RunFrames(3);
+			Assert.Equal(count - 1, Scene.Get<int>(gallery, "index"));
+		}
+	}
+}

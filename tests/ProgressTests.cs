@@ -1,0 +1,252 @@
+using System.Linq;
+using Core;
+using Example;
+using Models;
+using TapjoyUnity;
+using UnityEngine;
+using Views;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ProgressTests : LevelPlayTest
+	{
+		private static string Text(Component view, string field)
+		{
+			return Scene.Get<UnityEngine.UI.Text>(view, field).text;
+		}
+
+		[Fact]
+		public void ALevelsResultsReachTheLeaderboardsAndAchievements()
+		{
+			StartAsGuest();
+			NPBinding.GameServices.LocalUser.IsAuthenticated = true;
+			PlayLevel(1, 400);
+			User.Data.SetHighScore(2500);
+			User.Data.IncrementCorrectAnswersOnDailyChallenge();
+			Host.RunFrames(2);
+
+			var scores = NPBinding.GameServices.ReportedScores;
+			Assert.Contains(("Level", 1L), scores);
+			Assert.Contains(("TotalStars", 3L), scores);
+			Assert.Contains(("CrunchPoints", 1200L), scores);
+			Assert.Contains(("Highscore", 2500L), scores);
+			Assert.Contains(("DailyCrunchTotal", 1L), scores);
+			Assert.Equal(new[] { "HomeRun" }, NPBinding.GameServices.ReportedProgress.Select(p => p.Id));
+			Assert.True(User.Data.HasCompletedAchievement("HomeRun"));
+		}
+
+		[Fact]
+		public void AchievementsAreReportedAtTheirThresholdsUntilConfirmed()
+		{
+			StartAsGuest();
+			var reported = NPBinding.GameServices.ReportedProgress;
+			NPBinding.GameServices.LocalUser.IsAuthenticated = true;
+			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 3, 100);
+			Host.RunFrames(2);
+			Assert.Equal(new[] { "BeatWorld1", "3kLevelCruncher", "4kLevelCruncher", "5kLevelCruncher", "100xAllStar", "HomeRun", "CrunchNovice", "CrunchCaptain" }, reported.Select(p => p.Id));
+
+			// Confirmed ones are not sent again; the streak one needs exactly five.
+			reported.Clear();
+			for (int i = 0; i < 5; i++)
+			{
+				User.Data.IncreaseLevelsBeatInARow();
+			}
+			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 3, 100);
+			User.Data.IncreaseLevelsBeatInARow();
+			Achievements.Instance.LevelCrunched(Level(9), true, 100, 1000000, 1, 100);
+			Host.RunFrames(2);
+			Assert.Equal(new[] { "OnARoll" }, reported.Select(p => p.Id));
+
+			// Not signed in, a report fails and is sent again next time; only exact stages count.
+			reported.Clear();
+			NPBinding.GameServices.LocalUser.IsAuthenticated = false;
+			Achievements.Instance.TimeCrunchStageWon(10);
+			Host.RunFrames(2);
+			Achievements.Instance.TimeCrunchStageLost(10);
+			Achievements.Instance.TimeCrunchStageWon(11);
+			Host.RunFrames(2);
+			Assert.Equal(new[] { "PhraseApprentice", "PhraseApprentice" }, reported.Select(p => p.Id));
+		}
+
+		[Fact]
+		public void ANewCrunchIqRangeShowsItsPopupOnceAndTheIconAndScreenShowTheScore()
+		{
+			StartAsGuest();
+			User.Data.SetCrunchIqPoints(69000);
+			((MainMenu)Current).LevelCrunch();
+			Settle();
+
+			PlayLevel(1, 300);
+			ShowLevelCrunched();
+			Assert.Equal("BRAINY! | Your Crunch IQ has increased!  You are now a <b>Crunch Novice</b>.", PopupText);
+			ClosePopup();
+			Assert.Null(PopupText);
+			Scene.Find<LevelCrunched>().MainMenu();
+			Settle();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Null(PopupText);
+
+			CrunchIqIcon icon = Scene.Create<CrunchIqIcon>("Crunch IQ icon", Current.transform, true, created => Scene.Set(created, "crunchIqScreen", Scene.Find<Views.CrunchIQ>()));
+			Assert.Equal("70", Text(icon, "number"));
+			icon.Pressed();
+			Settle();
+			Assert.IsType<Views.CrunchIQ>(Current);
+			Assert.Equal("70", Text(Current, "number"));
+			Assert.Equal("CRUNCH NOVICE", Text(Current, "range"));
+		}
+
+		[Fact]
+		public void CrunchIqAwardsFollowTheTableUpToTheCapAndRangesChangeAtTheRoundedEdges()
+		{
+			StartAsGuest();
+			Models.CrunchIQ iq = Models.CrunchIQ.Instance;
+			UserData data = User.Data;
+			System.Func<System.Action, int> gain = play => { int before = data.CrunchIqPoints(); play(); return data.CrunchIqPoints() - before; };
+
+			Assert.Equal(50000, data.CrunchIqPoints());
+			Assert.Equal(new[] { 1500, 1500, 700, 600, 400, 300, 250, 200, 100 }, Enumerable.Range(1, 9).Select(world => gain(() => iq.LevelBeat(world))));
+			Assert.Equal(new[] { 2000, 1000, 1000, 0 }, new[] { 1, 4, 20, 10 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedTimeCrunch(); })));
+			Assert.Equal(25, data.CrunchIqTimeCrunchPlays());
+			Assert.Equal(new[] { 2000, 1000, 1000, 1000, 1000, 1000, 0 }, new[] { 1, 4, 5, 15, 25, 50, 10 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedDailyChallenge(); })));
+			Assert.Equal(1000, gain(() => iq.ReachedCrunchPoints(99999, 100000)));
+			Assert.Equal(1000, gain(() => iq.ReachedCrunchPoints(100, 5000000)));
+			Assert.Equal(0, gain(() => iq.ReachedCrunchPoints(100000, 999999)));
+
+			data.SetCrunchIqPoints(174500);
+			iq.LevelBeat(1);
+			Assert.Equal(175000, data.CrunchIqPoints());
+			Assert.Equal(0, gain(() => iq.LevelBeat(1)));
+
+			foreach (var (points, rounded, range) in new[] { (69499, 69, "Crunch Trainee"), (69500, 70, "Crunch Novice"), (99499, 99, "Crunch Novice"), (99500, 100, "Crunch Expert"), (119499, 119, "Crunch Expert"), (119500, 120, "Crunch Master"), (139499, 139, "Crunch Master"), (139500, 140, "Crunch Genius") })
+			{
+				data.SetCrunchIqPoints(points);
+				Assert.Equal((rounded, range), (iq.RoundedPoints, iq.Range()));
+			}
+
+			// Only a gain that changes the range raises the popup's flag.
+			data.SetCrunchIqPoints(68500);
+			data.DeleteNewCrunchIqRangeReachedFlag();
+			iq.LevelBeat(8);
+			Assert.False(data.WasNewCrunchIqRangeReached());
+			iq.LevelBeat(1);
+			Assert.True(data.WasNewCrunchIqRangeReached());
+		}
+
+		[Fact]
+		public void TwoLossesAtNoLivesOfferAFreeLifeThatContinuesTheLevel()
+		{
+			StartAsGuest();
+			User.Data.AddLives(-User.Data.Lives());
+			((MainMenu)Current).LevelCrunch();
+			Settle();
+			LevelCrunchProgress progress = LevelCrunchProgress.Instance;
+			progress.StartLevel(Level(1));
+			progress.AdvanceInLevel();
+			GeneralProgress.Instance.CurrentPhrase = Phrases.Instance.PhraseFromFirstPhrases(0);
+			progress.StageLost();
+			progress.StageLost();
+			screens.Push(Scene.Find<CategorySelection>());
+			Settle();
+			screens.Push(Scene.Find<LevelLose>());
+			Settle();
+
+			Scene.Find<LevelLose>().UseLife();
+			Host.RunSeconds(1);
+			Assert.Equal("[FreeLifeBonusView popupView]", PopupText);
+			Scene.Get<PopupView>(Popup.Instance, "currentView").Button1Tapped();
+			Settle();
+			Assert.IsType<CategorySelection>(Current);
+			Assert.Equal(0, User.Data.Lives());
+			Assert.Contains(Tapjoy.Events, e => e.Name == "life-used-level-crunch");
+			Assert.True(User.Data.HasGivenFreeLifeBonus());
+		}
+
+		[Fact]
+		public void CrossingFiftyThousandPointsGivesALifeWithItsPopup()
+		{
+			StartAsGuest();
+			User.Data.SaveTimeCrunchStageWonStats(1, 49500);
+			int lives = User.Data.Lives();
+			((MainMenu)Current).LevelCrunch();
+			Settle();
+
+			PlayLevel(1, 300);
+			ShowLevelCrunched();
+			Assert.Equal("You have reached 50,000 total Crunch Points.", PopupText);
+			Assert.Equal(lives + 1, User.Data.Lives());
+		}
+
+		[Fact]
+		public void FreeLivesCountLossesInARowAtNoLivesAndEachFiftyThousandCrossed()
+		{
+			StartAsGuest();
+			FreeLifeBonus bonus = FreeLifeBonus.Instance;
+			UserData data = User.Data;
+			data.AddLives(-data.Lives());
+			bonus.StageLost();
+			data.AddLives(1);
+			bonus.StageLost();
+			data.AddLives(-1);
+			bonus.StageLost();
+			Assert.False(bonus.MustGive());
+			bonus.StageLost();
+			bonus.StageLost();
+			Assert.True(bonus.MustGive());
+			bonus.Give();
+			Assert.Equal(1, data.Lives());
+			Assert.False(bonus.MustGive());
+			data.AddLives(-1);
+			bonus.StageLost();
+			bonus.StageLost();
+			Assert.False(bonus.MustGive());
+
+			CrunchPointsBonus points = CrunchPointsBonus.Instance;
+			foreach (var (before, after, given, limit, lives) in new[] { (0, 49999, false, 0, 0), (49999, 50000, true, 50000, 1), (50000, 99999, false, 50000, 1), (49000, 101000, true, 100000, 2) })
+			{
+				points.Check(before, after);
+				Assert.Equal((given, limit, lives), (points.HasGivenBonus(), points.Limit, data.Lives()));
+			}
+		}
+
+		[Fact]
+		public void StatsShowTheTotalsTheHelpOnceAndTheGameServicesAlert()
+		{
+			StartAsGuest();
+			PlayLevel(1, 400);
+			User.Data.SetHighScore(2500);
+			((MainMenu)Current).Stats();
+			Settle();
+			Stats stats = Assert.IsType<Stats>(Current);
+			Assert.Equal("1,200", Text(stats, "crunchPoints"));
+			Assert.Equal("1/<color=#bdbdbdff>200</color>", Text(stats, "level"));
+			Assert.Equal("3/<color=#bdbdbdff>600</color>", Text(stats, "stars"));
+			Assert.Equal("2,500", Text(stats, "highScore"));
+
+			Host.RunSeconds(1);
+			Assert.Equal("CRUNCH BUDDIES | This section shows your stats. Click '<b>Crunch Buddies</b>' to compare scores with friends.", PopupText);
+			ClosePopup();
+			Assert.Equal("TRACK PROGRESS | Click '<b>Game Center</b>' to track achievements and see global leaderboards.", PopupText);
+			ClosePopup();
+			stats.GameServices();
+			Host.RunSeconds(1);
+			Assert.Equal("GAME CENTER UNAVAILABLE | Player is not signed in.", PopupText);
+			ClosePopup();
+
+			screens.Pop();
+			Settle();
+			((MainMenu)Current).Stats();
+			Settle();
+			Host.RunSeconds(1);
+			Assert.Null(PopupText);
+		}
+
+		[Fact]
+		public void TheTotalPointsEventPutsExactly25000010InTheTopBand()
+		{
+			StartAsGuest();
+			User.Data.SaveTimeCrunchStageWonStats(1, 25000010);
+			Assert.Equal("25,000,010+ Crunch Points", Tapjoy.Events.Last(e => e.Name == "total-crunch-points").ItemName);
+		}
+	}
+}

@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using Core;
+using Example;
+using Models;
+using UnityEngine;
+using UnityEngine.UI.Extensions;
+using Views;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SettingsTests : GameTest
+	{
+		private const string phrasesTab = "spreadsheets/d/YOUR_PHRASES_DOC_ID/export?format=tsv&gid=0";
+		private const string variablesTab = "spreadsheets/d/YOUR_GAME_VARIABLES_DOC_ID/export?format=tsv&gid=";
+
+		private PopupView View
+		{
+			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
+		}
+
+		private void Tap(Action button)
+		{
+			button();
+			Host.RunSeconds(1);
+			Settle();
+		}
+
+		private static CustomToggle Toggle(Views.Settings settings, string name)
+		{
+			return Scene.Get<CustomToggle>(settings, name);
+		}
+
+		/// <summary>
+		/// A guest opens the settings from the main menu, whose switches call the screen's handlers
+		/// as the scene joins them.
+		/// </summary>
+		private Views.Settings OpenSettings()
+		{
+			if (!(Current is MainMenu))
+			{
+				((SignInOptions)Current).PlayAsGuest();
+				Settle();
+			}
+			Popup.Instance.Hide();
+			Views.Settings settings = Scene.Find<Views.Settings>();
+			Switch(Toggle(settings, "sound"), settings.SetSound);
+			Switch(Toggle(settings, "notifications"), settings.SetNotifications);
+			Switch(Toggle(settings, "typeFullPhrases"), settings.SetTypeFullPhrases);
+			((MainMenu)Current).Settings();
+			Settle();
+			Assert.Same(settings, Current);
+			return settings;
+		}
+
+		private static void Switch(CustomToggle toggle, UnityEngine.Events.UnityAction<bool> handler)
+		{
+			CustomToggle.ToggleEvent onToggle = new CustomToggle.ToggleEvent();
+			onToggle.AddListener(handler);
+			Scene.Set(toggle, "onToggle", onToggle);
+		}
+
+		[Fact]
+		public void SettingsSwitchesApplyAndComeBackOnTheNextRunAndTheTutorialReplays()
+		{
+			StartGame();
+			Views.Settings settings = OpenSettings();
+			Assert.True(Toggle(settings, "sound").isOn);
+			Assert.False(Toggle(settings, "notifications").isOn);
+
+			settings.SetSoundButton();
+			settings.SetNotificationsButton();
+			settings.SetTypeFullPhrasesButton();
+			Settle();
+			Assert.Equal(0f, AudioListener.volume);
+			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
+			Assert.True(NPBinding.NotificationService.IsEnabled);
+			Assert.True(Toggle(settings, "notifications").isOn);
+			Assert.True(Models.Settings.Instance.TypeFullPhrasesEnabled);
+
+			settings.Tutorial();
+			Settle();
+			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
+			Assert.False(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
+			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
+			for (int i = 0; i < 6; i++)
+			{
+				new GameObject("Page" + i).transform.SetParent(pages.content);
+			}
+			for (int i = 1; i < 5; i++)
+			{
+				pages.Click();
+				Assert.Equal(i, pages.CurrentScreen());
+			}
+			pages.Click();
+			Settle();
+			Assert.Same(settings, Current);
+
+			// A new run's engine starts at full volume; the login applies the stored settings.
+			RestartGame();
+			Assert.Equal(0f, AudioListener.volume);
+			settings = OpenSettings();
+			Assert.False(Toggle(settings, "sound").isOn);
+			Assert.True(Toggle(settings, "notifications").isOn);
+			Assert.True(Toggle(settings, "typeFullPhrases").isOn);
+			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
+		}
+
+		[Fact]
+		public void DeniedNotificationsAskForThePhoneSettingsAndTheSwitchStaysOff()
+		{
+			NPBinding.NotificationService.Allowed = false;
+			StartGame();
+			Views.Settings settings = OpenSettings();
+			CustomToggle notifications = Toggle(settings, "notifications");
+
+			// The first switch registers; the device denies, so the switch goes back off.
+			settings.SetNotificationsButton();
+			Settle();
+			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
+			Assert.False(notifications.isOn);
+			Assert.Null(PopupText);
+
+			settings.SetNotificationsButton();
+			Settle();
+			Assert.StartsWith("Please enable notifications for", PopupText);
+			Assert.False(notifications.isOn);
+			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
+
+			// Allowed later in the phone's settings: the switch follows.
+			NPBinding.NotificationService.Allowed = true;
+			Host.RunFrame();
+			Assert.True(notifications.isOn);
+		}
+
+		[Fact]
+		public void ContactSupportOpensAMailWithThePlayersDetailsOrShowsTheAddress()
+		{
+			StartGame();
+			Views.Settings settings = OpenSettings();
+			settings.ContactSupportButton();
+			Settle();
+			Assert.Equal("What would you like to do?", PopupText);
+			Tap(View.Button1Tapped);
+			MailShareComposer mail = Assert.IsType<MailShareComposer>(Assert.Single(NPBinding.Sharing.Shown));
+			Assert.Equal(new[] { "support@wordpuzzle.example" }, mail.ToRecipients);
+			Assert.Equal("Contact Support", mail.Subject);
+			Assert.Equal("\n\n\nUser ID: Guest\nVersion: " + Application.version + "\nPhone: " + SystemInfo.deviceModel + " / " + SystemInfo.operatingSystem
+				+ "\nConnected to Facebook: No\nConnected to Game Services: No\n", mail.Body);
+
+			NPBinding.Sharing.MailServiceAvailable = false;
+			settings.ContactSupportButton();
+			Settle();
+			Tap(View.Button1Tapped);
+			Assert.Equal("Mail server unavailable.  Email <b>support@wordpuzzle.example</b>.", PopupText);
+			Assert.Single(NPBinding.Sharing.Shown);
+		}
+
+		private static string Bundled(string name)
+		{
+			return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", name + ".txt"));
+		}
+
+		/// <summary>
+		/// Serves the five tabs: the bundled tables, each with one value changed.
+		/// </summary>
+		private void PutTabs(string difficulties = null)
+		{
+			web.Put(phrasesTab, Bundled("Phrases-Default").Replace("\tToy Story\t", "\tMonsters Inc\t"));
+			web.Put(variablesTab + "0", Bundled("LevelCrunchParameters").Replace("Level 1\t\t600,900,1200\t1-5\t3\t1,2,3", "Level 1\t\t600,900,1200\t1-5\t4\t1,2,3,3"));
+			web.Put(variablesTab + "533643754", Bundled("TimeCrunchParameters").Replace("Stage 1\t1\t", "Stage 1\t2\t"));
+			web.Put(variablesTab + "1149496374", Bundled("ScoringParameters").Replace("1-8\t60", "1-8\t70"));
+			web.Put(variablesTab + "1818973864", difficulties ?? Bundled("Difficulties").Replace("1\t4-6\t1", "1\t4-6\t2"));
+		}
+
+		/// <summary>
+		/// Runs one download; answers "loaded" or "failed" (each callback counted).
+		/// </summary>
+		private string Download()
+		{
+			int loaded = 0, failed = 0;
+			new GameVariablesLoader().Load(() => loaded++, () => failed++);
+			Host.RunUntil(() => loaded + failed > 0, 600);
+			Host.RunFrames(10);
+			Assert.Equal(1, loaded + failed);
+			return loaded == 1 ? "loaded" : "failed";
+		}
+
+		private static void AssertTables(bool downloaded)
+		{
+			Assert.Equal(downloaded, Phrases.Instance.Exists("Monsters Inc"));
+			Assert.Equal(!downloaded, Phrases.Instance.Exists("Toy Story"));
+			Assert.Equal(downloaded ? 4 : 3, LevelCrunchParameters.Instance.StagesForLevel(1));
+			Assert.Equal(downloaded ? 2f : 1f, TimeCrunchParameters.Instance.SecondsPerLetter(1));
+			Assert.Equal(downloaded ? 70 : 60, ScoringParameters.Instance.PointsPerLetterSolvedForPhraseLength(5));
+			Assert.Equal(downloaded ? 2 : 1, Difficulties.Instance.LettersLeftBlankFor(1, 5));
+		}
+
+		[Fact]
+		public void GameVariablesDownloadReplacesAllFiveTables()
+		{
+			StartGame();
+			AssertTables(false);
+			PutTabs();
+			Assert.Equal("loaded", Download());
+			AssertTables(true);
+			Assert.Equal(5, web.Requests.FindAll(r => r.Path.StartsWith("/spreadsheets/d/")).Count);
+		}
+
+		[Fact]
+		public void AFailedOrMalformedTabPutsEveryTableBackToItsDefaults()
+		{
+			StartGame();
+			PutTabs();
+			Assert.Equal("loaded", Download());
+
+			web.Fail("spreadsheets/d/YOUR_PHRASES_DOC_ID", 500, "Server error");
+			Assert.Equal("failed", Download());
+			AssertTables(false);
+
+			// The last table does not parse, after the others were read.
+			web.Fail("spreadsheets/d/YOUR_PHRASES_DOC_ID", 0, null);
+			Assert.Equal("loaded", Download());
+			PutTabs("Difficulty\tPhrase length\tLetters left blank\n1\tabout 5\t2");
+			Assert.Equal("failed", Download());
+			AssertTables(false);
+		}
+	}
+}

@@ -1,0 +1,408 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Core;
+using Example;
+using Models;
+using PlayFab;
+using TapjoyUnity;
+using UnityEngine;
+using UnityEngine.UI;
+using Views;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StoreTests : GameTest
+	{
+		private const string ThankYou = "THANK YOU! | You can now adjust categories in <b>Settings</b>.";
+		private const string PurchaseFailed = "PURCHASE FAILED | Purchase could not be completed.";
+
+		private PopupView Shown
+		{
+			get { return Scene.Get<PopupView>(Core.Popup.Instance, "currentView"); }
+		}
+
+		/// <summary>
+		/// Lets the popup animations and the billing or backend replies run.
+		/// </summary>
+		private static void Wait()
+		{
+			Host.RunSeconds(2);
+		}
+
+		private void AsGuest()
+		{
+			StartGame();
+			((SignInOptions)Current).PlayAsGuest();
+			Settle();
+		}
+
+		private void SignedIn()
+		{
+			PlayFabServer.CreateAccount("ann", "ann@example.com", "secret1");
+			StartGame();
+			((SignInOptions)Current).SignIn();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = "ann";
+			Scene.Get<InputField>(Current, "password").text = "secret1";
+			((SignIn)Current).SignInWithUsernameAndPassword();
+			Settle();
+			Assert.IsType<MainMenu>(Current);
+		}
+
+		private Views.Settings OpenSettings()
+		{
+			((MainMenu)Current).Settings();
+			Settle();
+			return (Views.Settings)Current;
+		}
+
+		private StoreContent Content(string name)
+		{
+			return Scene.Get<StoreContent>(Store.Instance, name);
+		}
+
+		[Fact]
+		public void StoreSellsLivesOnlyOnceThePaymentIsMade()
+		{
+			// A guest has no news from the backend, so no sale day.
+			PlayFabServer.StoreSale = true;
+			AsGuest();
+			StoreButton button = Scene.Create<StoreButton>("Store button", Current.transform);
+			Text lives = Scene.Get<Text>(button, "lives");
+			Assert.Equal("3", lives.text);
+			Assert.True(Scene.Get<Button>(button, "button").interactable);
+
+			button.Tapped();
+			Wait();
+			StoreContent content = Content("contentRegular");
+			Assert.True(Store.Instance.IsShowing());
+			Assert.True(content.gameObject.activeSelf);
+			Assert.False(Content("contentSale").gameObject.activeSelf);
+			StoreItem[] items = content.GetComponentsInChildren<StoreItem>();
+			Assert.Equal(new[] { "$0.99", "$2.99", "$4.99" }, items.Select(item => Scene.Get<Text>(item, "priceText").text));
+			Assert.True(content.RemoveAdsSection.activeSelf);
+			Assert.True(content.FreeLivesLabel.activeSelf);
+
+			Store.Instance.Selected(items[1]);
+			Wait();
+			Assert.Equal(PurchaseFailed, PopupText);
+			Assert.Equal(3, User.Data.Lives());
+			Assert.Empty(Tapjoy.Purchases);
+			Shown.CloseTapped();
+			Wait();
+
+			NPBinding.Billing.MarkPaid("Lives.15");
+			Store.Instance.Selected(items[1]);
+			Wait();
+			Assert.Equal("Thank you for your purchase!", PopupText);
+			Assert.Equal(18, User.Data.Lives());
+			Assert.Equal("18", lives.text);
+			Assert.False(content.RemoveAdsSection.activeSelf);
+			Assert.Equal(new TrackedPurchase("Lives.15", string.Empty, 2.99, null), Tapjoy.Purchases.Single());
+
+			Shown.CloseTapped();
+			Store.Instance.Hide();
+			Wait();
+			Assert.False(Store.Instance.IsShowing());
+			Store.Instance.Show();
+			Wait();
+			Assert.False(content.RemoveAdsSection.activeSelf);
+
+			// A device that cannot pay gets a store button that does nothing.
+			NPBinding.Billing.PaymentsPossible = false;
+			Assert.False(Scene.Get<Button>(Scene.Create<StoreButton>("Other store button", Current.transform), "button").interactable);
+		}
+
+		[Fact]
+		public void SettingsAsksToBuyInfiniteSkipsAndRestoresWhatWasPaid()
+		{
+			AsGuest();
+			Views.Settings settings = OpenSettings();
+			settings.ChooseCategories();
+			Wait();
+			Assert.Equal("Purchase <b>Infinite Skips</b> to Select Categories!  Bonus Category: <b>'Brands'</b>", PopupText);
+			Assert.Equal("$2.99", Scene.Get<Text>(Shown, "button1Label").text);
+			Shown.Button1Tapped();
+			Wait();
+			Assert.Equal(PurchaseFailed, PopupText);
+			Shown.CloseTapped();
+			Wait();
+			Assert.Same(settings, Current);
+			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
+
+			// Restore Purchases, with nothing paid and then with the skips paid for.
+			settings.ContactSupportButton();
+			Wait();
+			Shown.Button2Tapped();
+			Wait();
+			Assert.Equal("Your purchases have been restored!", PopupText);
+			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
+			Shown.CloseTapped();
+			Wait();
+
+			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
+			settings.ContactSupportButton();
+			Wait();
+			Shown.Button2Tapped();
+			Wait();
+			Assert.Equal("Your purchases have been restored!", PopupText);
+			Assert.True(User.Data.HasPurchasedInfiniteCategorySwaps());
+			Assert.Equal("InfiniteCategorySwaps", Tapjoy.Purchases.Single().ProductId);
+			Shown.CloseTapped();
+			Wait();
+
+			settings.ChooseCategories();
+			Settle();
+			Assert.IsType<ChooseCategories>(Current);
+			Assert.Null(PopupText);
+		}
+
+		[Fact]
+		public void ChoosingCategoriesSavesEachSwitchAndKeepsOneOn()
+		{
+			AsGuest();
+			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
+			Views.Settings settings = OpenSettings();
+			settings.ChooseCategories();
+			Wait();
+			Shown.Button1Tapped();
+			Wait();
+			Assert.Equal(ThankYou, PopupText);
+			Shown.CloseTapped();
+			Wait();
+			Settle();
+			ChooseCategories chooser = Assert.IsType<ChooseCategories>(Current);
+
+			List<CustomToggle> toggles = Scene.Get<List<CustomToggle>>(chooser, "toggles");
+			List<Text> labels = Scene.Get<List<Text>>(chooser, "labels");
+			// Each switch reports its changes to the screen, as the scene wires it.
+			foreach (CustomToggle toggle in toggles)
+			{
+				CustomToggle.ToggleEvent changed = new CustomToggle.ToggleEvent();
+				changed.AddListener(chooser.Changed);
+				Scene.Set(toggle, "onToggle", changed);
+			}
+			List<int> used = Enumerable.Range(0, toggles.Count).Where(i => toggles[i].gameObject.activeSelf).ToList();
+			Assert.Equal(Phrases.Instance.Categories.OrderBy(category => category), used.Select(i => labels[i].text));
+			Assert.Contains("Brands", used.Select(i => labels[i].text));
+			Assert.All(used, i => Assert.True(toggles[i].isOn));
+
+			int last = used.Last();
+			string kept = labels[last].text;
+			foreach (int i in used.Take(used.Count - 1))
+			{
+				toggles[i].ButtonOnClicked();
+				Assert.False(User.Data.IsCategoryActive(labels[i].text));
+			}
+			toggles[last].ButtonOnClicked();
+			Assert.True(toggles[last].isOn);
+			Assert.True(User.Data.IsCategoryActive(kept));
+			Assert.Equal(kept, Phrases.Instance.PickRandomPhrase(1, 10, null).catSubPair.category);
+
+			toggles[used[0]].ButtonOffClicked();
+			Assert.True(User.Data.IsCategoryActive(labels[used[0]].text));
+
+			// Back in Settings and in again: the switches show what was saved.
+			screens.Pop();
+			Settle();
+			settings.ChooseCategories();
+			Settle();
+			Assert.Same(chooser, Current);
+			Assert.Equal(new[] { used[0], last }, used.Where(i => toggles[i].isOn));
+		}
+
+		[Fact]
+		public void SaleDayComesFromTheBackendNewsAfterSignIn()
+		{
+			PlayFabServer.StoreSale = true;
+			SignedIn();
+			Assert.True(User.Instance.IsSalesDay());
+
+			Store.Instance.Show();
+			Wait();
+			Assert.True(Content("contentSale").gameObject.activeSelf);
+			Assert.False(Content("contentRegular").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AdsFollowTheDailyChallengeUntilSomethingIsBought()
+		{
+			AsGuest();
+			EndDailyChallenge end = Scene.Find<EndDailyChallenge>();
+			screens.Push(end);
+			Settle();
+			end.MainMenu();
+			Settle();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Equal(new[] { "interstitial" }, TJPlacement.Requests);
+			Assert.Empty(TJPlacement.Shows);
+
+			NPBinding.Billing.MarkPaid("Lives.5");
+			Store.Instance.Show();
+			Wait();
+			Store.Instance.Selected(Content("contentRegular").GetComponentsInChildren<StoreItem>()[0]);
+			Wait();
+			Shown.CloseTapped();
+			Store.Instance.Hide();
+			Wait();
+
+			screens.Push(end);
+			Settle();
+			end.MainMenu();
+			Settle();
+			Assert.IsType<MainMenu>(Current);
+			Assert.Single(TJPlacement.Requests);
+		}
+
+		[Fact]
+		public void InfiniteSkipsUnlockBrandsTheChooserAndEndAds()
+		{
+			AsGuest();
+			Assert.DoesNotContain("Brands", Phrases.Instance.Categories);
+			Assert.False(User.Data.IsCategoryActive("Brands"));
+			// Every category but Brands off: no phrase can be picked.
+			User.Data.SetInactiveCategories(Phrases.Instance.Categories.ToList());
+			Assert.Null(Phrases.Instance.PickRandomPhrase(1, 10, null));
+
+			// The bonus-category offer sells the sale product.
+			RecurringPopup offer = Scene.Get<List<RecurringPopup>>(RecurringPopups.Instance, "popups")[5];
+			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps.Sale");
+			bool done = false;
+			offer.Show(() => done = true);
+			Wait();
+			Assert.StartsWith("BONUS CATEGORY |", PopupText);
+			Shown.Button1Tapped();
+			Wait();
+			Assert.Equal(ThankYou, PopupText);
+			Shown.CloseTapped();
+			Wait();
+			Assert.True(done);
+			Assert.Equal(new TrackedPurchase("InfiniteCategorySwaps.Sale", string.Empty, 1.49, null), Tapjoy.Purchases.Single());
+
+			Assert.Contains("Brands", Phrases.Instance.Categories);
+			Assert.True(User.Data.IsCategoryActive("Brands"));
+			Assert.Equal("Brands", Phrases.Instance.PickRandomPhrase(1, 10, null).catSubPair.category);
+			Assert.False(offer.MustShow());
+
+			bool continued = false;
+			Ads.Instance.ShowAdIfEnabled(() => continued = true);
+			Assert.True(continued);
+			Assert.Empty(TJPlacement.Requests);
+
+			OpenSettings().ChooseCategories();
+			Settle();
+			Assert.IsType<ChooseCategories>(Current);
+		}
+
+		[Fact]
+		public void ThreeSkipsADayUntilInfiniteSkipsAreBought()
+		{
+			AsGuest();
+			UserData data = User.Data;
+			for (int i = 3; i > 0; i--)
+			{
+				Assert.Equal(i, data.CategorySwapsLeft());
+				Assert.True(data.CanSwapCategory());
+				data.UseCategorySwap();
+			}
+			Assert.False(data.CanSwapCategory());
+			Assert.Throws<Exception>(() => data.UseCategorySwap());
+
+			// The next day brings three again; unused ones do not carry over.
+			PersistenceManager.Instance.SetString("date-of-last-category-swap", "1/1/2000");
+			Assert.Equal(3, data.CategorySwapsLeft());
+			data.UseCategorySwap();
+			PersistenceManager.Instance.SetString("date-of-last-category-swap", "1/1/2000");
+			Assert.Equal(3, data.CategorySwapsLeft());
+			data.UseCategorySwap();
+			data.UseCategorySwap();
+			data.UseCategorySwap();
+
+			// With none left the category screen offers infinite skips.
+			bool skipped = false;
+			Action ask = () => InfiniteCategorySwaps.Instance.AskToPurchase(() => { }, () => skipped = true, error => { }, "Purchase\n<b>Infinite Category Skips</b>!\n\nBonus Category: <b>'Brands'</b>");
+			ask();
+			Wait();
+			Shown.Button1Tapped();
+			Wait();
+			Assert.Equal(PurchaseFailed, PopupText);
+			Shown.CloseTapped();
+			Wait();
+			Assert.False(skipped);
+			Assert.False(data.CanSwapCategory());
+
+			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
+			ask();
+			Wait();
+			Shown.Button1Tapped();
+			Wait();
+			Shown.CloseTapped();
+			Wait();
+			Assert.True(skipped);
+			for (int i = 0; i < 5; i++)
+			{
+				Assert.True(data.CanSwapCategory());
+				data.UseCategorySwap();
+			}
+		}
+
+		[Fact]
+		public void SaleDaySwitchesOnTheHourlyCheckAndRetriesTwoMinutesAfterAFailure()
+		{
+			SignedIn();
+			Assert.False(User.Instance.IsSalesDay());
+			// Game time runs 60 times faster (2 seconds a frame) while waiting for the checks.
+			Time.timeScale = 60;
+			PlayFabServer.StoreSale = true;
+			Host.RunSeconds(3580);
+			Assert.False(User.Instance.IsSalesDay());
+			Host.RunSeconds(30);
+			Assert.True(User.Instance.IsSalesDay());
+			Time.timeScale = 1;
+			Store.Instance.Show();
+			Wait();
+			Assert.True(Content("contentSale").gameObject.activeSelf);
+			Store.Instance.Hide();
+			Wait();
+
+			// The next check fails: the last answer stands until a retry gets through.
+			Time.timeScale = 60;
+			PlayFabServer.Unreachable = true;
+			PlayFabServer.StoreSale = false;
+			Host.RunSeconds(3600);
+			Assert.True(User.Instance.IsSalesDay());
+			PlayFabServer.Unreachable = false;
+			Host.RunSeconds(90);
+			Assert.True(User.Instance.IsSalesDay());
+			Host.RunSeconds(40);
+			Assert.False(User.Instance.IsSalesDay());
+			Time.timeScale = 1;
+			Store.Instance.Show();
+			Wait();
+			Assert.True(Content("contentRegular").gameObject.activeSelf);
+			Assert.False(Content("contentSale").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void NewsSendsTheTimeZoneOffsetOfToday()
+		{
+			// A zone that keeps daylight saving time today, so today's offset is not its standard one.
+			string zone = TimeZoneInfo.FindSystemTimeZoneById("America/New_York").IsDaylightSavingTime(DateTime.UtcNow) ? "America/New_York" : "Australia/Sydney";
+			string machineZone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				SignedIn();
+				Assert.Equal(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes, PlayFabServer.NewsRequests.First().GetProperty("offset").GetDouble());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", machineZone);
+				TimeZoneInfo.ClearCachedData();
+			}
+		}
+	}
+}

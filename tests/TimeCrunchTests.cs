@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BranchThirdParty_MiniJSON;
+using Core;
+using Example;
+using Models;
+using SecPlayerPrefs;
+using UnityEngine;
+using UnityEngine.UI;
+using Views;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The player's steps shared by the Time Crunch and Daily Challenge tests.
+	/// </summary>
+	public abstract class PlayTest : GameTest
+	{
+		protected PopupView Buttons
+		{
+			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
+		}
+
+		/// <summary>
+		/// A tap, then the popup and screen animations it starts.
+		/// </summary>
+		protected void Tap(Action tap)
+		{
+			tap();
+			Host.RunSeconds(1);
+			Settle();
+		}
+
+		protected MainMenu Menu()
+		{
+			while (PopupText != null)
+			{
+				Tap(Buttons.CloseTapped);
+			}
+			return (MainMenu)Current;
+		}
+
+		protected MainMenu Restarted()
+		{
+			RestartGame();
+			return Menu();
+		}
+
+		protected MainMenu Guest()
+		{
+			StartGame();
+			Tap(((SignInOptions)Current).PlayAsGuest);
+			return Menu();
+		}
+
+		protected static string Label(object view, string field)
+		{
+			return Scene.Get<Text>(view, field).text;
+		}
+
+		protected static bool Shown(object view, string field)
+		{
+			return Scene.Get<GameObject>(view, field).activeSelf;
+		}
+
+		/// <summary>
+		/// The category spin stops (its animation's event), then the player taps Play.
+		/// </summary>
+		protected void Spin()
+		{
+			Scene.Get<CategorySpinner>(Current, "spinner").lastCategoryStop();
+			if (PopupText != null && PopupText.StartsWith("NEW CATEGORY?"))
+			{
+				Tap(Buttons.CloseTapped);
+			}
+			Tap(((CategorySelection)Current).Play);
+		}
+
+		protected GameplayView View
+		{
+			get { return Scene.Get<GameplayView>(Current, "gameplayView"); }
+		}
+
+		/// <summary>
+		/// Crunches at the first letter shown and types the hidden letters on the keyboard.
+		/// </summary>
+		protected void Solve()
+		{
+			GameplayView view = View;
+			Host.RunUntil(() => Scene.Get<CrunchPhraseButton>(view, "crunchPhraseButtonIphone").IsInteractable());
+			view.CrunchPhrase();
+			Keyboard keyboard = Scene.Get<Keyboard>(view, "keyboardIphone");
+			Host.RunUntil(() => keyboard.IsOpen() && !Scene.Get<GameObject>(keyboard, "inputBlocker").activeSelf);
+			foreach (PhraseInGameplay.Symbol letter in view.GetPhraseInGameplay().Symbols().Where(s => s.Type_ == PhraseInGameplay.Symbol.Type.Letter && s.State_ == PhraseInGameplay.Symbol.State.Hidden).ToList())
+			{
+				keyboard.Letter(letter.character.ToString());
+			}
+			Tap(keyboard.Submit);
+		}
+
+		/// <summary>
+		/// The player lets the time run out.
+		/// </summary>
+		protected void TimeOut()
+		{
+			Core.Screen gameplay = Current;
+			Host.RunUntil(() => Current != gameplay, 6000);
+			Settle();
+		}
+	}
+
+	public class TimeCrunchTests : PlayTest
+	{
+		private TimeCrunchProgress Progress
+		{
+			get { return TimeCrunchProgress.Instance; }
+		}
+
+		/// <summary>
+		/// The first Time Crunch: the welcome, its tutorial, then the category screen.
+		/// </summary>
+		private void Welcome(MainMenu menu)
+		{
+			Tap(menu.TimeCrunch);
+			Assert.StartsWith("WELCOME TO TIME CRUNCH | In Time Crunch, each stage", PopupText);
+			Tap(Buttons.Button1Tapped);
+			Tap(((Tutorial)Current).PlayPressed);
+			Assert.IsType<CategorySelection>(Current);
+		}
+
+		private void UseLifeAndLose(StageLose lose)
+		{
+			Tap(lose.UseLife);
+			Spin();
+			Assert.Equal("2", Label(View, "stage"));
+			TimeOut();
+		}
+
+		[Fact]
+		public void TimeCrunchGoesFromTheWelcomeThroughWinsLivesAndLosses()
+		{
+			MainMenu menu = Guest();
+			Welcome(menu);
+			Spin();
+			Solve();
+			StageWin win = Assert.IsType<StageWin>(Current);
+			int points = Progress.CrunchPointsEarnedSoFar;
+			Assert.True(points >= 150);
+			Assert.Equal("+" + points.ToLocalizedString(), Label(win, "crunchPoints"));
+			Assert.Equal(points, User.Data.CrunchPoints());
+			Assert.Equal(points, User.Data.HighScore());
+
+			Tap(win.Continue);
+			Spin();
+			Assert.Equal("2", Label(View, "stage"));
+			TimeOut();
+			StageLose lose = Assert.IsType<StageLose>(Current);
+			Assert.Equal("2", Label(lose, "stage"));
+			Assert.Equal(points.ToLocalizedString(), Label(lose, "highScore"));
+			Assert.True(Shown(lose, "continueButton"));
+			Assert.True(Shown(lose, "shareButton"));
+			Assert.False(Shown(lose, "startOverButton"));
+			Assert.Equal(1, User.Data.CrunchIqTimeCrunchPlays());
+
+			UseLifeAndLose(lose);
+			Assert.Null(PopupText);
+			UseLifeAndLose(lose);
+			Host.RunSeconds(2);
+			Assert.StartsWith("MAX LIVES USED | You are able to use up to <b>2 lives</b>", PopupText);
+			Tap(Buttons.CloseTapped);
+			Assert.Equal(1, User.Data.Lives());
+			Assert.False(Shown(lose, "continueButton"));
+			Assert.True(Shown(lose, "maximumLivesUsed"));
+			Assert.Equal(1, User.Data.CrunchIqTimeCrunchPlays());
+
+			NPBinding.AddressBook.Contacts.Add(new VoxelBusters.NativePlugins.AddressBookContact("Ann", "Lee", "+1 650 253 0000"));
+			Tap(lose.ShareScore);
+			Assert.IsType<SelectContacts>(Current);
+			Tap(() => screens.Pop());
+			Assert.Same(lose, Current);
+			Assert.Null(PopupText);
+
+			Tap(lose.Menu);
+			Assert.Same(menu, Current);
+			Assert.False(Progress.HasSavedProgress());
+			Tap(menu.TimeCrunch);
+			Assert.IsType<CategorySelection>(Current);
+			Spin();
+			TimeOut();
+			Assert.True(Shown(lose, "startOverButton"));
+			Assert.False(Shown(lose, "continueButton"));
+			Tap(lose.StartOver);
+			Assert.Equal(1, Progress.CurrentStage);
+			Spin();
+			Solve();
+			int more = Progress.CrunchPointsEarnedSoFar;
+			Tap(((StageWin)Current).MainMenu);
+			Assert.Same(menu, Current);
+			Assert.False(Progress.HasSavedProgress());
+			Assert.Equal(points + more, User.Data.CrunchPoints());
+			Assert.Equal(Math.Max(points, more), User.Data.HighScore());
+		}
+
+		[Fact]
+		public void ASavedGameResumesAtItsStageAndPhraseOrIsDeleted()
+		{
+			MainMenu menu = Guest();
+			Welcome(menu);
+			Spin();
+			Solve();
+			int points = Progress.CrunchPointsEarnedSoFar;
+			Tap(((StageWin)Current).Continue);
+			string phrase = GeneralProgress.Instance.CurrentPhrase.text;
+
+			menu = Restarted();
+			Tap(menu.TimeCrunch);
+			Assert.Equal("SAVED GAME | Do you want to continue?", PopupText);
+			Tap(Buttons.Button1Tapped);
+			Assert.IsType<TimeCrunchGameplay>(Current);
+			Assert.Equal("2", Label(View, "stage"));
+			Assert.Equal(points.ToLocalizedString(), Label(View, "points"));
+			Assert.Equal(phrase, GeneralProgress.Instance.CurrentPhrase.text);
+
+			Tap(((TimeCrunchGameplay)Current).GoBackRequested);
+			Assert.Equal("Do you wish to exit?", PopupText);
+			Tap(Buttons.Button2Tapped);
+			Assert.Same(menu, Current);
+			Assert.False(Progress.HasSavedProgress());
+
+			Tap(menu.TimeCrunch);
+			Assert.IsType<CategorySelection>(Current);
+			Assert.True(Progress.HasSavedProgress());
+			menu = Restarted();
+			Tap(menu.TimeCrunch);
+			Tap(Buttons.Button2Tapped);
+			Assert.IsType<CategorySelection>(Current);
+			Assert.Equal(1, Progress.CurrentStage);
+			Assert.Equal(0, Progress.CrunchPointsEarnedSoFar);
+		}
+
+		[Fact]
+		public void TheSaveIsReadBackAsWrittenAndOlderOrStaleSavesStillLoad()
+		{
+			Guest();
+			string key = PersistenceManager.Instance.GetUserKey("saved-timecrunch-game");
+			GeneralProgress.Instance.CurrentPhrase = Phrases.Instance.FromString("Rhode Island");
+			Progress.NewGame();
+			Progress.StageWon(400);
+			Progress.Advance();
+			Progress.ReplayStage();
+			Progress.PhrasePicked();
+			var saved = (Dictionary<string, object>)Json.Deserialize(SecurePlayerPrefs.GetString(key));
+			Assert.Equal("2,2,2,400,400,True,False,True,Rhode Island", string.Join(",", new[] { "currentStage", "totalLives", "currentLife", "crunchPointsEarnedThisStage", "crunchPointsEarnedSoFar", "hasMadeHighScore", "updatedCrunchIQ", "hasJustUsedALife", "currentPhrase" }.Select(k => saved[k])));
+
+			Progress.NewGame();
+			GeneralProgress.Instance.CurrentPhrase = null;
+			Progress.LoadProgress();
+			Assert.False(Progress.HasSavedProgress());
+			Assert.Equal(2, Progress.CurrentStage);
+			Assert.Equal(2, Progress.CurrentLife);
+			Assert.Equal(400, Progress.CrunchPointsEarnedSoFar);
+			Assert.True(Progress.HasMadeHighScore());
+			Assert.True(Progress.HasJustUsedALife);
+			Assert.Equal("Rhode Island", GeneralProgress.Instance.CurrentPhrase.text);
+
+			Progress.StageWon(100);
+			Progress.LoadProgress();
+			Assert.Equal(3, Progress.CurrentStage);
+			Assert.False(Progress.HasPhrase());
+
+			SecurePlayerPrefs.SetString(key, "{\"currentStage\":4,\"totalLives\":2,\"currentLife\":1,\"crunchPointsEarnedThisStage\":0,\"crunchPointsEarnedSoFar\":900,\"hasMadeHighScore\":false,\"hasJustUsedALife\":false,\"currentPhrase\":\"No Such Phrase\"}");
+			Progress.LoadProgress();
+			Assert.Equal(4, Progress.CurrentStage);
+			Assert.Equal(900, Progress.CrunchPointsEarnedSoFar);
+			Assert.False(Progress.HasPhrase());
+		}
+	}
+}
