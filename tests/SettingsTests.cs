@@ -46,20 +46,10 @@ namespace Game.Tests
 			}
 			Popup.Instance.Hide();
 			Views.Settings settings = Scene.Find<Views.Settings>();
-			Switch(Toggle(settings, "sound"), settings.SetSound);
-			Switch(Toggle(settings, "notifications"), settings.SetNotifications);
-			Switch(Toggle(settings, "typeFullPhrases"), settings.SetTypeFullPhrases);
 			((MainMenu)Current).Settings();
 			Settle();
 			Assert.Same(settings, Current);
 			return settings;
-		}
-
-		private static void Switch(CustomToggle toggle, UnityEngine.Events.UnityAction<bool> handler)
-		{
-			CustomToggle.ToggleEvent onToggle = new CustomToggle.ToggleEvent();
-			onToggle.AddListener(handler);
-			Scene.Set(toggle, "onToggle", onToggle);
 		}
 
 		[Fact]

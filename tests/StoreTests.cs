@@ -177,13 +177,6 @@ namespace Game.Tests
 
 			List<CustomToggle> toggles = Scene.Get<List<CustomToggle>>(chooser, "toggles");
 			List<Text> labels = Scene.Get<List<Text>>(chooser, "labels");
-			// Each switch reports its changes to the screen, as the scene wires it.
-			foreach (CustomToggle toggle in toggles)
-			{
-				CustomToggle.ToggleEvent changed = new CustomToggle.ToggleEvent();
-				changed.AddListener(chooser.Changed);
-				Scene.Set(toggle, "onToggle", changed);
-			}
 			List<int> used = Enumerable.Range(0, toggles.Count).Where(i => toggles[i].gameObject.activeSelf).ToList();
 			Assert.Equal(Phrases.Instance.Categories.OrderBy(category => category), used.Select(i => labels[i].text));
 			Assert.Contains("Brands", used.Select(i => labels[i].text));

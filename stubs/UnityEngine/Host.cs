@@ -225,13 +225,13 @@ namespace UnityEngine
 			{
 				return Activator.CreateInstance(type);
 			}
-			if (type.Assembly != typeof(Host).Assembly)
-			{
-				return null;
-			}
 			if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract)
 			{
 				return Activator.CreateInstance(type);
+			}
+			if (type.Assembly != typeof(Host).Assembly)
+			{
+				return null;
 			}
 			if (type == typeof(GameObject))
 			{
