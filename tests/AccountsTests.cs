@@ -20,17 +20,6 @@ namespace Game.Tests
 			Scene.Get<InputField>(screen, field).text = text;
 		}
 
-		/// <summary>From the sign-in options of a fresh start, through the sign-in screen.</summary>
-		private void SignIn(string username, string password)
-		{
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Type(Current, "username", username);
-			Type(Current, "password", password);
-			((Views.SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
-		}
-
 		private static PlayFabAccount Alice()
 		{
 			PlayFabAccount alice = PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");

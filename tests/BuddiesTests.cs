@@ -15,39 +15,20 @@ namespace Game.Tests
 	{
 		private PlayFabAccount me;
 
-		private PopupView View
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
 		private AddRemoveFriendView Friends
 		{
 			get { return Scene.Get<AddRemoveFriendView>(Scene.Find<CrunchBuddies>(), "addRemoveFriendView"); }
 		}
 
-		private void Dismiss()
-		{
-			for (int i = 0; i < 5 && PopupText != null; i++)
-			{
-				View.CloseTapped();
-				Settle();
-			}
-		}
-
 		/// <summary>
 		/// The player signs in with an account on the backend and lands on the main menu.
 		/// </summary>
-		private void SignIn()
+		private void SignInAsMe()
 		{
 			me = PlayFabServer.CreateAccount("me", "me@mail.example", "secret1", "Me");
 			me.Statistics["CrunchPoints"] = 200;
 			StartGame();
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Scene.Get<InputField>(Current, "username").text = "me";
-			Scene.Get<InputField>(Current, "password").text = "secret1";
-			((SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
+			SignIn("me", "secret1");
 			Dismiss();
 		}
 
@@ -89,7 +70,7 @@ namespace Game.Tests
 		{
 			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "pw", "Ann");
 			ann.Statistics["CrunchPoints"] = 1500;
-			SignIn();
+			SignInAsMe();
 			me.Friends.Add(ann.PlayFabId);
 			PlayFabServer.Unreachable = true;
 			CrunchBuddies buddies = OpenCrunchBuddies();
@@ -131,7 +112,7 @@ namespace Game.Tests
 		public void AFoundUserIsAddedAfterConfirmingAndUnfriendedFromTheList()
 		{
 			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "pw", "Ann");
-			SignIn();
+			SignInAsMe();
 			int lives = User.Data.Lives();
 			CrunchBuddies buddies = OpenCrunchBuddies();
 			Dismiss();
@@ -149,7 +130,7 @@ namespace Game.Tests
 			Friends.AddOrRemove(item);
 			Settle();
 			Assert.Equal("ADD USER | Are you sure you want to add '<b>ann</b>' as a friend?", PopupText);
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Equal(new[] { ann.PlayFabId }, me.Friends);
 			Assert.Equal("CONGRATS! | You have been awarded <b>3 lives</b>!", PopupText);
@@ -163,7 +144,7 @@ namespace Game.Tests
 			Scene.Get<BuddyInfoItems>(buddies, "list").Unfriend(Rows(buddies).First(row => row.Model.Label == "Ann"));
 			Settle();
 			Assert.Equal("UNFRIEND | Are you sure you want to unfriend '<b>Ann</b>'?", PopupText);
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Empty(me.Friends);
 			Assert.Equal(new[] { "Me 200 (you)" }, Rows(buddies).Select(Text));
@@ -173,7 +154,7 @@ namespace Game.Tests
 		public void SearchTakesAnEmailOrAUsernameAndRefusesSpacesAndThePlayer()
 		{
 			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "pw", "Ann");
-			SignIn();
+			SignInAsMe();
 			screens.Push(Scene.Find<SearchForBuddy>());
 			Settle();
 			SearchForBuddy search = (SearchForBuddy)Current;
@@ -207,12 +188,12 @@ namespace Game.Tests
 		{
 			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "pw", "Ann");
 			PlayFabAccount bob = PlayFabServer.CreateAccount("bob", "bob@mail.example", "pw", "Bob");
-			SignIn();
+			SignInAsMe();
 			int lives = User.Data.Lives();
 
 			PlayFabServer.Unreachable = true;
 			Friends.Add(new AddBuddyItem(ann.PlayFabId, "ann", false));
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.StartsWith("ADD USER FAILED | ", PopupText);
 			Assert.Equal(lives, User.Data.Lives());
@@ -220,14 +201,14 @@ namespace Game.Tests
 
 			PlayFabServer.Unreachable = false;
 			Friends.Add(new AddBuddyItem(ann.PlayFabId, "ann", false));
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Equal("CONGRATS! | You have been awarded <b>3 lives</b>!", PopupText);
 			Assert.Equal(lives + 3, User.Data.Lives());
 			Dismiss();
 
 			Friends.Add(new AddBuddyItem(bob.PlayFabId, "bob", false));
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Null(PopupText);
 			Assert.Equal(new[] { ann.PlayFabId, bob.PlayFabId }, me.Friends);

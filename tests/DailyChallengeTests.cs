@@ -49,7 +49,7 @@ namespace Game.Tests
 			if (!weeklyBonus)
 			{
 				Assert.Equal(titles[(int)DateTime.Now.DayOfWeek] + " | Beat at least 3 stages to win a life!", PopupText);
-				Tap(Buttons.Button1Tapped);
+				Tap(ShownPopup.Button1Tapped);
 			}
 			Assert.IsType<CategorySelection>(Current);
 		}
@@ -69,7 +69,7 @@ namespace Game.Tests
 			for (int stage = 1; stage <= 5; stage++)
 			{
 				Spin();
-				Assert.Equal(stage + "/5", Label(View, "stage"));
+				Assert.Equal(stage + "/5", Text(View, "stage"));
 				played.Add(GeneralProgress.Instance.CurrentPhrase.catSubPair.category);
 				if (stage <= 3)
 				{
@@ -83,9 +83,9 @@ namespace Game.Tests
 			Assert.All(played, category => Assert.Equal(sunday ? category : categories[(int)DateTime.Now.DayOfWeek], category));
 			EndDailyChallenge end = Assert.IsType<EndDailyChallenge>(Current);
 			Assert.True(Progress.CrunchPointsEarnedSoFar >= 3 * 150);
-			Assert.Equal("+" + Progress.CrunchPointsEarnedSoFar.ToLocalizedString(), Label(end, "crunchPoints"));
+			Assert.Equal("+" + Progress.CrunchPointsEarnedSoFar.ToLocalizedString(), Text(end, "crunchPoints"));
 			Assert.True(Shown(end, "heart"));
-			Assert.Equal("+1", Label(end, "heartText"));
+			Assert.Equal("+1", Text(end, "heartText"));
 			Assert.True(Shown(end, "messageNoBonus"));
 			Assert.Equal(4, User.Data.Lives());
 			Assert.Equal(1, User.Data.CrunchIqDailyChallengePlays());
@@ -111,14 +111,14 @@ namespace Game.Tests
 			for (int stage = 0; stage < 5; stage++)
 			{
 				Spin();
-				Assert.Equal("Space Week - ", Label(View, "category"));
-				Assert.Equal(clues[stage], Label(View, "subCategory"));
+				Assert.Equal("Space Week - ", Text(View, "category"));
+				Assert.Equal(clues[stage], Text(View, "subCategory"));
 				Assert.Equal(answers[stage], new string(View.GetPhraseInGameplay().Symbols().Select(symbol => symbol.character).ToArray()));
 				Solve();
 			}
 			EndDailyChallenge end = Assert.IsType<EndDailyChallenge>(Current);
 			Assert.Equal(sunday, Shown(end, "messageBonus"));
-			Assert.Equal(sunday ? "+2" : "+1", Label(end, "heartText"));
+			Assert.Equal(sunday ? "+2" : "+1", Text(end, "heartText"));
 		}
 
 		[Fact]

@@ -21,11 +21,6 @@ namespace Game.Tests
 			Settle();
 		}
 
-		private static PopupView PopupShown
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
 		[Fact]
 		public void SignUpWithFacebookCreatesTheAccountAndAsksForAUsername()
 		{
@@ -91,13 +86,13 @@ namespace Game.Tests
 			profile.Submit();
 			Settle();
 			Assert.Equal("Please enter a username.", PopupText);
-			PopupShown.CloseTapped();
+			ShownPopup.CloseTapped();
 
 			username.text = "bea";
 			profile.Submit();
 			Settle();
 			Assert.Equal("SIGN UP FAILED | Username is not available.", PopupText);
-			PopupShown.CloseTapped();
+			ShownPopup.CloseTapped();
 
 			username.text = "Sam";
 			profile.Submit();
@@ -141,7 +136,7 @@ namespace Game.Tests
 			Scene.Create<AddRemoveFriendView>().AddOrRemove(rows[1]);
 			Settle();
 			Assert.Equal("ADD USER | Are you sure you want to add '<b>bea</b>' as a friend?", PopupText);
-			PopupShown.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Contains(bea.PlayFabId, alice.Friends);
 			Assert.True(Scene.Get<GameObject>(rows[1], "removeButton").activeSelf);

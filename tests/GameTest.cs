@@ -4,6 +4,8 @@ using Core;
 using Example;
 using Stubs.Web;
 using UnityEngine;
+using UnityEngine.UI;
+using Views;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -66,6 +68,68 @@ namespace Game.Tests
 		protected string PopupText
 		{
 			get { return Example.Program.Watcher.PopupText(); }
+		}
+
+		/// <summary>
+		/// The popup view showing, or shown last, whose buttons a test taps.
+		/// </summary>
+		protected static PopupView ShownPopup
+		{
+			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
+		}
+
+		/// <summary>
+		/// A tap, then the popup and screen animations it starts.
+		/// </summary>
+		protected void Tap(Action tap)
+		{
+			tap();
+			Host.RunSeconds(1);
+			Settle();
+		}
+
+		/// <summary>
+		/// Closes the popups that show, one after another.
+		/// </summary>
+		protected void Dismiss()
+		{
+			for (int i = 0; i < 5 && PopupText != null; i++)
+			{
+				Tap(ShownPopup.CloseTapped);
+			}
+		}
+
+		/// <summary>
+		/// From a fresh start, as a guest.
+		/// </summary>
+		protected void PlayAsGuest()
+		{
+			StartGame();
+			((SignInOptions)Current).PlayAsGuest();
+			Settle();
+		}
+
+		/// <summary>
+		/// From the sign-in options, through the sign-in screen.
+		/// </summary>
+		protected void SignIn(string username, string password)
+		{
+			((SignInOptions)Current).SignIn();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = username;
+			Scene.Get<InputField>(Current, "password").text = password;
+			((Views.SignIn)Current).SignInWithUsernameAndPassword();
+			Settle();
+		}
+
+		protected static string Text(object view, string field)
+		{
+			return Scene.Get<Text>(view, field).text;
+		}
+
+		protected static bool Shown(object view, string field)
+		{
+			return Scene.Get<GameObject>(view, field).activeSelf;
 		}
 
 		public void Dispose()

@@ -16,14 +16,11 @@ namespace Game.Tests
 {
 	public class LevelCrunchTests : GameTest
 	{
-		private static PopupView PopupView => Scene.Get<PopupView>(Popup.Instance, "currentView");
 		private static GameplayView View => Scene.Get<GameplayView>(Scene.Find<LevelCrunchGameplay>(), "gameplayView");
 		private static PhraseInGameplay Phrase => View.GetPhraseInGameplay();
 		private static Keyboard Keys => Scene.Get<Keyboard>(View, "keyboard");
 		private static TimeBar Bar => Scene.Get<TimeBar>(View, "timeBar");
 		private static LevelCrunchProgress Progress => LevelCrunchProgress.Instance;
-		private static string Text(object view, string field) => Scene.Get<Text>(view, field).text;
-		private static bool Shown(object view, string field) => Scene.Get<GameObject>(view, field).activeSelf;
 		private static string Hidden => new string(Phrase.AllLetters.Where(l => l.State_ == Symbol.State.Hidden).Select(l => l.character).ToArray());
 
 		/// <summary>
@@ -78,7 +75,7 @@ namespace Game.Tests
 			Settle();
 			if (Current is LevelCrunchIntroduction)
 			{
-				PopupView.Button1Tapped();
+				ShownPopup.Button1Tapped();
 			}
 			return Reach<CategorySelection>();
 		}
@@ -90,7 +87,7 @@ namespace Game.Tests
 		{
 			while (Host.RunUntil(() => done() || PopupText != null) && !done())
 			{
-				PopupView.CloseTapped();
+				ShownPopup.CloseTapped();
 				Settle();
 			}
 		}
@@ -110,7 +107,7 @@ namespace Game.Tests
 			Scene.Get<CategorySpinner>(Current, "spinner").lastCategoryStop();
 			if (PopupText != null)
 			{
-				PopupView.CloseTapped();
+				ShownPopup.CloseTapped();
 				Settle();
 			}
 			((CategorySelection)Current).Play();
@@ -165,7 +162,7 @@ namespace Game.Tests
 			overview.Play();
 			Reach<Introduction>();
 			Assert.StartsWith("WELCOME TO LEVEL CRUNCH | ", PopupText);
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Reach<Tutorial>().PlayPressed();
 			Reach<CategorySelection>();
 			Assert.Equal(1, Progress.CurrentLevel.Index);
@@ -205,10 +202,10 @@ namespace Game.Tests
 			Assert.Equal("Purchase <b>Infinite Category Skips</b>!  Bonus Category: <b>'Brands'</b>", PopupText);
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
 			Phrases.Phrase last = GeneralProgress.Instance.CurrentPhrase;
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.StartsWith("THANK YOU!", PopupText);
-			PopupView.CloseTapped();
+			ShownPopup.CloseTapped();
 			Settle();
 			Assert.NotSame(last, GeneralProgress.Instance.CurrentPhrase);
 			Assert.Equal("", Text(categories, "skipsLeft"));
@@ -281,7 +278,7 @@ namespace Game.Tests
 			Select(5).Play();
 			Reach<LevelCrunchIntroduction>();
 			Assert.StartsWith("WATCH OUT | ", PopupText);
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Reach<CategorySelection>();
 			Play();
 			float start = Time.time;
@@ -331,7 +328,7 @@ namespace Game.Tests
 			Assert.Contains("showMoreLettersPopupView", PopupText);
 			Assert.False(heart.activeSelf);
 			Assert.Equal(2, Phrase.NumberOfHiddenLetters());
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Host.RunSeconds(2);
 			Assert.Equal(1, Phrase.NumberOfHiddenLetters());
 			Assert.Equal(3, User.Data.Lives());
@@ -347,7 +344,7 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => PopupText != null, 400));
 			Assert.True(heart.activeSelf);
 			User.Data.AddLives(-2);
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.True(Store.Instance.IsShowing());
 			User.Data.AddLives(1);
@@ -355,7 +352,7 @@ namespace Game.Tests
 			Settle();
 			Assert.Contains("showMoreLettersPopupView", PopupText);
 			int hidden = Phrase.NumberOfHiddenLetters();
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Host.RunSeconds(2);
 			Assert.Equal(0, User.Data.Lives());
 			Assert.Equal(hidden - 1, Phrase.NumberOfHiddenLetters());
@@ -537,7 +534,7 @@ namespace Game.Tests
 			Host.RunUntil(() => Phrase.NumberOfHiddenLetters() == Phrase.MinLettersHidden());
 			Crunch();
 			Assert.True(Host.RunUntil(() => PopupText != null, 600));
-			PopupView.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Host.RunSeconds(2);
 			Assert.Equal(2, User.Data.Lives());
 			Assert.Equal(Phrase.MinLettersHidden() - 1, Phrase.NumberOfHiddenLetters());

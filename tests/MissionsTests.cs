@@ -16,13 +16,6 @@ namespace Game.Tests
 	/// </summary>
 	public abstract class LevelPlayTest : GameTest
 	{
-		protected void StartAsGuest()
-		{
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
-		}
-
 		protected static Level Level(int index)
 		{
 			return LevelCrunchProgress.Instance.GetLevelByIndex(index);
@@ -70,7 +63,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFinishedLevelCompletesTheMissionUnlocksItsSubcategoryAndTheOverviewShowsTheNext()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			((MainMenu)Current).LevelCrunch();
 			Settle();
 
@@ -96,7 +89,7 @@ namespace Game.Tests
 		[Fact]
 		public void EachMissionKindCompletesOnlyWhenItsTargetIsMet()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			int id = 900;
 			System.Func<Mission, Mission> add = mission => { Missions.Instance.Add(id++, mission); return mission; };
 			MissionReward none = new MissionReward();
@@ -193,7 +186,7 @@ namespace Game.Tests
 		[Fact]
 		public void RewardsAreGivenOnceAndALivesRewardGetsItsOwnPopup()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			Missions missions = Missions.Instance;
 			int lives = User.Data.Lives();
 
@@ -234,7 +227,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARewardedUnlockIsStillUnlockedAfterARestart()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			Missions.Instance.LevelCrunched(Level(1), true, 1200, 1200, 3, 3);
 			MissionCompletionView.Instance.Check(() => { }, 1);
 			Settle();

@@ -15,36 +15,6 @@ namespace Game.Tests
 {
 	public class PopupsTests : GameTest
 	{
-		private PopupView View
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
-		private void Tap(Action button)
-		{
-			button();
-			Host.RunSeconds(1);
-			Settle();
-		}
-
-		private void PlayAsGuest()
-		{
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
-		}
-
-		private void SignIn(string username, string password)
-		{
-			StartGame();
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Scene.Get<InputField>(Current, "username").text = username;
-			Scene.Get<InputField>(Current, "password").text = password;
-			((Views.SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
-		}
-
 		/// <summary>
 		/// The level was just crunched (newly unlocked or replayed): its results screen shows.
 		/// </summary>
@@ -81,13 +51,13 @@ namespace Game.Tests
 			Crunched(6).MainMenu();
 			Settle();
 			Assert.Equal("[RateManager ratePopupView]", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.Equal("[RateManager reviewPopupView]", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.Single(NPBinding.Utility.OpenedStoreLinks);
 			Assert.Equal(lives + 1, User.Data.Lives());
 			Assert.Equal("THANK YOU! | You have been awarded with <b>a life</b>!", PopupText);
-			Tap(View.CloseTapped);
+			Tap(ShownPopup.CloseTapped);
 			Assert.IsType<MainMenu>(Current);
 			Assert.True(User.Data.HasRatedApp());
 		}
@@ -99,20 +69,20 @@ namespace Game.Tests
 			int lives = User.Data.Lives();
 			Crunched(6).MainMenu();
 			Settle();
-			Tap(View.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
 			Assert.Equal("[RateManager feedbackPopupView]", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.IsType<MailShareComposer>(Assert.Single(NPBinding.Sharing.Shown));
 			Assert.Equal(lives + 1, User.Data.Lives());
 			Assert.Equal("THANK YOU! | You have been awarded with <b>1 lives</b>!", PopupText);
-			Tap(View.CloseTapped);
+			Tap(ShownPopup.CloseTapped);
 			Assert.IsType<MainMenu>(Current);
 
 			// Declining the feedback goes on as well.
 			Crunched(6).MainMenu();
 			Settle();
-			Tap(View.Button2Tapped);
-			Tap(View.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
 			Assert.IsType<MainMenu>(Current);
 			Assert.False(User.Data.HasRatedApp());
 		}
@@ -125,14 +95,14 @@ namespace Game.Tests
 			Assert.Null(AskedAfter(10));
 			Assert.Null(AskedAfter(14, false));
 			Assert.Equal("[RateManager reviewPopupViewV2]", AskedAfter(14));
-			Tap(View.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
 			Assert.Null(AskedAfter(18));
 
 			// Back from the background: a new session.
 			RateManager.Instance.OnApplicationPause(false);
 			Assert.Equal("[RateManager reviewPopupViewV2]", AskedAfter(18));
-			Tap(View.Button1Tapped);
-			Tap(View.CloseTapped);
+			Tap(ShownPopup.Button1Tapped);
+			Tap(ShownPopup.CloseTapped);
 			RateManager.Instance.OnApplicationPause(false);
 			Assert.Null(AskedAfter(22));
 		}
@@ -146,7 +116,7 @@ namespace Game.Tests
 			Assert.Equal("[RecurringPopup2 popupView]", PopupText);
 			RestartGame();
 			Assert.Equal("CREATE A USERNAME | Unlock <b>Crunch Buddies</b> and sync your progress across devices.", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			SignInOptions options = Assert.IsType<SignInOptions>(Current);
 			Assert.False(Scene.Get<GameObject>(options, "playAsGuest").activeSelf);
 			Assert.False(User.Instance.IsPlayingAsGuest());
@@ -164,7 +134,7 @@ namespace Game.Tests
 			RecurringPopups.Instance.ShowFirst(() => { });
 			Settle();
 			string shown = PopupText.Split(" | ")[0];
-			Tap(answer == null ? (Action)(() => Popup.Instance.Hide()) : () => answer(View));
+			Tap(answer == null ? (Action)(() => Popup.Instance.Hide()) : () => answer(ShownPopup));
 			return shown;
 		}
 
@@ -227,6 +197,7 @@ namespace Game.Tests
 		public void SignedInPlayersWithoutABuddyAreAskedToAddOne()
 		{
 			PlayFab.PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
+			StartGame();
 			SignIn("alice", "secret1");
 			Popup.Instance.Hide();
 			User.Data.CountLogin();
@@ -240,6 +211,7 @@ namespace Game.Tests
 		public void TheReviewersAccountOnlySeesTheSale()
 		{
 			PlayFab.PlayFabServer.CreateAccount("testappreview", "review@mail.example", "secret1");
+			StartGame();
 			SignIn("testappreview", "secret1");
 			Assert.Equal("SUPER SALE! | Purchase <b>Infinite category skips</b> today for 50% off!", PopupText);
 			Popup.Instance.Hide();
@@ -260,8 +232,8 @@ namespace Game.Tests
 			Settle();
 			Assert.IsType<Introduction>(Current);
 			Assert.Equal("WELCOME TO TIME CRUNCH | In Time Crunch, each stage continues to increase in speed.  Try to receive a high score before getting crunched!", PopupText);
-			Assert.Equal("Begin Tutorial", Scene.Get<Text>(View, "button1Label").text);
-			Tap(View.Button1Tapped);
+			Assert.Equal("Begin Tutorial", Scene.Get<Text>(ShownPopup, "button1Label").text);
+			Tap(ShownPopup.Button1Tapped);
 			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
 			Assert.True(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
 			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
@@ -297,7 +269,7 @@ namespace Game.Tests
 				screens.Push(tips);
 				Settle();
 				Assert.StartsWith(title + " | ", PopupText);
-				Tap(View.Button1Tapped);
+				Tap(ShownPopup.Button1Tapped);
 				Assert.IsType<CategorySelection>(Current);
 				Assert.False(tips.MustShow());
 				screens.PopTo(levels);
@@ -311,7 +283,7 @@ namespace Game.Tests
 			Settle();
 			Assert.IsType<DailyChallengeRegularDayIntroduction>(Current);
 			Assert.Equal(titles[(int)DateTime.Now.DayOfWeek] + " | Beat at least 3 stages to win a life!", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.IsType<CategorySelection>(Current);
 		}
 

@@ -11,15 +11,10 @@ namespace Game.Tests
 {
 	public class ProgressTests : LevelPlayTest
 	{
-		private static string Text(Component view, string field)
-		{
-			return Scene.Get<UnityEngine.UI.Text>(view, field).text;
-		}
-
 		[Fact]
 		public void ALevelsResultsReachTheLeaderboardsAndAchievements()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			NPBinding.GameServices.LocalUser.IsAuthenticated = true;
 			PlayLevel(1, 400);
 			User.Data.SetHighScore(2500);
@@ -39,7 +34,7 @@ namespace Game.Tests
 		[Fact]
 		public void AchievementsAreReportedAtTheirThresholdsUntilConfirmed()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			var reported = NPBinding.GameServices.ReportedProgress;
 			NPBinding.GameServices.LocalUser.IsAuthenticated = true;
 			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 3, 100);
@@ -72,7 +67,7 @@ namespace Game.Tests
 		[Fact]
 		public void ANewCrunchIqRangeShowsItsPopupOnceAndTheIconAndScreenShowTheScore()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			User.Data.SetCrunchIqPoints(69000);
 			((MainMenu)Current).LevelCrunch();
 			Settle();
@@ -99,7 +94,7 @@ namespace Game.Tests
 		[Fact]
 		public void CrunchIqAwardsFollowTheTableUpToTheCapAndRangesChangeAtTheRoundedEdges()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			Models.CrunchIQ iq = Models.CrunchIQ.Instance;
 			UserData data = User.Data;
 			System.Func<System.Action, int> gain = play => { int before = data.CrunchIqPoints(); play(); return data.CrunchIqPoints() - before; };
@@ -136,7 +131,7 @@ namespace Game.Tests
 		[Fact]
 		public void TwoLossesAtNoLivesOfferAFreeLifeThatContinuesTheLevel()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			User.Data.AddLives(-User.Data.Lives());
 			((MainMenu)Current).LevelCrunch();
 			Settle();
@@ -165,7 +160,7 @@ namespace Game.Tests
 		[Fact]
 		public void CrossingFiftyThousandPointsGivesALifeWithItsPopup()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			User.Data.SaveTimeCrunchStageWonStats(1, 49500);
 			int lives = User.Data.Lives();
 			((MainMenu)Current).LevelCrunch();
@@ -180,7 +175,7 @@ namespace Game.Tests
 		[Fact]
 		public void FreeLivesCountLossesInARowAtNoLivesAndEachFiftyThousandCrossed()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			FreeLifeBonus bonus = FreeLifeBonus.Instance;
 			UserData data = User.Data;
 			data.AddLives(-data.Lives());
@@ -212,7 +207,7 @@ namespace Game.Tests
 		[Fact]
 		public void StatsShowTheTotalsTheHelpOnceAndTheGameServicesAlert()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			PlayLevel(1, 400);
 			User.Data.SetHighScore(2500);
 			((MainMenu)Current).Stats();
@@ -244,7 +239,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTotalPointsEventPutsExactly25000010InTheTopBand()
 		{
-			StartAsGuest();
+			PlayAsGuest();
 			User.Data.SaveTimeCrunchStageWonStats(1, 25000010);
 			Assert.Equal("25,000,010+ Crunch Points", Tapjoy.Events.Last(e => e.Name == "total-crunch-points").ItemName);
 		}

@@ -16,18 +16,6 @@ namespace Game.Tests
 		private const string phrasesTab = "spreadsheets/d/YOUR_PHRASES_DOC_ID/export?format=tsv&gid=0";
 		private const string variablesTab = "spreadsheets/d/YOUR_GAME_VARIABLES_DOC_ID/export?format=tsv&gid=";
 
-		private PopupView View
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
-		private void Tap(Action button)
-		{
-			button();
-			Host.RunSeconds(1);
-			Settle();
-		}
-
 		private static CustomToggle Toggle(Views.Settings settings, string name)
 		{
 			return Scene.Get<CustomToggle>(settings, name);
@@ -133,7 +121,7 @@ namespace Game.Tests
 			settings.ContactSupportButton();
 			Settle();
 			Assert.Equal("What would you like to do?", PopupText);
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			MailShareComposer mail = Assert.IsType<MailShareComposer>(Assert.Single(NPBinding.Sharing.Shown));
 			Assert.Equal(new[] { "support@wordpuzzle.example" }, mail.ToRecipients);
 			Assert.Equal("Contact Support", mail.Subject);
@@ -143,7 +131,7 @@ namespace Game.Tests
 			NPBinding.Sharing.MailServiceAvailable = false;
 			settings.ContactSupportButton();
 			Settle();
-			Tap(View.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.Equal("Mail server unavailable.  Email <b>support@wordpuzzle.example</b>.", PopupText);
 			Assert.Single(NPBinding.Sharing.Shown);
 		}

@@ -16,26 +16,10 @@ namespace Game.Tests
 		private const string Url = "https://link.example/abc";
 		private bool succeeded, failed;
 
-		private PopupView View
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
-		private void Dismiss()
-		{
-			for (int i = 0; i < 5 && PopupText != null; i++)
-			{
-				View.CloseTapped();
-				Settle();
-			}
-		}
-
-		private void PlayAsGuest(params AddressBookContact[] contacts)
+		private void PlayAsGuestWith(params AddressBookContact[] contacts)
 		{
 			NPBinding.AddressBook.Contacts.AddRange(contacts);
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
+			PlayAsGuest();
 			Dismiss();
 		}
 
@@ -86,7 +70,7 @@ namespace Game.Tests
 		[Fact]
 		public void TextInviteUploadsTheImageSendsOneMessageAndGivesTheLives()
 		{
-			PlayAsGuest(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+44 20 7946 0958"), new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
+			PlayAsGuestWith(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+44 20 7946 0958"), new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
 			int lives = User.Data.Lives();
 			ShareText(3, true, new byte[] { 1, 2, 3 });
 			Assert.Equal(new[] { "Ann Lee", "Bob", "Cy Ho" }, Rows().Select(row => row.Model.Username));
@@ -101,7 +85,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "16502530001", "442079460958", "16502530003" }, Scene.Get<UsedContactsTracker>(Picker, "usedContactsTracker").Tracked());
 			Assert.Equal("You will receive an additional <b>3 free lives</b> for every friend who downloads <b>Phrase Crunch</b>.", PopupText);
 
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.IsType<MainMenu>(Current);
 		}
@@ -109,7 +93,7 @@ namespace Game.Tests
 		[Fact]
 		public void TextInviteAlertsWithoutContactsAndOnAGatewayErrorAndDropsAnImageThatFailedToUpload()
 		{
-			PlayAsGuest();
+			PlayAsGuestWith();
 			int lives = User.Data.Lives();
 			NPBinding.AddressBook.AuthorizationStatus = eABAuthorizationStatus.DENIED;
 			ShareText(3, false);
@@ -140,7 +124,7 @@ namespace Game.Tests
 		[Fact]
 		public void InvitingForLivesTakesAsManyContactsAsLivesOrAllThereAre()
 		{
-			PlayAsGuest(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+1 650-253-0002"), new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
+			PlayAsGuestWith(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+1 650-253-0002"), new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
 			int lives = User.Data.Lives();
 			ShareText(2, false);
 			Pick("Ann Lee");
@@ -150,7 +134,7 @@ namespace Game.Tests
 			Pick("Cy Ho");
 			SendInvite();
 			Assert.Equal(lives + 2, User.Data.Lives());
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 
 			ShareText(5, false);
@@ -191,11 +175,11 @@ namespace Game.Tests
 		[Fact]
 		public void InvitedContactsAreGreyedTheNextTime()
 		{
-			PlayAsGuest(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+1 650-253-0002"));
+			PlayAsGuestWith(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"), new AddressBookContact("Bob", null, "+1 650-253-0002"));
 			ShareText(1, true);
 			Pick("Ann Lee");
 			SendInvite();
-			View.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 
 			NPBinding.AddressBook.Contacts.Add(new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
@@ -208,7 +192,7 @@ namespace Game.Tests
 		[Fact]
 		public void SocialShareFromTheStoreGivesLivesOnceAndAlertsWhenUnavailable()
 		{
-			PlayAsGuest();
+			PlayAsGuestWith();
 			int lives = User.Data.Lives();
 			Store.Instance.Show();
 			Settle();
@@ -238,7 +222,7 @@ namespace Game.Tests
 		[Fact]
 		public void InvitingBuddiesSharesByTextOnPhonesAndOnFacebookOnIPads()
 		{
-			PlayAsGuest(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"));
+			PlayAsGuestWith(new AddressBookContact("Ann", "Lee", "+1 650-253-0001"));
 			int lives = User.Data.Lives();
 			screens.Push(Scene.Find<ManageBuddies>());
 			Settle();

@@ -18,11 +18,6 @@ namespace Game.Tests
 		private const string ThankYou = "THANK YOU! | You can now adjust categories in <b>Settings</b>.";
 		private const string PurchaseFailed = "PURCHASE FAILED | Purchase could not be completed.";
 
-		private PopupView Shown
-		{
-			get { return Scene.Get<PopupView>(Core.Popup.Instance, "currentView"); }
-		}
-
 		/// <summary>
 		/// Lets the popup animations and the billing or backend replies run.
 		/// </summary>
@@ -31,23 +26,11 @@ namespace Game.Tests
 			Host.RunSeconds(2);
 		}
 
-		private void AsGuest()
-		{
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
-		}
-
 		private void SignedIn()
 		{
 			PlayFabServer.CreateAccount("ann", "ann@example.com", "secret1");
 			StartGame();
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Scene.Get<InputField>(Current, "username").text = "ann";
-			Scene.Get<InputField>(Current, "password").text = "secret1";
-			((SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
+			SignIn("ann", "secret1");
 			Assert.IsType<MainMenu>(Current);
 		}
 
@@ -68,7 +51,7 @@ namespace Game.Tests
 		{
 			// A guest has no news from the backend, so no sale day.
 			PlayFabServer.StoreSale = true;
-			AsGuest();
+			PlayAsGuest();
 			StoreButton button = Scene.Create<StoreButton>("Store button", Current.transform);
 			Text lives = Scene.Get<Text>(button, "lives");
 			Assert.Equal("3", lives.text);
@@ -90,7 +73,7 @@ namespace Game.Tests
 			Assert.Equal(PurchaseFailed, PopupText);
 			Assert.Equal(3, User.Data.Lives());
 			Assert.Empty(Tapjoy.Purchases);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 
 			NPBinding.Billing.MarkPaid("Lives.15");
@@ -102,7 +85,7 @@ namespace Game.Tests
 			Assert.False(content.RemoveAdsSection.activeSelf);
 			Assert.Equal(new TrackedPurchase("Lives.15", string.Empty, 2.99, null), Tapjoy.Purchases.Single());
 
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Store.Instance.Hide();
 			Wait();
 			Assert.False(Store.Instance.IsShowing());
@@ -118,16 +101,16 @@ namespace Game.Tests
 		[Fact]
 		public void SettingsAsksToBuyInfiniteSkipsAndRestoresWhatWasPaid()
 		{
-			AsGuest();
+			PlayAsGuest();
 			Views.Settings settings = OpenSettings();
 			settings.ChooseCategories();
 			Wait();
 			Assert.Equal("Purchase <b>Infinite Skips</b> to Select Categories!  Bonus Category: <b>'Brands'</b>", PopupText);
-			Assert.Equal("$2.99", Scene.Get<Text>(Shown, "button1Label").text);
-			Shown.Button1Tapped();
+			Assert.Equal("$2.99", Text(ShownPopup, "button1Label"));
+			ShownPopup.Button1Tapped();
 			Wait();
 			Assert.Equal(PurchaseFailed, PopupText);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 			Assert.Same(settings, Current);
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
@@ -135,22 +118,22 @@ namespace Game.Tests
 			// Restore Purchases, with nothing paid and then with the skips paid for.
 			settings.ContactSupportButton();
 			Wait();
-			Shown.Button2Tapped();
+			ShownPopup.Button2Tapped();
 			Wait();
 			Assert.Equal("Your purchases have been restored!", PopupText);
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
 			settings.ContactSupportButton();
 			Wait();
-			Shown.Button2Tapped();
+			ShownPopup.Button2Tapped();
 			Wait();
 			Assert.Equal("Your purchases have been restored!", PopupText);
 			Assert.True(User.Data.HasPurchasedInfiniteCategorySwaps());
 			Assert.Equal("InfiniteCategorySwaps", Tapjoy.Purchases.Single().ProductId);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 
 			settings.ChooseCategories();
@@ -162,15 +145,15 @@ namespace Game.Tests
 		[Fact]
 		public void ChoosingCategoriesSavesEachSwitchAndKeepsOneOn()
 		{
-			AsGuest();
+			PlayAsGuest();
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
 			Views.Settings settings = OpenSettings();
 			settings.ChooseCategories();
 			Wait();
-			Shown.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Wait();
 			Assert.Equal(ThankYou, PopupText);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 			Settle();
 			ChooseCategories chooser = Assert.IsType<ChooseCategories>(Current);
@@ -222,7 +205,7 @@ namespace Game.Tests
 		[Fact]
 		public void AdsFollowTheDailyChallengeUntilSomethingIsBought()
 		{
-			AsGuest();
+			PlayAsGuest();
 			EndDailyChallenge end = Scene.Find<EndDailyChallenge>();
 			screens.Push(end);
 			Settle();
@@ -237,7 +220,7 @@ namespace Game.Tests
 			Wait();
 			Store.Instance.Selected(Content("contentRegular").GetComponentsInChildren<StoreItem>()[0]);
 			Wait();
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Store.Instance.Hide();
 			Wait();
 
@@ -252,7 +235,7 @@ namespace Game.Tests
 		[Fact]
 		public void InfiniteSkipsUnlockBrandsTheChooserAndEndAds()
 		{
-			AsGuest();
+			PlayAsGuest();
 			Assert.DoesNotContain("Brands", Phrases.Instance.Categories);
 			Assert.False(User.Data.IsCategoryActive("Brands"));
 			// Every category but Brands off: no phrase can be picked.
@@ -266,10 +249,10 @@ namespace Game.Tests
 			offer.Show(() => done = true);
 			Wait();
 			Assert.StartsWith("BONUS CATEGORY |", PopupText);
-			Shown.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Wait();
 			Assert.Equal(ThankYou, PopupText);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 			Assert.True(done);
 			Assert.Equal(new TrackedPurchase("InfiniteCategorySwaps.Sale", string.Empty, 1.49, null), Tapjoy.Purchases.Single());
@@ -292,7 +275,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThreeSkipsADayUntilInfiniteSkipsAreBought()
 		{
-			AsGuest();
+			PlayAsGuest();
 			UserData data = User.Data;
 			for (int i = 3; i > 0; i--)
 			{
@@ -318,10 +301,10 @@ namespace Game.Tests
 			Action ask = () => InfiniteCategorySwaps.Instance.AskToPurchase(() => { }, () => skipped = true, error => { }, "Purchase\n<b>Infinite Category Skips</b>!\n\nBonus Category: <b>'Brands'</b>");
 			ask();
 			Wait();
-			Shown.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Wait();
 			Assert.Equal(PurchaseFailed, PopupText);
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 			Assert.False(skipped);
 			Assert.False(data.CanSwapCategory());
@@ -329,9 +312,9 @@ namespace Game.Tests
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
 			ask();
 			Wait();
-			Shown.Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Wait();
-			Shown.CloseTapped();
+			ShownPopup.CloseTapped();
 			Wait();
 			Assert.True(skipped);
 			for (int i = 0; i < 5; i++)

@@ -18,26 +18,11 @@ namespace Game.Tests
 	/// </summary>
 	public abstract class PlayTest : GameTest
 	{
-		protected PopupView Buttons
-		{
-			get { return Scene.Get<PopupView>(Popup.Instance, "currentView"); }
-		}
-
-		/// <summary>
-		/// A tap, then the popup and screen animations it starts.
-		/// </summary>
-		protected void Tap(Action tap)
-		{
-			tap();
-			Host.RunSeconds(1);
-			Settle();
-		}
-
 		protected MainMenu Menu()
 		{
 			while (PopupText != null)
 			{
-				Tap(Buttons.CloseTapped);
+				Tap(ShownPopup.CloseTapped);
 			}
 			return (MainMenu)Current;
 		}
@@ -55,16 +40,6 @@ namespace Game.Tests
 			return Menu();
 		}
 
-		protected static string Label(object view, string field)
-		{
-			return Scene.Get<Text>(view, field).text;
-		}
-
-		protected static bool Shown(object view, string field)
-		{
-			return Scene.Get<GameObject>(view, field).activeSelf;
-		}
-
 		/// <summary>
 		/// The category spin stops (its animation's event), then the player taps Play.
 		/// </summary>
@@ -73,7 +48,7 @@ namespace Game.Tests
 			Scene.Get<CategorySpinner>(Current, "spinner").lastCategoryStop();
 			if (PopupText != null && PopupText.StartsWith("NEW CATEGORY?"))
 			{
-				Tap(Buttons.CloseTapped);
+				Tap(ShownPopup.CloseTapped);
 			}
 			Tap(((CategorySelection)Current).Play);
 		}
@@ -125,7 +100,7 @@ namespace Game.Tests
 		{
 			Tap(menu.TimeCrunch);
 			Assert.StartsWith("WELCOME TO TIME CRUNCH | In Time Crunch, each stage", PopupText);
-			Tap(Buttons.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Tap(((Tutorial)Current).PlayPressed);
 			Assert.IsType<CategorySelection>(Current);
 		}
@@ -134,7 +109,7 @@ namespace Game.Tests
 		{
 			Tap(lose.UseLife);
 			Spin();
-			Assert.Equal("2", Label(View, "stage"));
+			Assert.Equal("2", Text(View, "stage"));
 			TimeOut();
 		}
 
@@ -148,17 +123,17 @@ namespace Game.Tests
 			StageWin win = Assert.IsType<StageWin>(Current);
 			int points = Progress.CrunchPointsEarnedSoFar;
 			Assert.True(points >= 150);
-			Assert.Equal("+" + points.ToLocalizedString(), Label(win, "crunchPoints"));
+			Assert.Equal("+" + points.ToLocalizedString(), Text(win, "crunchPoints"));
 			Assert.Equal(points, User.Data.CrunchPoints());
 			Assert.Equal(points, User.Data.HighScore());
 
 			Tap(win.Continue);
 			Spin();
-			Assert.Equal("2", Label(View, "stage"));
+			Assert.Equal("2", Text(View, "stage"));
 			TimeOut();
 			StageLose lose = Assert.IsType<StageLose>(Current);
-			Assert.Equal("2", Label(lose, "stage"));
-			Assert.Equal(points.ToLocalizedString(), Label(lose, "highScore"));
+			Assert.Equal("2", Text(lose, "stage"));
+			Assert.Equal(points.ToLocalizedString(), Text(lose, "highScore"));
 			Assert.True(Shown(lose, "continueButton"));
 			Assert.True(Shown(lose, "shareButton"));
 			Assert.False(Shown(lose, "startOverButton"));
@@ -169,7 +144,7 @@ namespace Game.Tests
 			UseLifeAndLose(lose);
 			Host.RunSeconds(2);
 			Assert.StartsWith("MAX LIVES USED | You are able to use up to <b>2 lives</b>", PopupText);
-			Tap(Buttons.CloseTapped);
+			Tap(ShownPopup.CloseTapped);
 			Assert.Equal(1, User.Data.Lives());
 			Assert.False(Shown(lose, "continueButton"));
 			Assert.True(Shown(lose, "maximumLivesUsed"));
@@ -217,15 +192,15 @@ namespace Game.Tests
 			menu = Restarted();
 			Tap(menu.TimeCrunch);
 			Assert.Equal("SAVED GAME | Do you want to continue?", PopupText);
-			Tap(Buttons.Button1Tapped);
+			Tap(ShownPopup.Button1Tapped);
 			Assert.IsType<TimeCrunchGameplay>(Current);
-			Assert.Equal("2", Label(View, "stage"));
-			Assert.Equal(points.ToLocalizedString(), Label(View, "points"));
+			Assert.Equal("2", Text(View, "stage"));
+			Assert.Equal(points.ToLocalizedString(), Text(View, "points"));
 			Assert.Equal(phrase, GeneralProgress.Instance.CurrentPhrase.text);
 
 			Tap(((TimeCrunchGameplay)Current).GoBackRequested);
 			Assert.Equal("Do you wish to exit?", PopupText);
-			Tap(Buttons.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
 			Assert.Same(menu, Current);
 			Assert.False(Progress.HasSavedProgress());
 
@@ -234,7 +209,7 @@ namespace Game.Tests
 			Assert.True(Progress.HasSavedProgress());
 			menu = Restarted();
 			Tap(menu.TimeCrunch);
-			Tap(Buttons.Button2Tapped);
+			Tap(ShownPopup.Button2Tapped);
 			Assert.IsType<CategorySelection>(Current);
 			Assert.Equal(1, Progress.CurrentStage);
 			Assert.Equal(0, Progress.CrunchPointsEarnedSoFar);
