@@ -224,6 +224,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithOneCategoryOnTheSpinnerShowsItAtEveryStep()
+		{
+			OpenLevels();
+			User.Data.SetInactiveCategories(Phrases.Instance.Categories.Where(category => category != "Food & Drink").ToList());
+			CategorySpinner spinner = Scene.Get<CategorySpinner>(ToCategories(1), "spinner");
+			List<Phrases.CatSubPair> pairs = Scene.Get<List<Phrases.CatSubPair>>(spinner, "catSubPairs");
+			Assert.Equal(10, pairs.Count);
+			Assert.All(pairs, pair => Assert.Equal("Food & Drink", pair.category));
+		}
+
+		[Fact]
 		public void APhraseIsRevealedCrunchedTypedAndSubmitted()
 		{
 			OpenLevels();

@@ -92,18 +92,22 @@ namespace Views
 		}
 
 		/// <summary>
-		/// Pairs of other active categories, with the chosen pair last.
+		/// Pairs of other active categories, as many as the spinner steps (repeated when there are
+		/// fewer), with the chosen pair last.
 		/// </summary>
 		private List<Phrases.CatSubPair> SpinnerPairs()
 		{
-			List<Phrases.CatSubPair> pairs = Phrases.Instance.All()
+			List<Phrases.CatSubPair> others = Phrases.Instance.All()
 				.Select(phrase => phrase.catSubPair)
 				.Where(pair => !pair.CategoryMatchesThatOf(Current.catSubPair) && userData.IsCategoryActive(pair.category))
 				.Distinct()
 				.ToList()
-				.Shuffle()
-				.Take(spinner.NumberOfSteps())
-				.ToList();
+				.Shuffle();
+			if (others.Count == 0)
+			{
+				others.Add(Current.catSubPair);
+			}
+			List<Phrases.CatSubPair> pairs = Enumerable.Range(0, spinner.NumberOfSteps()).Select(i => others[i % others.Count]).ToList();
 			pairs.Add(Current.catSubPair);
 			return pairs;
 		}
