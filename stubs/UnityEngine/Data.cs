@@ -201,11 +201,6 @@ namespace UnityEngine
 	{
 		internal readonly MultipartFormDataContent content = new MultipartFormDataContent();
 
-		public void AddField(string fieldName, string value)
-		{
-			content.Add(new StringContent(value ?? string.Empty), fieldName);
-		}
-
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
 		{
 			ByteArrayContent part = new ByteArrayContent(contents);

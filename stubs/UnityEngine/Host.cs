@@ -190,23 +190,36 @@ namespace UnityEngine
 		/// </summary>
 		public static void Fill(Component component)
 		{
-			for (Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+			foreach (FieldInfo field in SerializedFields(component.GetType()))
 			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (IsUnset(field.GetValue(component)))
 				{
-					if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && IsUnset(field.GetValue(component)))
+					object blank = Blank(field.FieldType, field.Name, component);
+					if (blank != null)
 					{
-						object blank = Blank(field.FieldType, field.Name, component);
-						if (blank != null)
-						{
-							field.SetValue(component, blank);
-						}
+						field.SetValue(component, blank);
 					}
 				}
 			}
 		}
 
-		private static bool IsUnset(object value)
+		/// <summary>The fields a scene holds values for: public or [SerializeField], not readonly, of the type and its bases.</summary>
+		public static IEnumerable<FieldInfo> SerializedFields(Type type)
+		{
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly)
+					{
+						yield return field;
+					}
+				}
+			}
+		}
+
+		/// <summary>Null, or an object destroyed since.</summary>
+		public static bool IsUnset(object value)
 		{
 			return value == null || (value is Object o && Object.IsNull(o));
 		}

@@ -153,16 +153,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object
-	{
-	}
-
 	public class AudioSource : Behaviour
 	{
 		public int playCount { get; private set; }
 		public bool isPlaying { get; private set; }
-		public bool mute;
-		public AudioClip clip;
 
 		public void Play()
 		{
@@ -184,8 +178,6 @@ namespace UnityEngine
 	public class CanvasGroup : Component
 	{
 		public float alpha = 1f;
-		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
 	public class Sprite : Object

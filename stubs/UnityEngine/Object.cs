@@ -452,11 +452,6 @@ namespace UnityEngine
 		{
 			Host.StopCoroutine(this, null, null);
 		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public class Transform : Component, IEnumerable
@@ -465,7 +460,6 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition;
 		public Vector3 localEulerAngles;
-		public Vector3 localScale = new Vector3(1, 1, 1);
 
 		public Transform parent
 		{
@@ -534,7 +528,6 @@ namespace UnityEngine
 		public Vector2 sizeDelta;
 		public Vector2 anchoredPosition;
 		public Vector2 offsetMin;
-		public Vector2 offsetMax;
 
 		public Rect rect
 		{

@@ -168,14 +168,8 @@ namespace UnityEngine.UI
 		{
 		}
 
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
 		private string value = string.Empty;
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
 
 		public string text
 		{
@@ -191,37 +185,16 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool isFocused
-		{
-			get { return EventSystemFocus.selected == this && TouchScreenKeyboard.visible; }
-		}
-
 		public void ActivateInputField()
 		{
 			Select();
 			TouchScreenKeyboard.visible = true;
-		}
-
-		public void DeactivateInputField()
-		{
-			if (EventSystemFocus.selected == this)
-			{
-				TouchScreenKeyboard.visible = false;
-			}
-		}
-
-		/// <summary>Host side: the player ends editing, as the keyboard's done key does.</summary>
-		public void EndEdit()
-		{
-			DeactivateInputField();
-			onEndEdit.Invoke(value);
 		}
 	}
 
 	public class ScrollRect : Behaviour
 	{
 		public RectTransform content;
-		public RectTransform viewport;
 		public float verticalNormalizedPosition = 1f;
 	}
 

@@ -245,11 +245,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void LogWarning(object message)
-		{
-			Log("Warning: " + message);
-		}
-
 		public static void LogError(object message)
 		{
 			Console.Error.WriteLine("Error: " + message);
