@@ -82,7 +82,6 @@ namespace Game.Tests
 			SignInWithFacebook();
 			CompleteProfile profile = Assert.IsType<CompleteProfile>(Current);
 			InputField username = Scene.Get<InputField>(profile, "username");
-			username.gameObject.AddComponent<UsernameInputField>();
 			profile.Submit();
 			Settle();
 			Assert.Equal("Please enter a username.", PopupText);
@@ -133,7 +132,7 @@ namespace Game.Tests
 			Assert.True(Scene.Get<GameObject>(rows[0], "removeButton").activeSelf);
 			Assert.True(Scene.Get<GameObject>(rows[1], "addButton").activeSelf);
 
-			Scene.Create<AddRemoveFriendView>().AddOrRemove(rows[1]);
+			Scene.Find<AddRemoveFriendView>().AddOrRemove(rows[1]);
 			Settle();
 			Assert.Equal("ADD USER | Are you sure you want to add '<b>bea</b>' as a friend?", PopupText);
 			ShownPopup.Button1Tapped();

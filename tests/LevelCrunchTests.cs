@@ -240,7 +240,6 @@ namespace Game.Tests
 			OpenLevels();
 			ToCategories(1);
 			Play();
-			Scene.Get<RectTransform>(Scene.Get<StarTracker>(View, "starTracker"), "markersContainer").sizeDelta = new Vector2(1200, 0);
 			Assert.Equal("PANCAKES", Hidden);
 			Assert.Equal("1/3", Text(View, "stage"));
 			Host.RunSeconds(3.1f);
@@ -367,6 +366,23 @@ namespace Game.Tests
 			Host.RunSeconds(2);
 			Assert.Equal(0, User.Data.Lives());
 			Assert.Equal(hidden - 1, Phrase.NumberOfHiddenLetters());
+		}
+
+		[Fact]
+		public void TheHeadersStoreButtonShowsTheLivesAndPausesThePhraseWhileTheStoreIsOpen()
+		{
+			OpenLevels();
+			ToCategories(1);
+			Play();
+			StoreButton button = Current.GetComponentInChildren<StoreButton>();
+			Assert.Equal("3", Text(button, "lives"));
+			Tap(button.Tapped);
+			Assert.True(Store.Instance.IsShowing());
+			Host.RunSeconds(5);
+			Assert.Equal(0, Phrase.NumberOfAutocompletedLetters());
+			Store.Instance.Hide();
+			Host.RunSeconds(5);
+			Assert.NotEqual(0, Phrase.NumberOfAutocompletedLetters());
 		}
 
 		[Fact]

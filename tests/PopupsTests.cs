@@ -237,10 +237,6 @@ namespace Game.Tests
 			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
 			Assert.True(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
 			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
-			for (int i = 0; i < 6; i++)
-			{
-				new GameObject("Page" + i).transform.SetParent(pages.content);
-			}
 			tutorial.Next();
 			tutorial.Next();
 			tutorial.Previous();
@@ -293,14 +289,7 @@ namespace Game.Tests
 			PlayAsGuest();
 			Popup.Instance.Hide();
 			Settle();
-			PopupTest gallery = Scene.Create<PopupTest>(setup: test =>
-			{
-				foreach (string view in new[] { "purchaseInfiniteSwapsPopupView", "ratePopupView", "reviewPopupView", "feedbackPopupView", "thankYou", "missionPopupView", "crunchPointsBonusView" })
-				{
-					Scene.Set(test, view, Scene.Create<PopupView>(view, test.transform, false));
-				}
-				Scene.Set(test, "missionPopupHeart", Scene.Create<HeartInPopup>());
-			});
+			PopupTest gallery = Scene.Find<PopupTest>();
 			int count = Scene.Get<List<Action>>(gallery, "actions").Count;
 			List<string> shown = new List<string>();
 			for (int i = 0; i < count; i++)

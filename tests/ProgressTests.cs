@@ -82,7 +82,7 @@ namespace Game.Tests
 			Assert.IsType<MainMenu>(Current);
 			Assert.Null(PopupText);
 
-			CrunchIqIcon icon = Scene.Create<CrunchIqIcon>("Crunch IQ icon", Current.transform, true, created => Scene.Set(created, "crunchIqScreen", Scene.Find<Views.CrunchIQ>()));
+			CrunchIqIcon icon = Current.GetComponentInChildren<CrunchIqIcon>();
 			Assert.Equal("70", Text(icon, "number"));
 			icon.Pressed();
 			Settle();

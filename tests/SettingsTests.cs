@@ -63,10 +63,6 @@ namespace Game.Tests
 			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
 			Assert.False(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
 			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
-			for (int i = 0; i < 6; i++)
-			{
-				new GameObject("Page" + i).transform.SetParent(pages.content);
-			}
 			for (int i = 1; i < 5; i++)
 			{
 				pages.Click();
@@ -84,6 +80,40 @@ namespace Game.Tests
 			Assert.True(Toggle(settings, "notifications").isOn);
 			Assert.True(Toggle(settings, "typeFullPhrases").isOn);
 			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
+		}
+
+		/// <summary>
+		/// Escape on a pushed screen leaves it, as the header's back button does; the main menu
+		/// has nowhere to go back to.
+		/// </summary>
+		[Fact]
+		public void EscapeAndTheBackButtonLeaveThePushedScreensButNotTheMainMenu()
+		{
+			StartGame();
+			Views.Settings settings = OpenSettings();
+			settings.Tutorial();
+			Settle();
+			Assert.IsType<Tutorial>(Current);
+			Escape();
+			Assert.Same(settings, Current);
+			Header header = settings.GetComponentInChildren<Header>();
+			Assert.True(Shown(header, "back"));
+			Tap(header.GoBack);
+			MainMenu menu = Assert.IsType<MainMenu>(Current);
+			Assert.False(Shown(menu.GetComponentInChildren<Header>(), "back"));
+			Escape();
+			Assert.Same(menu, Current);
+			menu.Stats();
+			Settle();
+			Assert.IsType<Stats>(Current);
+			Dismiss();
+			Escape();
+			Assert.Same(menu, Current);
+		}
+
+		private void Escape()
+		{
+			Tap(() => Input.PressKey(KeyCode.Escape));
 		}
 
 		[Fact]

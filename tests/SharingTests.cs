@@ -4,6 +4,7 @@ using Core;
 using Example;
 using Models;
 using UnityEngine;
+using UnityEngine.UI;
 using Views;
 using VoxelBusters.NativePlugins;
 using Xunit;
@@ -46,11 +47,14 @@ namespace Game.Tests
 			return Scene.Get<ContactItems>(Picker, "items").GetComponentsInChildren<ContactItemView>(true).Where(row => row.gameObject.activeInHierarchy && row.Model.IsUser).ToList();
 		}
 
+		/// <summary>
+		/// Taps the rows of the given contacts.
+		/// </summary>
 		private void Pick(params string[] names)
 		{
 			foreach (ContactItemView row in Rows().Where(row => names.Contains(row.Model.Username)))
 			{
-				row.Toggled(true);
+				row.ToggledFromButton();
 			}
 		}
 
@@ -75,7 +79,7 @@ namespace Game.Tests
 			ShareText(3, true, new byte[] { 1, 2, 3 });
 			Assert.Equal(new[] { "Ann Lee", "Bob", "Cy Ho" }, Rows().Select(row => row.Model.Username));
 
-			Picker.SelectAllToggled(true);
+			Picker.SelectAllToggledFromButton();
 			SendInvite();
 			string image = web.BaseUrl + "i/1.jpg";
 			Assert.Equal(new byte[] { 1, 2, 3 }, new WWW(image).bytes);
@@ -131,7 +135,13 @@ namespace Game.Tests
 			SendInvite();
 			Assert.Equal("Please select at least <b>2 contacts</b> to be awarded with free lives.", PopupText);
 			Dismiss();
+			// A contact found by search and ticked brings the whole list back.
+			Scene.Get<InputField>(Picker, "search").text = "CY";
+			Host.RunFrames(3);
+			Assert.Equal(new[] { "Cy Ho" }, Rows().Select(row => row.Model.Username));
 			Pick("Cy Ho");
+			Host.RunFrames(3);
+			Assert.Equal(3, Rows().Count);
 			SendInvite();
 			Assert.Equal(lives + 2, User.Data.Lives());
 			ShownPopup.Button1Tapped();
@@ -185,7 +195,7 @@ namespace Game.Tests
 			NPBinding.AddressBook.Contacts.Add(new AddressBookContact("Cy", "Ho", "+1 650-253-0003"));
 			ShareText(1, true);
 			Assert.Equal(new[] { "Ann Lee False", "Bob True", "Cy Ho True" }, Rows().Select(row => row.Model.Username + " " + Scene.Get<CustomToggle>(row, "toggle").IsInteractable()));
-			Picker.SelectAllToggled(true);
+			Picker.SelectAllToggledFromButton();
 			Assert.Equal(new[] { "Bob", "Cy Ho" }, Scene.Get<ContactItems>(Picker, "items").Selected.Select(item => item.Username));
 		}
 

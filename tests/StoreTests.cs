@@ -52,7 +52,7 @@ namespace Game.Tests
 			// A guest has no news from the backend, so no sale day.
 			PlayFabServer.StoreSale = true;
 			PlayAsGuest();
-			StoreButton button = Scene.Create<StoreButton>("Store button", Current.transform);
+			StoreButton button = Current.GetComponentInChildren<StoreButton>();
 			Text lives = Scene.Get<Text>(button, "lives");
 			Assert.Equal("3", lives.text);
 			Assert.True(Scene.Get<Button>(button, "button").interactable);
@@ -93,9 +93,12 @@ namespace Game.Tests
 			Wait();
 			Assert.False(content.RemoveAdsSection.activeSelf);
 
-			// A device that cannot pay gets a store button that does nothing.
+			// On a device that cannot pay, the store button does nothing once its screen shows again.
 			NPBinding.Billing.PaymentsPossible = false;
-			Assert.False(Scene.Get<Button>(Scene.Create<StoreButton>("Other store button", Current.transform), "button").interactable);
+			((MainMenu)Current).Settings();
+			Settle();
+			Tap(Current.GetComponentInChildren<Header>().GoBack);
+			Assert.False(Scene.Get<Button>(button, "button").interactable);
 		}
 
 		[Fact]
