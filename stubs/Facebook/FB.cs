@@ -13,9 +13,7 @@ namespace Facebook.Unity
 
 	public enum HttpMethod
 	{
-		GET,
-		POST,
-		DELETE
+		GET
 	}
 
 	public interface IResult
@@ -47,12 +45,10 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
 		public string TokenString { get; private set; }
-		public string UserId { get; private set; }
 
-		internal AccessToken(string tokenString, string userId)
+		internal AccessToken(string tokenString)
 		{
 			TokenString = tokenString;
-			UserId = userId;
 		}
 	}
 
@@ -131,7 +127,7 @@ namespace Facebook.Unity
 				}
 				else
 				{
-					AccessToken.CurrentAccessToken = new AccessToken(LocalUser.TokenString, LocalUser.Id);
+					AccessToken.CurrentAccessToken = new AccessToken(LocalUser.TokenString);
 					result.AccessToken = AccessToken.CurrentAccessToken;
 				}
 				if (callback != null)
@@ -164,9 +160,9 @@ namespace Facebook.Unity
 				{
 					result.Error = "An active access token must be used to query information about the current user.";
 				}
-				else if (parts[0].Trim('/') != "me" || method != HttpMethod.GET)
+				else if (parts[0].Trim('/') != "me")
 				{
-					result.Error = "Unsupported request: " + method + " " + parts[0];
+					result.Error = "Unsupported request: " + parts[0];
 				}
 				result.ResultDictionary = result.Error != null
 					? new Dictionary<string, object> { { "error", new Dictionary<string, object> { { "message", result.Error } } } }

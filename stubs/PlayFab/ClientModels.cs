@@ -212,7 +212,6 @@ namespace PlayFab.ClientModels
 		public string PlayFabId;
 		public string DisplayName;
 		public int StatValue;
-		public int Position;
 	}
 
 	public class GetLeaderboardResult
@@ -248,7 +247,6 @@ namespace PlayFab.ClientModels
 	{
 		public string FriendPlayFabId;
 		public string Username;
-		public string TitleDisplayName;
 		public UserFacebookInfo FacebookInfo;
 	}
 

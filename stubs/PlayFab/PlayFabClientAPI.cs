@@ -28,8 +28,6 @@ namespace PlayFab
 
 	public enum PlayFabErrorCode
 	{
-		/// <summary>The value of a blank PlayFabError.</summary>
-		Unknown,
 		InvalidParams,
 		AccountNotFound,
 		AccountBanned,
@@ -50,7 +48,6 @@ namespace PlayFab
 	{
 		public int HttpCode;
 		public PlayFabErrorCode Error;
-		public string ErrorMessage;
 		/// <summary>For InvalidParams: the field at fault to its human-readable problems.</summary>
 		public Dictionary<string, List<string>> ErrorDetails;
 	}
@@ -250,10 +247,6 @@ namespace PlayFab
 					.Select(a => new PlayerLeaderboardEntry { PlayFabId = a.PlayFabId, DisplayName = a.DisplayName, StatValue = a.Statistics.GetValueOrDefault(name) })
 					.OrderByDescending(e => e.StatValue)
 					.ToList();
-				for (int i = 0; i < board.Count; i++)
-				{
-					board[i].Position = i;
-				}
 				return new GetLeaderboardResult
 				{
 					Leaderboard = board.Skip(Math.Max(0, request.StartPosition)).Take(Math.Min(100, request.MaxResultsCount ?? 100)).ToList()
@@ -295,7 +288,6 @@ namespace PlayFab
 				{
 					FriendPlayFabId = f.PlayFabId,
 					Username = f.Username,
-					TitleDisplayName = f.DisplayName,
 					FacebookInfo = PlayFabServer.FacebookInfoOf(f)
 				}).ToList()
 			});

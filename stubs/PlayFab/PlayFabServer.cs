@@ -106,10 +106,10 @@ namespace PlayFab
 			public PlayFabError Error;
 		}
 
-		/// <summary>An error reply; with a field, also its ErrorDetails entry.</summary>
+		/// <summary>An error reply; with a field, the message is that field's ErrorDetails entry.</summary>
 		internal static Exception Fail(PlayFabErrorCode code, string message, string field = null, int httpCode = 400)
 		{
-			PlayFabError error = new PlayFabError { HttpCode = httpCode, Error = code, ErrorMessage = message };
+			PlayFabError error = new PlayFabError { HttpCode = httpCode, Error = code };
 			if (field != null)
 			{
 				error.ErrorDetails = new Dictionary<string, List<string>> { { field, new List<string> { message } } };

@@ -65,7 +65,6 @@ namespace UnityEngine
 				switch (p.Value.GetProperty("t").GetString())
 				{
 					case "i": values[p.Name] = v.GetInt32(); break;
-					case "f": values[p.Name] = v.GetSingle(); break;
 					default: values[p.Name] = v.GetString(); break;
 				}
 			}
@@ -73,7 +72,7 @@ namespace UnityEngine
 
 		public static void Save()
 		{
-			var data = Values.ToDictionary(kv => kv.Key, kv => new Dictionary<string, object> { { "t", kv.Value is int ? "i" : kv.Value is float ? "f" : "s" }, { "v", kv.Value } });
+			var data = Values.ToDictionary(kv => kv.Key, kv => new Dictionary<string, object> { { "t", kv.Value is int ? "i" : "s" }, { "v", kv.Value } });
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(data));
 		}
 
@@ -111,22 +110,11 @@ namespace UnityEngine
 		{
 			return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Values[key] = value;
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-		}
 	}
 
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get; internal set; }
 	}
 
 	public static class Resources
@@ -140,8 +128,7 @@ namespace UnityEngine
 			{
 				return null;
 			}
-			byte[] bytes = File.ReadAllBytes(file);
-			return new TextAsset { name = Path.GetFileName(path), bytes = bytes, text = File.ReadAllText(file) };
+			return new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
 		}
 	}
 
@@ -210,13 +197,12 @@ namespace UnityEngine
 	}
 
 	/// <summary>A real HTTP request (file:// too), done in the background and read by the game's frames.</summary>
-	public sealed class WWW : CustomYieldInstruction, IDisposable
+	public sealed class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		private readonly Task task;
 		private byte[] data = new byte[0];
 
-		public string url { get; private set; }
 		public string error { get; private set; }
 
 		public WWW(string url) : this(url, (WWWForm)null)
@@ -225,7 +211,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Task.Run(async () =>
 			{
 				try
@@ -269,10 +254,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return System.Text.Encoding.UTF8.GetString(bytes); }
-		}
-
-		public void Dispose()
-		{
 		}
 	}
 }

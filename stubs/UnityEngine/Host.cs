@@ -135,15 +135,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Sends OnApplicationPause to every active behaviour, as the device does.</summary>
-		public static void SendApplicationPause(bool paused)
-		{
-			foreach (Behaviour b in Live().Where(b => b.isActiveAndEnabled))
-			{
-				Send(b, "OnApplicationPause", paused);
-			}
-		}
-
 		/// <summary>Destroys every object and clears time, input, prefs in memory and the stand-ins' state.</summary>
 		public static void Reset()
 		{
@@ -330,11 +321,11 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, Coroutine coroutine, IEnumerator routine)
+		internal static void StopAllCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in coroutines.ToList())
 			{
-				if (c.owner == (object)owner && (coroutine == null || c == coroutine) && (routine == null || c.routine == routine))
+				if (c.owner == (object)owner)
 				{
 					c.done = true;
 					coroutines.Remove(c);

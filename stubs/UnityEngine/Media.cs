@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine: animation, audio and rendering are not rebuilt. Animation and
-// Animator keep the clip or state played and for how long; a clip asked for by name is a blank
-// placeholder with a short, finite length; AudioSource records Play; sprites and textures are blank.
+// Stand-in for the Unity engine: animation, audio and rendering are not rebuilt. Animation keeps the
+// clips played and for how long; a clip asked for by name is a blank placeholder with a short, finite
+// length; Animator and AudioSource take their calls and keep nothing; sprites and textures are blank.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,8 +16,6 @@ namespace UnityEngine
 	{
 		/// <summary>Length in seconds of every placeholder clip.</summary>
 		public const float PlaceholderLength = 0.25f;
-
-		public float length = PlaceholderLength;
 
 		/// <summary>Poses the object as the clip would at that time: a blank clip has nothing to pose.</summary>
 		public void SampleAnimation(GameObject go, float time)
@@ -53,7 +51,7 @@ namespace UnityEngine
 
 		public AnimationClip GetClip(string name)
 		{
-			return new AnimationClip { name = name, length = this[name].length };
+			return new AnimationClip { name = name };
 		}
 
 		public bool Play(string name)
@@ -105,68 +103,43 @@ namespace UnityEngine
 		}
 	}
 
-	public class Animator : Behaviour, IAnimated
+	/// <summary>Nothing reads an animator's states or parameters back, so it keeps none.</summary>
+	public class Animator : Behaviour
 	{
-		/// <summary>The state last played, and how long it has played.</summary>
-		public string state { get; private set; }
-		public float stateTime { get; private set; }
-		public readonly List<string> triggers = new List<string>();
-		public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
 		public void Play(string stateName)
 		{
-			Play(stateName, 0, 0f);
 		}
 
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
-			state = stateName;
-			stateTime = normalizedTime * AnimationClip.PlaceholderLength;
 		}
 
 		public void SetTrigger(string name)
 		{
-			triggers.Add(name);
 		}
 
 		public void SetBool(string name, bool value)
 		{
-			parameters[name] = value;
 		}
 
 		public void SetInteger(string name, int value)
 		{
-			parameters[name] = value;
 		}
 
 		public void Stop()
 		{
-			state = null;
-		}
-
-		void IAnimated.Advance(float deltaTime)
-		{
-			if (enabled && state != null)
-			{
-				stateTime += deltaTime;
-			}
 		}
 	}
 
+	/// <summary>Nothing is heard, and nothing asks what is playing.</summary>
 	public class AudioSource : Behaviour
 	{
-		public int playCount { get; private set; }
-		public bool isPlaying { get; private set; }
-
 		public void Play()
 		{
-			playCount++;
-			isPlaying = true;
 		}
 
 		public void Stop()
 		{
-			isPlaying = false;
 		}
 	}
 
@@ -184,20 +157,17 @@ namespace UnityEngine
 	{
 	}
 
-	public class Texture : Object
-	{
-		public int width { get; protected set; }
-		public int height { get; protected set; }
-	}
-
 	public enum TextureFormat
 	{
 		RGB24
 	}
 
 	/// <summary>A blank image: reading the screen gives black pixels of the size asked for.</summary>
-	public class Texture2D : Texture
+	public class Texture2D : Object
 	{
+		internal readonly int width;
+		internal readonly int height;
+
 		public Texture2D(int width, int height, TextureFormat format = TextureFormat.RGB24, bool mipChain = false)
 		{
 			this.width = width;

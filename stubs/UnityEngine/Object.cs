@@ -39,11 +39,6 @@ namespace UnityEngine
 			return !(a == b);
 		}
 
-		public static implicit operator bool(Object o)
-		{
-			return !IsNull(o);
-		}
-
 		public override bool Equals(object other)
 		{
 			return other is Object o ? this == o : other == null && destroyed;
@@ -200,12 +195,9 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type required in new[] { require.m_Type0, require.m_Type1 })
+				if (GetComponent(require.m_Type0) == null)
 				{
-					if (required != null && GetComponent(required) == null)
-					{
-						AddComponent(required);
-					}
+					AddComponent(require.m_Type0);
 				}
 			}
 			Component component = (Component)Activator.CreateInstance(type, true);
@@ -290,11 +282,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return owner.GetComponent<T>();
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return owner.GetComponents<T>();
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -438,19 +425,9 @@ namespace UnityEngine
 			return Host.StartCoroutine(this, routine);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			Host.StopCoroutine(this, routine, null);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Host.StopCoroutine(this, null, routine);
-		}
-
 		public void StopAllCoroutines()
 		{
-			Host.StopCoroutine(this, null, null);
+			Host.StopAllCoroutines(this);
 		}
 	}
 
@@ -464,7 +441,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentTransform; }
-			set { SetParent(value); }
 		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays = false)
@@ -490,7 +466,6 @@ namespace UnityEngine
 		public Vector3 position
 		{
 			get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-			set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 point)
@@ -544,17 +519,10 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
 
 		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
 		}
 	}
 }

@@ -23,16 +23,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in listeners.ToArray())
@@ -50,16 +40,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
 		}
 
 		public void Invoke(T0 arg0)
@@ -118,7 +98,6 @@ namespace UnityEngine.UI
 
 	public class RawImage : Graphic
 	{
-		public Texture texture;
 	}
 
 	public class Selectable : Behaviour
@@ -130,35 +109,14 @@ namespace UnityEngine.UI
 			get { return GetComponent<Animator>() ?? gameObject.AddComponent<Animator>(); }
 		}
 
+		/// <summary>Gives the focus to this selectable; nothing asks which one has it.</summary>
 		public virtual void Select()
 		{
-			EventSystemFocus.selected = this;
 		}
-	}
-
-	/// <summary>Which selectable has the focus.</summary>
-	public static class EventSystemFocus
-	{
-		public static Selectable selected;
 	}
 
 	public class Button : Selectable
 	{
-		[Serializable]
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-		/// <summary>Host side: a tap on the button, which does nothing when it can't be pressed.</summary>
-		public void Press()
-		{
-			if (interactable && isActiveAndEnabled)
-			{
-				onClick.Invoke();
-			}
-		}
 	}
 
 	public class InputField : Selectable
@@ -200,7 +158,7 @@ namespace UnityEngine.UI
 
 	public class LayoutGroup : Behaviour
 	{
-		public RectOffset padding = new RectOffset();
+		public RectOffset padding;
 	}
 
 	public class VerticalLayoutGroup : LayoutGroup

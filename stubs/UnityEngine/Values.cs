@@ -113,23 +113,11 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Nothing is laid out, so the offsets are not kept.</summary>
 	public class RectOffset
 	{
-		public int left;
-		public int right;
-		public int top;
-		public int bottom;
-
-		public RectOffset()
-		{
-		}
-
 		public RectOffset(int left, int right, int top, int bottom)
 		{
-			this.left = left;
-			this.right = right;
-			this.top = top;
-			this.bottom = bottom;
 		}
 	}
 
@@ -205,8 +193,6 @@ namespace UnityEngine
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
 
 		public static float timeScale
@@ -218,8 +204,6 @@ namespace UnityEngine
 		internal static void Advance()
 		{
 			frameCount++;
-			unscaledDeltaTime = Host.FrameStep;
-			unscaledTime += unscaledDeltaTime;
 			deltaTime = Host.FrameStep * scale;
 			time += deltaTime;
 		}
@@ -227,7 +211,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			scale = 1f;
-			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			time = deltaTime = 0f;
 			frameCount = 0;
 		}
 	}
@@ -253,7 +237,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		Space,
 		Escape
 	}
@@ -264,7 +247,6 @@ namespace UnityEngine
 		private static KeyCode keyDownFrameKey;
 		private static int keyDownFrame = -1;
 		public static int touchCount;
-		public static bool mouseButton;
 
 		/// <summary>Host side: the key goes down during the next frame.</summary>
 		public static void PressKey(KeyCode key)
@@ -278,16 +260,16 @@ namespace UnityEngine
 			return key == keyDownFrameKey && Time.frameCount == keyDownFrame;
 		}
 
+		/// <summary>No mouse: no button is ever held.</summary>
 		public static bool GetMouseButton(int button)
 		{
-			return button == 0 && mouseButton;
+			return false;
 		}
 
 		internal static void Reset()
 		{
 			keyDownFrame = -1;
 			touchCount = 0;
-			mouseButton = false;
 			TouchScreenKeyboard.visible = false;
 		}
 	}

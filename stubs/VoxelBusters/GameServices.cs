@@ -8,8 +8,6 @@ namespace VoxelBusters.NativePlugins
 {
 	public enum eLeaderboardTimeScope
 	{
-		TODAY,
-		WEEK,
 		ALL_TIME
 	}
 

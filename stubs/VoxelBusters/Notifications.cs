@@ -11,11 +11,6 @@ namespace VoxelBusters.NativePlugins
 		public int RegisterCount { get; private set; }
 		public bool IsEnabled { get; private set; }
 
-		public bool IsRegistered
-		{
-			get { return RegisterCount > 0; }
-		}
-
 		/// <summary>Registers for notifications (the device asks the player once); they are then on.</summary>
 		public void Register()
 		{

@@ -1,7 +1,7 @@
 // Stand-in for VoxelBusters NativePlugins (device features): the sharing sheet (mail, Facebook,
 // Twitter), the popover anchor, the app's bundle version and the store link. Each service is
-// available unless a test switches it off; a shown sheet is recorded and reports done on a later
-// frame; opened store links are recorded.
+// available (mail and Twitter unless a test switches them off); a shown sheet is recorded and
+// reports done on a later frame; opened store links are recorded.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,6 @@ namespace VoxelBusters.NativePlugins
 {
 	public enum eShareResult
 	{
-		CLOSED,
 		DONE
 	}
 
@@ -43,7 +42,6 @@ namespace VoxelBusters.NativePlugins
 	{
 		/// <summary>Test side: whether each service can send on this device.</summary>
 		public bool MailServiceAvailable = true;
-		public bool FBShareServiceAvailable = true;
 		public bool TwitterShareServiceAvailable = true;
 
 		/// <summary>Test side: every sheet shown, in order.</summary>
@@ -56,7 +54,7 @@ namespace VoxelBusters.NativePlugins
 
 		public bool IsFBShareServiceAvailable()
 		{
-			return FBShareServiceAvailable;
+			return true;
 		}
 
 		public bool IsTwitterShareServiceAvailable()
@@ -81,17 +79,14 @@ namespace VoxelBusters.NativePlugins
 
 	public class PlatformID
 	{
-		public string Platform { get; private set; }
-		public string Value { get; private set; }
-
 		public static PlatformID IOS(string value)
 		{
-			return new PlatformID { Platform = "iOS", Value = value };
+			return new PlatformID();
 		}
 
 		public static PlatformID Android(string value)
 		{
-			return new PlatformID { Platform = "Android", Value = value };
+			return new PlatformID();
 		}
 	}
 
@@ -108,7 +103,6 @@ namespace VoxelBusters.NativePlugins
 		public void OpenStoreLink(params PlatformID[] platformIDs)
 		{
 			OpenedStoreLinks.Add(platformIDs);
-			UnityEngine.Debug.Log("Store link opened: " + string.Join(", ", Array.ConvertAll(platformIDs, id => id.Platform + " " + id.Value)));
 		}
 	}
 }
