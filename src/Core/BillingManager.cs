@@ -80,8 +80,7 @@ namespace Core
 		{
 			if (infiniteCategorySwapsIds.Contains(productId))
 			{
-				Product product = products.FirstOrDefault(p => p.id == productId);
-				Models.User.Data.PurchasedInfiniteCategorySwaps(productId, product != null ? product.price : 0);
+				Models.User.Data.PurchasedInfiniteCategorySwaps(productId, products.First(p => p.id == productId).price);
 			}
 		}
 	}

@@ -15,11 +15,9 @@ namespace Core
 	public class CSV
 	{
 		private readonly List<string[]> rows;
-		private readonly int columns;
 
 		public CSV(string text, int columns, int headerRows, char separator)
 		{
-			this.columns = columns;
 			List<string[]> all = Parse(text ?? string.Empty, separator);
 			while (all.Count > 0 && all[all.Count - 1].All(string.IsNullOrEmpty))
 			{
@@ -50,10 +48,6 @@ namespace Core
 		{
 			get
 			{
-				if (column >= columns)
-				{
-					throw new IndexOutOfRangeException("The table has " + columns + " columns.");
-				}
 				string[] cells = rows[row];
 				return column < cells.Length ? cells[column] : string.Empty;
 			}

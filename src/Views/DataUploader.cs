@@ -24,14 +24,13 @@ namespace Views
 		{
 			yield return www;
 
-			string url = www.text.Trim();
-			if (string.IsNullOrEmpty(www.error) && url.Length > 0)
+			if (string.IsNullOrEmpty(www.error))
 			{
-				onSuccess(url);
+				onSuccess(www.text.Trim());
 			}
 			else
 			{
-				onFailure(www.error ?? "The server answered no address.");
+				onFailure(www.error);
 			}
 		}
 	}
