@@ -3,14 +3,14 @@ using UnityEngine;
 
 namespace Models
 {
-	/// <summary>
-	/// Mutes or unmutes all the game's audio.
-	/// </summary>
-	public class AudioManager : Singleton<AudioManager>
-	{
-		public void SoundEnabled(bool enabled)
-		{
-			AudioListener.volume = enabled ? 1f : 0f;
-		}
-	}
+    /// <summary>
+    /// Mutes or unmutes all the game's audio.
+    /// </summary>
+    public class AudioManager : Singleton<AudioManager>
+    {
+        public void SoundEnabled(bool enabled)
+        {
+            AudioListener.volume = enabled ? 1f : 0f;
+        }
+    }
 }

@@ -3,22 +3,22 @@ using UnityEngine;
 
 namespace Views
 {
-	/// <summary>
-	/// How many times the game was launched, this run included.
-	/// </summary>
-	public class AppRunsCounter : Singleton<AppRunsCounter>
-	{
-		private const string key = "app-runs";
+    /// <summary>
+    /// How many times the game was launched, this run included.
+    /// </summary>
+    public class AppRunsCounter : Singleton<AppRunsCounter>
+    {
+        private const string key = "app-runs";
 
-		public void Awake()
-		{
-			PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key, 0) + 1);
-			PlayerPrefs.Save();
-		}
+        public void Awake()
+        {
+            PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key, 0) + 1);
+            PlayerPrefs.Save();
+        }
 
-		public int Value
-		{
-			get { return PlayerPrefs.GetInt(key, 0); }
-		}
-	}
+        public int Value
+        {
+            get { return PlayerPrefs.GetInt(key, 0); }
+        }
+    }
 }
