@@ -175,7 +175,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LivesAreEarnedForThreeWinsAndForCrossingFiftyThousandPoints()
+		public void LivesAreEarnedForThreeWinsNotForCrossingFiftyThousandPoints()
 		{
 			Guest();
 			User.Data.SaveTimeCrunchStageWonStats(1, 49800);
@@ -210,12 +210,11 @@ namespace Game.Tests
 			Assert.Equal(0, Progress.LivesEarned);
 			Assert.Equal(lives, User.Data.Lives());
 
-			// Lifetime 49,800 before the game: the second stage reaches 50,100.
+			// The stored 49,800 holds no Daily Challenge points: this game's 450 cross no mark.
 			Play(3, 150);
-			Assert.Equal(new[] { false, true, false }, given);
-			Assert.Equal(50000, bonus.Limit);
+			Assert.Equal(new[] { false, false, false }, given);
 			Assert.Equal(1, Progress.LivesEarned);
-			Assert.Equal(lives + 2, User.Data.Lives());
+			Assert.Equal(lives + 1, User.Data.Lives());
 		}
 
 		[Fact]

@@ -77,9 +77,12 @@ namespace Game.Tests
 		public void CompletingTheProfileNamesTheAccountAndOpensTheMainMenu()
 		{
 			PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea");
-			PlayFabAccount account = PlayFabServer.CreateAccount(null, null, null, null, FB.LocalUser.TokenString);
 			StartGame();
-			SignInWithFacebook();
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			PlayFabAccount account = PlayFabServer.Accounts.Last();
+			// The sign-up's session expires: the first request signs in with Facebook again.
+			PlayFabServer.ExpireSession();
 			CompleteProfile profile = Assert.IsType<CompleteProfile>(Current);
 			InputField username = Scene.Get<InputField>(profile, "username");
 			username.gameObject.AddComponent<UsernameInputField>();

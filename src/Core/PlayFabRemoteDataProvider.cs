@@ -47,6 +47,8 @@ namespace Core
                     playFabId = result.PlayFabId;
                     if (result.NewlyCreated)
                     {
+                        accountType = "facebook";
+                        facebookAccessToken = accessToken;
                         onSuccess();
                     }
                     else

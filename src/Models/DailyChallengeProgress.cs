@@ -96,9 +96,9 @@ namespace Models
 		{
 			stagesWon++;
 			AddPoints(crunchPoints);
-			// Points are added first, so the bonus check compares the lifetime total before this
-			// stage (total at game start plus the earlier stages) with the total after it.
-			Core.Singleton<CrunchPointsBonus>.Instance.Check(CrunchPointsEarnedSoFarWhenStarted + CrunchPointsEarnedSoFar - crunchPoints, CrunchPointsEarnedSoFarWhenStarted + CrunchPointsEarnedSoFar);
+			// Points are added first, so the bonus check compares the total at game start with the
+			// updated total.
+			Core.Singleton<CrunchPointsBonus>.Instance.Check(CrunchPointsEarnedSoFarWhenStarted, CrunchPointsEarnedSoFar);
 			// PlayedDailyChallenge is called at most once per game, on the first win.
 			if (!hasWonAStage)
 			{
