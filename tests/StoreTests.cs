@@ -84,7 +84,14 @@ namespace Game.Tests
 			Assert.Equal("18", lives.text);
 			Assert.False(content.RemoveAdsSection.activeSelf);
 			Assert.Equal(new TrackedPurchase("Lives.15", string.Empty, 2.99, null), Tapjoy.Purchases.Single());
+			ShownPopup.CloseTapped();
+			Wait();
 
+			// The payment is spent: buying again needs a new one.
+			Store.Instance.Selected(items[1]);
+			Wait();
+			Assert.Equal(PurchaseFailed, PopupText);
+			Assert.Equal(18, User.Data.Lives());
 			ShownPopup.CloseTapped();
 			Store.Instance.Hide();
 			Wait();

@@ -1,7 +1,7 @@
 // Stand-in for VoxelBusters NativePlugins (device features): billing (the device's store). It sells
 // the products declared to it, each with a localized price string. Nothing is paid: a purchase
-// fails and a restore finds nothing, unless a test's own MarkPaid call marks a product paid. Answers
-// arrive on a later frame.
+// fails and a restore finds nothing, unless a test's own MarkPaid call marks a product paid; a mark
+// pays for one purchase. Answers arrive on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,7 @@ namespace VoxelBusters.NativePlugins
 	{
 		private readonly Dictionary<string, string> prices = new Dictionary<string, string>();
 		private readonly HashSet<string> paid = new HashSet<string>();
+		private readonly List<string> unspent = new List<string>();
 
 		/// <summary>Test side: whether this device may make payments.</summary>
 		public bool PaymentsPossible = true;
@@ -22,10 +23,11 @@ namespace VoxelBusters.NativePlugins
 			prices[productId] = localizedPrice;
 		}
 
-		/// <summary>Test side only: the player has paid for this product.</summary>
+		/// <summary>Test side only: the player has paid for this product, once: the mark pays for one purchase.</summary>
 		public void MarkPaid(string productId)
 		{
 			paid.Add(productId);
+			unspent.Add(productId);
 		}
 
 		public bool CanMakePayments()
@@ -52,7 +54,7 @@ namespace VoxelBusters.NativePlugins
 			{
 				error = "Unknown product: " + productId;
 			}
-			else if (!paid.Contains(productId))
+			else if (!unspent.Remove(productId))
 			{
 				error = "The payment was not made.";
 			}
