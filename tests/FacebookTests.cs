@@ -115,9 +115,10 @@ namespace Game.Tests
 			PlayFabAccount alice = PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
 			PlayFabAccount bea = PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea", "fbtoken-2");
 			PlayFabAccount cal = PlayFabServer.CreateAccount("cal", "cal@mail.example", "secret1", "cal", "fbtoken-3");
-			PlayFabServer.CreateAccount("dan", "dan@mail.example", "secret1", "dan", "fbtoken-4");
+			PlayFabAccount dan = PlayFabServer.CreateAccount("dan", "dan@mail.example", "secret1", "dan", "fbtoken-4");
 			alice.FacebookFriends.AddRange(new[] { "fbtoken-2", "fbtoken-3" });
-			alice.Friends.Add(cal.PlayFabId);
+			// Dan has linked Facebook but is no Facebook friend of alice's: he is not listed.
+			alice.Friends.AddRange(new[] { cal.PlayFabId, dan.PlayFabId });
 			StartGame();
 			((SignInOptions)Current).SignIn();
 			Settle();

@@ -296,7 +296,7 @@ namespace PlayFab
 					FriendPlayFabId = f.PlayFabId,
 					Username = f.Username,
 					TitleDisplayName = f.DisplayName,
-					FacebookInfo = PlayFabServer.FacebookInfoOf(f)
+					FacebookInfo = player.FacebookFriends.Contains(f.FacebookId) ? PlayFabServer.FacebookInfoOf(f) : null
 				}).ToList()
 			});
 		}
