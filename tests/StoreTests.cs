@@ -210,33 +210,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AdsFollowTheDailyChallengeUntilSomethingIsBought()
+		public void AdContentIsAskedForAtTheStartNotAtEachGameEnd()
 		{
 			PlayAsGuest();
+			Assert.Equal(new[] { "interstitial" }, TJPlacement.Requests);
 			EndDailyChallenge end = Scene.Find<EndDailyChallenge>();
 			screens.Push(end);
 			Settle();
 			end.MainMenu();
 			Settle();
 			Assert.IsType<MainMenu>(Current);
-			Assert.Equal(new[] { "interstitial" }, TJPlacement.Requests);
-			Assert.Empty(TJPlacement.Shows);
-
-			NPBinding.Billing.MarkPaid("Lives.5");
-			Store.Instance.Show();
-			Wait();
-			Store.Instance.Selected(Content("contentRegular").GetComponentsInChildren<StoreItem>()[0]);
-			Wait();
-			ShownPopup.CloseTapped();
-			Store.Instance.Hide();
-			Wait();
-
-			screens.Push(end);
-			Settle();
-			end.MainMenu();
-			Settle();
-			Assert.IsType<MainMenu>(Current);
 			Assert.Single(TJPlacement.Requests);
+			Assert.Empty(TJPlacement.Shows);
 		}
 
 		[Fact]
@@ -272,7 +257,6 @@ namespace Game.Tests
 			bool continued = false;
 			Ads.Instance.ShowAdIfEnabled(() => continued = true);
 			Assert.True(continued);
-			Assert.Empty(TJPlacement.Requests);
 
 			OpenSettings().ChooseCategories();
 			Settle();

@@ -13,16 +13,20 @@ namespace Views
 		[SerializeField]
 		private string placementName = "interstitial";
 
+		private TJPlacement placement;
+
+		public void Start()
+		{
+			placement = TJPlacement.CreatePlacement(placementName);
+			placement.RequestContent();
+		}
+
 		public void ShowAdIfEnabled(Action callback)
 		{
-			if (!Models.User.Data.HasPurchasedAnyItem())
+			if (!Models.User.Data.HasPurchasedAnyItem() && placement.IsContentAvailable())
 			{
-				TJPlacement placement = TJPlacement.CreatePlacement(placementName);
+				placement.ShowContent();
 				placement.RequestContent();
-				if (placement.IsContentAvailable())
-				{
-					placement.ShowContent();
-				}
 			}
 			callback();
 		}
