@@ -122,26 +122,26 @@ namespace Game.Tests
 			Assert.Same(settings, Current);
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
 
-			// Restore Purchases, with nothing paid and then with the skips paid for.
-			settings.ContactSupportButton();
-			Wait();
-			ShownPopup.Button2Tapped();
-			Wait();
-			Assert.Equal("Your purchases have been restored!", PopupText);
+			// Restore Purchases, with nothing paid, then with the skips paid for, then again.
+			void Restore()
+			{
+				settings.ContactSupportButton();
+				Wait();
+				ShownPopup.Button2Tapped();
+				Wait();
+				Assert.Equal("Your purchases have been restored!", PopupText);
+				ShownPopup.CloseTapped();
+				Wait();
+			}
+			Restore();
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
-			ShownPopup.CloseTapped();
-			Wait();
 
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
-			settings.ContactSupportButton();
-			Wait();
-			ShownPopup.Button2Tapped();
-			Wait();
-			Assert.Equal("Your purchases have been restored!", PopupText);
+			Restore();
 			Assert.True(User.Data.HasPurchasedInfiniteCategorySwaps());
 			Assert.Equal("InfiniteCategorySwaps", Tapjoy.Purchases.Single().ProductId);
-			ShownPopup.CloseTapped();
-			Wait();
+			Restore();
+			Assert.Single(Tapjoy.Purchases);
 
 			settings.ChooseCategories();
 			Settle();

@@ -70,7 +70,10 @@ namespace Core
 				}
 				foreach (string productId in productIds)
 				{
-					Record(productId);
+					if (!Models.User.Data.HasPurchasedInfiniteCategorySwaps())
+					{
+						Record(productId);
+					}
 				}
 				onSuccess();
 			});
