@@ -77,9 +77,12 @@ namespace Game.Tests
 		public void CompletingTheProfileNamesTheAccountAndOpensTheMainMenu()
 		{
 			PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea");
-			PlayFabAccount account = PlayFabServer.CreateAccount(null, null, null, null, FB.LocalUser.TokenString);
 			StartGame();
-			SignInWithFacebook();
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			PlayFabAccount account = PlayFabServer.Accounts.Last();
+			// The sign-up's session expires: the first request signs in with Facebook again.
+			PlayFabServer.ExpireSession();
 			CompleteProfile profile = Assert.IsType<CompleteProfile>(Current);
 			InputField username = Scene.Get<InputField>(profile, "username");
 			profile.Submit();
@@ -111,9 +114,10 @@ namespace Game.Tests
 			PlayFabAccount alice = PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
 			PlayFabAccount bea = PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea", "fbtoken-2");
 			PlayFabAccount cal = PlayFabServer.CreateAccount("cal", "cal@mail.example", "secret1", "cal", "fbtoken-3");
-			PlayFabServer.CreateAccount("dan", "dan@mail.example", "secret1", "dan", "fbtoken-4");
+			PlayFabAccount dan = PlayFabServer.CreateAccount("dan", "dan@mail.example", "secret1", "dan", "fbtoken-4");
 			alice.FacebookFriends.AddRange(new[] { "fbtoken-2", "fbtoken-3" });
-			alice.Friends.Add(cal.PlayFabId);
+			// Dan has linked Facebook but is no Facebook friend of alice's: he is not listed.
+			alice.Friends.AddRange(new[] { cal.PlayFabId, dan.PlayFabId });
 			StartGame();
 			((SignInOptions)Current).SignIn();
 			Settle();

@@ -84,7 +84,14 @@ namespace Game.Tests
 			Assert.Equal("18", lives.text);
 			Assert.False(content.RemoveAdsSection.activeSelf);
 			Assert.Equal(new TrackedPurchase("Lives.15", string.Empty, 2.99, null), Tapjoy.Purchases.Single());
+			ShownPopup.CloseTapped();
+			Wait();
 
+			// The payment is spent: buying again needs a new one.
+			Store.Instance.Selected(items[1]);
+			Wait();
+			Assert.Equal(PurchaseFailed, PopupText);
+			Assert.Equal(18, User.Data.Lives());
 			ShownPopup.CloseTapped();
 			Store.Instance.Hide();
 			Wait();
@@ -118,26 +125,26 @@ namespace Game.Tests
 			Assert.Same(settings, Current);
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
 
-			// Restore Purchases, with nothing paid and then with the skips paid for.
-			settings.ContactSupportButton();
-			Wait();
-			ShownPopup.Button2Tapped();
-			Wait();
-			Assert.Equal("Your purchases have been restored!", PopupText);
+			// Restore Purchases, with nothing paid, then with the skips paid for, then again.
+			void Restore()
+			{
+				settings.ContactSupportButton();
+				Wait();
+				ShownPopup.Button2Tapped();
+				Wait();
+				Assert.Equal("Your purchases have been restored!", PopupText);
+				ShownPopup.CloseTapped();
+				Wait();
+			}
+			Restore();
 			Assert.False(User.Data.HasPurchasedInfiniteCategorySwaps());
-			ShownPopup.CloseTapped();
-			Wait();
 
 			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
-			settings.ContactSupportButton();
-			Wait();
-			ShownPopup.Button2Tapped();
-			Wait();
-			Assert.Equal("Your purchases have been restored!", PopupText);
+			Restore();
 			Assert.True(User.Data.HasPurchasedInfiniteCategorySwaps());
 			Assert.Equal("InfiniteCategorySwaps", Tapjoy.Purchases.Single().ProductId);
-			ShownPopup.CloseTapped();
-			Wait();
+			Restore();
+			Assert.Single(Tapjoy.Purchases);
 
 			settings.ChooseCategories();
 			Settle();
@@ -206,33 +213,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AdsFollowTheDailyChallengeUntilSomethingIsBought()
+		public void AdContentIsAskedForAtTheStartNotAtEachGameEnd()
 		{
 			PlayAsGuest();
+			Assert.Equal(new[] { "interstitial" }, TJPlacement.Requests);
 			EndDailyChallenge end = Scene.Find<EndDailyChallenge>();
 			screens.Push(end);
 			Settle();
 			end.MainMenu();
 			Settle();
 			Assert.IsType<MainMenu>(Current);
-			Assert.Equal(new[] { "interstitial" }, TJPlacement.Requests);
-			Assert.Empty(TJPlacement.Shows);
-
-			NPBinding.Billing.MarkPaid("Lives.5");
-			Store.Instance.Show();
-			Wait();
-			Store.Instance.Selected(Content("contentRegular").GetComponentsInChildren<StoreItem>()[0]);
-			Wait();
-			ShownPopup.CloseTapped();
-			Store.Instance.Hide();
-			Wait();
-
-			screens.Push(end);
-			Settle();
-			end.MainMenu();
-			Settle();
-			Assert.IsType<MainMenu>(Current);
 			Assert.Single(TJPlacement.Requests);
+			Assert.Empty(TJPlacement.Shows);
 		}
 
 		[Fact]
@@ -268,7 +260,6 @@ namespace Game.Tests
 			bool continued = false;
 			Ads.Instance.ShowAdIfEnabled(() => continued = true);
 			Assert.True(continued);
-			Assert.Empty(TJPlacement.Requests);
 
 			OpenSettings().ChooseCategories();
 			Settle();

@@ -288,7 +288,7 @@ namespace PlayFab
 				{
 					FriendPlayFabId = f.PlayFabId,
 					Username = f.Username,
-					FacebookInfo = PlayFabServer.FacebookInfoOf(f)
+					FacebookInfo = player.FacebookFriends.Contains(f.FacebookId) ? PlayFabServer.FacebookInfoOf(f) : null
 				}).ToList()
 			});
 		}
