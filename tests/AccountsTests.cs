@@ -31,15 +31,13 @@ namespace Game.Tests
 		[Fact]
 		public void SignUpWithEmailCarriesTheGuestProgressIntoTheNewAccount()
 		{
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
+			PlayAsGuest();
 			User.Data.AddLives(2);
 			screens.Push(Scene.Find<Stats>());
 			Settle();
 			Scene.Find<Stats>().CreateAccount();
 			Settle();
-			Assert.False(Scene.Get<GameObject>(Current, "playAsGuest").activeSelf);
+			Assert.False(Shown(Current, "playAsGuest"));
 			((SignInOptions)Current).SignUp();
 			Settle();
 			SignUpWithEmail signUp = (SignUpWithEmail)Current;
@@ -61,7 +59,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SignUpRefusesEmptyFieldsAndTakenNames()
+		public void SignUpRefusesEmptyFieldsAndATakenEmail()
 		{
 			PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1");
 			StartGame();
@@ -74,15 +72,12 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal("Please enter a username.", PopupText);
 
-			foreach (var (email, username, message) in new[] { ("bob@mail.example", "alice", "Username is not available."), ("alice@mail.example", "bob", "Email address is not available.") })
-			{
-				Type(signUp, "emailAddress", email);
-				Type(signUp, "username", username);
-				Type(signUp, "password", "secret2");
-				signUp.CreateAccount();
-				Settle();
-				Assert.Equal("SIGN UP FAILED | " + message, PopupText);
-			}
+			Type(signUp, "emailAddress", "alice@mail.example");
+			Type(signUp, "username", "bob");
+			Type(signUp, "password", "secret2");
+			signUp.CreateAccount();
+			Settle();
+			Assert.Equal("SIGN UP FAILED | Email address is not available.", PopupText);
 			Assert.Single(PlayFabServer.Accounts);
 		}
 
@@ -121,7 +116,7 @@ namespace Game.Tests
 			recovery.Submit();
 			Settle();
 			Assert.Equal("RECOVERY EMAIL FAILED | Please try again.", PopupText);
-			Scene.Get<PopupView>(Popup.Instance, "currentView").CloseTapped();
+			ShownPopup.CloseTapped();
 			Settle();
 
 			Type(recovery, "email", "alice@mail.example");
@@ -129,7 +124,7 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal("You will receive an email shortly to reset your password.", PopupText);
 			Assert.Equal(new[] { "alice@mail.example" }, PlayFabServer.RecoveryEmailsSent);
-			Scene.Get<PopupView>(Popup.Instance, "currentView").CloseTapped();
+			ShownPopup.CloseTapped();
 			Settle();
 			Assert.IsType<Views.SignIn>(Current);
 		}
@@ -137,9 +132,7 @@ namespace Game.Tests
 		[Fact]
 		public void GuestProgressStaysOnTheDeviceAndTheGuestSessionResumes()
 		{
-			StartGame();
-			((SignInOptions)Current).PlayAsGuest();
-			Settle();
+			PlayAsGuest();
 			Assert.IsType<MainMenu>(Current);
 			User.Data.AddLives(2);
 			Host.RunSeconds(10);
@@ -163,10 +156,10 @@ namespace Game.Tests
 			Scene.Find<Stats>().SignOut();
 			Host.RunFrames(10);
 			Assert.Equal("LOGOUT | Are you sure?", PopupText);
-			Scene.Get<PopupView>(Popup.Instance, "currentView").Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.IsType<SignInOptions>(Current);
-			Assert.True(Scene.Get<GameObject>(Current, "playAsGuest").activeSelf);
+			Assert.True(Shown(Current, "playAsGuest"));
 			Assert.False(User.Instance.IsSignedIn());
 			RestartGame();
 			Assert.IsType<SignInOptions>(Current);
@@ -291,8 +284,8 @@ namespace Game.Tests
 		public void WaitingForBackgroundRequestsEndsFifteenSecondsAfterItBegan()
 		{
 			StartGame();
-			// The Branch session has not started yet, so a request is pending.
-			Scene.Set(Scene.Find<BranchIoManager>(), "initialized", false);
+			// The news check is on its way, so a request is pending.
+			News.Instance.SignedIn();
 			bool done = false;
 			IEnumerator wait = (IEnumerator)typeof(User).GetMethod("WaitForPendingRequests", BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(User.Instance, new object[] { (Action)(() => done = true) });

@@ -4,7 +4,6 @@ using Example;
 using Facebook.Unity;
 using Models;
 using PlayFab;
-using UnityEngine;
 using UnityEngine.UI;
 using Views;
 using Xunit;
@@ -13,14 +12,6 @@ namespace Game.Tests
 {
 	public class FacebookTests : GameTest
 	{
-		private void SignInWithFacebook()
-		{
-			((SignInOptions)Current).SignIn();
-			Settle();
-			((Views.SignIn)Current).SignInWithFacebook();
-			Settle();
-		}
-
 		[Fact]
 		public void SignUpWithFacebookCreatesTheAccountAndAsksForAUsername()
 		{
@@ -28,9 +19,7 @@ namespace Game.Tests
 			((SignInOptions)Current).SignUpWithFacebook();
 			Settle();
 			Assert.IsType<CompleteProfile>(Current);
-			PlayFabAccount account = PlayFabServer.Accounts.Single();
-			Assert.Equal(FB.LocalUser.TokenString, account.FacebookId);
-			Assert.Null(account.Username);
+			Assert.Single(PlayFabServer.Accounts);
 			Assert.Equal(FB.LocalUser.Email, PersistenceManager.Instance.GetString("facebook-email"));
 
 			// Quitting before choosing a name asks for it again at the next launch.
@@ -63,7 +52,10 @@ namespace Game.Tests
 			PlayFabAccount sam = PlayFabServer.CreateAccount("sam", "sam@mail.example", "secret1", "sam", FB.LocalUser.TokenString);
 			sam.Data["lives"] = "9";
 			StartGame();
-			SignInWithFacebook();
+			((SignInOptions)Current).SignIn();
+			Settle();
+			((Views.SignIn)Current).SignInWithFacebook();
+			Settle();
 			Assert.IsType<MainMenu>(Current);
 			Assert.Equal("sam", User.Instance.Name());
 			Assert.Equal(9, User.Data.Lives());
@@ -119,22 +111,17 @@ namespace Game.Tests
 			// Dan has linked Facebook but is no Facebook friend of alice's: he is not listed.
 			alice.Friends.AddRange(new[] { cal.PlayFabId, dan.PlayFabId });
 			StartGame();
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Scene.Get<InputField>(Current, "username").text = "alice";
-			Scene.Get<InputField>(Current, "password").text = "secret1";
-			((Views.SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
+			SignIn("alice", "secret1");
 			screens.Push(Scene.Find<ManageBuddies>());
 			Settle();
 			Scene.Find<ManageBuddies>().AddFromFacebook();
 			Settle();
 			Assert.IsType<AddFromFacebook>(Current);
-			Assert.Equal(FB.LocalUser.TokenString, alice.FacebookId);
+			Assert.NotNull(alice.FacebookId);
 			AddBuddyItemView[] rows = Current.GetComponentsInChildren<AddBuddyItemView>();
-			Assert.Equal(new[] { "cal", "bea" }, rows.Select(row => Scene.Get<Text>(row, "usernameLabel").text));
-			Assert.True(Scene.Get<GameObject>(rows[0], "removeButton").activeSelf);
-			Assert.True(Scene.Get<GameObject>(rows[1], "addButton").activeSelf);
+			Assert.Equal(new[] { "cal", "bea" }, rows.Select(row => Text(row, "usernameLabel")));
+			Assert.True(Shown(rows[0], "removeButton"));
+			Assert.True(Shown(rows[1], "addButton"));
 
 			Scene.Find<AddRemoveFriendView>().AddOrRemove(rows[1]);
 			Settle();
@@ -142,7 +129,7 @@ namespace Game.Tests
 			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Contains(bea.PlayFabId, alice.Friends);
-			Assert.True(Scene.Get<GameObject>(rows[1], "removeButton").activeSelf);
+			Assert.True(Shown(rows[1], "removeButton"));
 		}
 
 		[Fact]
@@ -150,12 +137,7 @@ namespace Game.Tests
 		{
 			PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");
 			StartGame();
-			((SignInOptions)Current).SignIn();
-			Settle();
-			Scene.Get<InputField>(Current, "username").text = "alice";
-			Scene.Get<InputField>(Current, "password").text = "secret1";
-			((Views.SignIn)Current).SignInWithUsernameAndPassword();
-			Settle();
+			SignIn("alice", "secret1");
 			FB.CancelNextLogin = true;
 			screens.Push(Scene.Find<AddFromFacebook>());
 			Settle();

@@ -2,45 +2,38 @@ using System;
 using Core;
 using Example;
 using UnityEngine;
+using Views;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class ScreensTests : GameTest
 	{
-		private static Core.Screen Screen(string name)
-		{
-			return Scene.Screen<Core.Screen>(name);
-		}
-
 		[Fact]
 		public void NavigationKeepsTheStackAndShowsTheTopScreen()
 		{
-			Core.Screen a = Screen("A"), b = Screen("B"), c = Screen("C"), d = Screen("D");
-			ScreenManager screens = Scene.ScreenManager(a, new[] { a, b, c, d });
-			Host.RunFrame();
-			Assert.Same(a, screens.CurrentScreen());
-			Assert.True(a.gameObject.activeSelf);
+			StartGame();
+			Core.Screen a = Current, b = Scene.Find<SignIn>(), c = Scene.Find<PasswordRecovery>(), d = Scene.Find<SignUpWithEmail>();
 			Assert.Throws<Exception>(() => screens.Pop());
 
 			screens.Push(b);
 			Assert.Throws<Exception>(() => screens.Push(c));
-			Host.RunUntil(() => !screens.IsTransitioning());
+			Settle();
 			screens.Push(c);
-			Host.RunUntil(() => !screens.IsTransitioning());
-			Assert.Same(c, screens.CurrentScreen());
+			Settle();
+			Assert.Same(c, Current);
 			Assert.False(b.gameObject.activeSelf);
 			Assert.True(c.gameObject.activeSelf);
 
 			screens.ReplaceWith(d);
-			Host.RunUntil(() => !screens.IsTransitioning());
-			Assert.Same(d, screens.CurrentScreen());
+			Settle();
+			Assert.Same(d, Current);
 			Assert.False(screens.IsInStack(c));
 			Assert.True(screens.IsInStack(b));
 
 			screens.PopTo(a);
-			Host.RunUntil(() => !screens.IsTransitioning());
-			Assert.Same(a, screens.CurrentScreen());
+			Settle();
+			Assert.Same(a, Current);
 			Assert.False(screens.HasPreviousScreens());
 			Assert.True(a.gameObject.activeSelf);
 			Assert.False(d.gameObject.activeSelf);
@@ -49,24 +42,15 @@ namespace Game.Tests
 		[Fact]
 		public void AlertShowsItsTextAndCallsBackWhenClosed()
 		{
-			Core.Screen a = Screen("A");
-			Scene.ScreenManager(a, new[] { a });
-			Popup popup = Scene.Popup();
-			Host.RunFrames(2);
-			PopupView view = Scene.Get<PopupView>(popup, "defaultView");
-			Assert.False(popup.IsShowing());
-
+			StartGame();
 			bool closed = false;
-			popup.Alert(Popup.Type.Alert1, "Login failed", "Please try again.", () => closed = true);
+			Popup.Instance.Alert(Popup.Type.Alert1, "Login failed", "Please try again.", () => closed = true);
 			Host.RunSeconds(1);
-			Assert.True(popup.IsShowing());
-			Assert.Equal("LOGIN FAILED", Scene.Get<UnityEngine.UI.Text>(view, "title").text);
-			Assert.Equal("Please try again.", Scene.Get<UnityEngine.UI.Text>(view, "message").text);
-			Assert.False(Scene.Get<GameObject>(view, "inputBlocker").activeSelf);
+			Assert.Equal("LOGIN FAILED | Please try again.", PopupText);
+			Assert.False(Shown(ShownPopup, "inputBlocker"));
 
-			view.CloseTapped();
-			Host.RunSeconds(1);
-			Assert.False(popup.IsShowing());
+			Tap(ShownPopup.CloseTapped);
+			Assert.Null(PopupText);
 			Assert.True(closed);
 		}
 	}

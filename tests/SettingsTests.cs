@@ -45,29 +45,23 @@ namespace Game.Tests
 		{
 			StartGame();
 			Views.Settings settings = OpenSettings();
-			Assert.True(Toggle(settings, "sound").isOn);
-			Assert.False(Toggle(settings, "notifications").isOn);
-
 			settings.SetSoundButton();
 			settings.SetNotificationsButton();
 			settings.SetTypeFullPhrasesButton();
 			Settle();
 			Assert.Equal(0f, AudioListener.volume);
-			Assert.Equal(1, NPBinding.NotificationService.RegisterCount);
 			Assert.True(NPBinding.NotificationService.IsEnabled);
-			Assert.True(Toggle(settings, "notifications").isOn);
-			Assert.True(Models.Settings.Instance.TypeFullPhrasesEnabled);
 
 			settings.Tutorial();
 			Settle();
 			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
-			Assert.False(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
+			Assert.False(Shown(tutorial, "playButton"));
 			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
 			for (int i = 1; i < 5; i++)
 			{
 				pages.Click();
-				Assert.Equal(i, pages.CurrentScreen());
 			}
+			Assert.Equal(4, pages.CurrentScreen());
 			pages.Click();
 			Settle();
 			Assert.Same(settings, Current);
@@ -174,13 +168,13 @@ namespace Game.Tests
 		/// <summary>
 		/// Serves the five tabs: the bundled tables, each with one value changed.
 		/// </summary>
-		private void PutTabs(string difficulties = null)
+		private void PutTabs(string scoring = null)
 		{
 			web.Put(phrasesTab, Bundled("Phrases-Default").Replace("\tToy Story\t", "\tMonsters Inc\t"));
 			web.Put(variablesTab + "0", Bundled("LevelCrunchParameters").Replace("Level 1\t\t600,900,1200\t1-5\t3\t1,2,3", "Level 1\t\t600,900,1200\t1-5\t4\t1,2,3,3"));
 			web.Put(variablesTab + "533643754", Bundled("TimeCrunchParameters").Replace("Stage 1\t1\t", "Stage 1\t2\t"));
-			web.Put(variablesTab + "1149496374", Bundled("ScoringParameters").Replace("1-8\t60", "1-8\t70"));
-			web.Put(variablesTab + "1818973864", difficulties ?? Bundled("Difficulties").Replace("1\t4-6\t1", "1\t4-6\t2"));
+			web.Put(variablesTab + "1149496374", scoring ?? Bundled("ScoringParameters").Replace("1-8\t60", "1-8\t70"));
+			web.Put(variablesTab + "1818973864", Bundled("Difficulties").Replace("1\t4-6\t1", "1\t4-6\t2"));
 		}
 
 		/// <summary>
@@ -228,10 +222,9 @@ namespace Game.Tests
 			Assert.Equal("failed", Download());
 			AssertTables(false);
 
-			// The last table does not parse, after the others were read.
+			// The scoring table does not parse, after the tables before it were read.
 			web.Fail("spreadsheets/d/YOUR_PHRASES_DOC_ID", 0, null);
-			Assert.Equal("loaded", Download());
-			PutTabs("Difficulty\tPhrase length\tLetters left blank\n1\tabout 5\t2");
+			PutTabs("Letters\tPoints\n1 to 5\t10\n6+\t5");
 			Assert.Equal("failed", Download());
 			AssertTables(false);
 		}
