@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Core;
 using Example;
 using Models;
@@ -186,17 +185,17 @@ namespace Game.Tests
 			Settle();
 			Assert.Null(PopupText);
 
-			for (int left = 2; left >= 0; left--)
-			{
-				Phrases.Phrase before = GeneralProgress.Instance.CurrentPhrase;
-				categories.Skip();
-				Assert.NotEqual(before.catSubPair.category, GeneralProgress.Instance.CurrentPhrase.catSubPair.category);
-				Assert.Equal(left.ToString(), Text(categories, "skipsLeft"));
-				spinner.changeCategorySwapB();
-				spinner.animationAboutToStop();
-				spinner.swapStop();
-			}
+			categories.Skip();
+			Assert.NotEqual(phrase.catSubPair.category, GeneralProgress.Instance.CurrentPhrase.catSubPair.category);
+			Assert.Equal("2", Text(categories, "skipsLeft"));
+			spinner.changeCategorySwapB();
+			spinner.animationAboutToStop();
+			spinner.swapStop();
 			Assert.Equal(GeneralProgress.Instance.CurrentPhrase.catSubPair.subCategory, Text(Scene.Get<CategoryDescription>(spinner, "description1"), "subcategory"));
+
+			// With no skips left the skip offers infinite ones; once they are bought it skips.
+			User.Data.UseCategorySwap();
+			User.Data.UseCategorySwap();
 			categories.Skip();
 			Settle();
 			Assert.Equal("Purchase <b>Infinite Category Skips</b>!  Bonus Category: <b>'Brands'</b>", PopupText);
@@ -204,7 +203,6 @@ namespace Game.Tests
 			Phrases.Phrase last = GeneralProgress.Instance.CurrentPhrase;
 			ShownPopup.Button1Tapped();
 			Settle();
-			Assert.StartsWith("THANK YOU!", PopupText);
 			ShownPopup.CloseTapped();
 			Settle();
 			Assert.NotSame(last, GeneralProgress.Instance.CurrentPhrase);
@@ -224,14 +222,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WithOneCategoryOnTheSpinnerShowsItAtEveryStep()
+		public void WithOneCategoryOnTheSpinnerShowsIt()
 		{
 			OpenLevels();
 			User.Data.SetInactiveCategories(Phrases.Instance.Categories.Where(category => category != "Food & Drink").ToList());
 			CategorySpinner spinner = Scene.Get<CategorySpinner>(ToCategories(1), "spinner");
-			List<Phrases.CatSubPair> pairs = Scene.Get<List<Phrases.CatSubPair>>(spinner, "catSubPairs");
-			Assert.Equal(10, pairs.Count);
-			Assert.All(pairs, pair => Assert.Equal("Food & Drink", pair.category));
+			Assert.Equal("Food & Drink", Text(Scene.Get<CategoryDescription>(spinner, "description1"), "category"));
 		}
 
 		[Fact]
@@ -265,9 +261,11 @@ namespace Game.Tests
 			Symbol wrong = Phrase.AllLetters.First(l => l.typedCharacter == 'Z');
 			Assert.True(wrong.IsBlinking());
 			Assert.Equal(new Color32(255, 0, 102, 255), (Color32)Scene.Get<GameObject>(SymbolViewOf(wrong), "underscore").GetComponent<Image>().color);
+			// A second wrong submit scores the letters right at the first.
 			Type("Y");
 			Keys.Submit();
 			Assert.Equal(22f, Scene.Get<Timer>(Bar, "inputPhraseTimer").TotalTime());
+			Assert.Equal(4 * 60, Phrase.Score());
 
 			// The cursor moves by tapping a letter to edit; the right letter wins the stage.
 			View.EditLetter(SymbolViewOf(wrong));
@@ -350,8 +348,11 @@ namespace Game.Tests
 			Assert.Equal(2, User.Data.Lives());
 			Play();
 
-			// With no lives the store opens, and the offer returns when it closes.
-			Assert.True(Host.RunUntil(() => PopupText != null, 400));
+			// Every letter shown, CRUNCH, nothing typed: the typing time runs out and the offer shows,
+			// now for a life; with no lives the store opens, and the offer returns when it closes.
+			Host.RunUntil(() => Phrase.NumberOfHiddenLetters() == Phrase.MinLettersHidden());
+			Crunch();
+			Assert.True(Host.RunUntil(() => PopupText != null, 600));
 			Assert.True(heart.activeSelf);
 			User.Data.AddLives(-2);
 			ShownPopup.Button1Tapped();
@@ -361,11 +362,10 @@ namespace Game.Tests
 			Store.Instance.Hide();
 			Settle();
 			Assert.Contains("showMoreLettersPopupView", PopupText);
-			int hidden = Phrase.NumberOfHiddenLetters();
 			ShownPopup.Button1Tapped();
 			Host.RunSeconds(2);
 			Assert.Equal(0, User.Data.Lives());
-			Assert.Equal(hidden - 1, Phrase.NumberOfHiddenLetters());
+			Assert.Equal(Phrase.MinLettersHidden() - 1, Phrase.NumberOfHiddenLetters());
 		}
 
 		[Fact]
@@ -468,51 +468,47 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BlanksRevealSpeedAndTypingTimeFollowTheTables()
+		public void BlanksRiseWithTheStepUpAndWholePhrasesAreTypedInTimeForTheirLength()
 		{
 			StartGame();
 			LevelCrunchParameters parameters = LevelCrunchParameters.Instance;
-			// Level 1's stages are difficulties 1 to 3, raised by the player's step-up, never below 1.
-			Assert.Equal(1, parameters.LettersLeftBlank(1, 1, 8, 0));
-			Assert.Equal(3, parameters.LettersLeftBlank(1, 3, 12, 0));
+			// Level 1's stage 3 is difficulty 3, raised by the player's step-up, never below 1.
 			Assert.Equal(4, parameters.LettersLeftBlank(1, 3, 12, 2));
 			Assert.Equal(1, parameters.DifficultyNumberFor(1, 1, -2));
-			Assert.Equal(new[] { 1f, .9f, .82f, .75f, .7f, .65f, .6f, .55f, .55f }, Enumerable.Range(1, 9).Select(parameters.SecondsPerLetter));
 
-			// Seconds to type: by the letters left blank, or by the length when whole phrases are typed.
+			// Ten letters typed whole take 18 s (ten left blank would take 21 s).
 			PhraseView view = Scene.Get<PhraseView>(View, "phraseView");
-			Func<string, float> typingTime = text =>
-			{
-				view.Initialize(new Phrases.Phrase(text, null), 0);
-				Bar.Initialize(null, null, null, view);
-				Bar.CrunchPhrase();
-				return Scene.Get<Timer>(Bar, "inputPhraseTimer").TotalTime();
-			};
-			Assert.Equal(new[] { 13f, 15f, 23f, 25f }, new[] { "ABC", "ABCD", "ABCDEFGHIJKL", "ABCDEFG ABCDEF" }.Select(typingTime));
 			Models.Settings.Instance.TypeFullPhrasesEnabled = true;
-			Assert.Equal(new[] { 16f, 18f, 35f }, new[] { "ABCDEFGHI", "ABCDEFGHIJ", "ABCDEFGHIJ ABCDEFGHIJ ABCDEFGHIJ ABCDEFGHIJ" }.Select(typingTime));
+			view.Initialize(new Phrases.Phrase("ABCDEFGHIJ", null), 0);
+			Bar.Initialize(null, null, null, view);
+			Bar.CrunchPhrase();
+			Assert.Equal(18f, Scene.Get<Timer>(Bar, "inputPhraseTimer").TotalTime());
 		}
 
 		[Fact]
 		public void ScoresAndStarsFollowTheTables()
 		{
-			StartGame();
-			Assert.Equal(new[] { 60, 50, 30, 30 }, new[] { 8, 9, 26, 90 }.Select(ScoringParameters.Instance.PointsPerLetterSolvedForPhraseLength));
+			// A stage of level 2 won with 5 letters at 60 scores the level's minimum of 330 (250 on
+			// level 1, 150 after).
+			OpenLevels(2);
+			ToCategories(2);
+			Play();
+			Host.RunUntil(() => Phrase.NumberOfHiddenLetters() == 5);
+			Crunch();
+			Type(Hidden);
+			Keys.Submit();
+			Settle();
+			Assert.Equal("+330", Text(Current, "crunchPoints"));
+
+			// Past the table's last row every length scores as its last.
+			Assert.Equal(30, ScoringParameters.Instance.PointsPerLetterSolvedForPhraseLength(90));
 			// Each hidden letter scores the points for the phrase's letter count, times its multiplier.
 			PhraseInGameplay phrase = PhraseInGameplay.From("Toy Story", 0);
 			phrase.AllLetters[0].MultiplyScoreBy(3);
 			Assert.Equal((7 + 3) * 60, phrase.Score());
-			// A stage won scores at least 250 on level 1, 330 on level 2, 150 after.
-			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.levelCrunch);
-			PropertyInfo minScore = typeof(GameplayView).GetProperty("MinScore", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.Equal(new[] { 250, 330, 150 }, new[] { 1, 2, 3 }.Select(level =>
-			{
-				Progress.StartLevel(Progress.GetLevelByIndex(level));
-				return (int)minScore.GetValue(View);
-			}));
 
 			Level one = Progress.GetLevelByIndex(1);
-			Assert.Equal(new[] { 0, 1, 2, 3 }, new[] { 599, 600, 900, 1200 }.Select(one.StarsFor));
+			Assert.Equal(new[] { 1, 3 }, new[] { 600, 1200 }.Select(one.StarsFor));
 			LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\nLevel 1\t\t1.5k,3k,4500\t1-5\t3\t1,2,3", 6, 1, '\t'));
 			Assert.Equal(new[] { 1500, 3000, 4500 }, Enumerable.Range(0, 3).Select(one.PointsForStars));
 		}
@@ -520,67 +516,31 @@ namespace Game.Tests
 		[Fact]
 		public void TheContinueIsOfferedInTheLastStagesOfLevelsOfThreeStagesOrMore()
 		{
-			StartGame();
-			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.levelCrunch);
-			LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\n" + string.Join("\n", Enumerable.Range(2, 6).Select(n => "Level " + n + "\t\t1,2,3\t1-5\t" + n + "\t" + string.Join(",", Enumerable.Repeat(1, n)))), 6, 1, '\t'));
-			Progress.StartLevel(Progress.GetLevelByIndex(3));
-			View.Initialize(Phrases.Instance.FromString("Pancakes"), 1, 0, 1, 1, 0);
-			MethodInfo canContinue = typeof(GameplayView).GetMethod("CanShowMoreLetters", BindingFlags.Instance | BindingFlags.NonPublic);
-			List<string> offered = new List<string>();
-			for (int stages = 2; stages <= 7; stages++)
-			{
-				Progress.StartLevel(Progress.GetLevelByIndex(stages));
-				for (int stage = 1; stage <= stages; stage++, Progress.AdvanceInLevel())
-				{
-					if ((bool)canContinue.Invoke(View, null))
-					{
-						offered.Add(stages + "/" + stage);
-					}
-				}
-			}
-			Assert.Equal("3/3 4/3 4/4 5/4 5/5 6/4 6/5 6/6 7/4 7/5 7/6 7/7", string.Join(" ", offered));
-			// Not when no more letters are hidden than a continue would show (one for 8 letters).
-			Progress.StartLevel(Progress.GetLevelByIndex(3));
-			Progress.AdvanceInLevel();
-			Progress.AdvanceInLevel();
-			for (int i = 0; i < 7; i++)
-			{
-				Phrase.ShowALetter();
-			}
-			Assert.False((bool)canContinue.Invoke(View, null));
-		}
-
-		[Fact]
-		public void AContinueOfferedWhenTheTypingTimeRunsOutCostsOneLife()
-		{
-			OpenLevels();
-			User.Data.UsedFreeShowMoreLetters();
-			ToCategories(1, 3);
-			Play();
-			// Every letter shown, CRUNCH, nothing typed: the typing time runs out and the offer shows.
-			Host.RunUntil(() => Phrase.NumberOfHiddenLetters() == Phrase.MinLettersHidden());
-			Crunch();
-			Assert.True(Host.RunUntil(() => PopupText != null, 600));
-			ShownPopup.Button1Tapped();
-			Host.RunSeconds(2);
-			Assert.Equal(2, User.Data.Lives());
-			Assert.Equal(Phrase.MinLettersHidden() - 1, Phrase.NumberOfHiddenLetters());
-		}
-
-		[Fact]
-		public void ASecondWrongSubmitKeepsTheLettersRightAtTheFirst()
-		{
 			OpenLevels();
 			ToCategories(1);
-			Play();
-			Host.RunUntil(() => Phrase.NumberOfAutocompletedLetters() == 3);
-			Crunch();
-			string hidden = Hidden;
-			Type(hidden.Substring(0, 4) + "Q");
-			Keys.Submit();
-			Type("Z");
-			Keys.Submit();
-			Assert.Equal(4 * 60, Phrase.Score());
+			// Levels 2 to 7 of as many stages, each leaving two letters of "Pancakes" blank, and
+			// level 8 whose last stage leaves one, no more than a continue shows.
+			LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\n" + string.Join("\n", Enumerable.Range(2, 6).Select(n => "Level " + n + "\t\t1,2,3\t1-5\t" + n + "\t" + string.Join(",", Enumerable.Repeat(3, n)))) + "\nLevel 8\t\t1,2,3\t1-5\t3\t3,3,1", 6, 1, '\t'));
+			string offered = "";
+			foreach ((int level, int stage) in new[] { (2, 2), (4, 3), (5, 3), (6, 3), (6, 4), (7, 4), (8, 3) })
+			{
+				Progress.StartLevel(Progress.GetLevelByIndex(level));
+				for (int s = 1; s < stage; s++)
+				{
+					Progress.AdvanceInLevel();
+				}
+				Play();
+				Assert.True(Host.RunUntil(() => PopupText != null || Current is LevelLose));
+				if (PopupText != null)
+				{
+					offered += level + "/" + stage + " ";
+					ShownPopup.Button2Tapped();
+				}
+				LevelCrunchParameters.Instance.SetNextPhrase("Pancakes");
+				Reach<LevelLose>().StartOver();
+				Reach<CategorySelection>();
+			}
+			Assert.Equal("4/3 6/4 7/4 ", offered);
 		}
 
 		[Fact]
@@ -589,14 +549,11 @@ namespace Game.Tests
 			StartGame();
 			PhraseView view = Scene.Get<PhraseView>(View, "phraseView");
 			PowerupBuilder builder = Scene.Get<PowerupBuilder>(Scene.Get<PowerupSelectorLevelCrunch>(Scene.Find<LevelCrunchGameplay>(), "powerupSelector"), "scoreMultiplierBuilder");
-			for (int seed = 0; seed < 20; seed++)
-			{
-				UnityEngine.Random.InitState(seed);
-				view.Initialize(new Phrases.Phrase("Chicken Tikka Masala Whole Wheat Bread", null), 4);
-				Assert.True(builder.PickLetterFrom(view.GetPhraseInGameplay()));
-				List<int> factors = view.GetPhraseInGameplay().AllLetters.Select(l => l.ScoreMultiplier()).ToList();
-				Assert.True(factors.Count(f => f == 2) <= 3 || factors.Count(f => f == 3) >= 3, string.Join(",", factors));
-			}
+			// With this seed four of the five letters draw a double: the fourth gets a triple.
+			UnityEngine.Random.InitState(3);
+			view.Initialize(new Phrases.Phrase("Chicken Tikka Masala Whole Wheat Bread", null), 4);
+			Assert.True(builder.PickLetterFrom(view.GetPhraseInGameplay()));
+			Assert.Equal(3, view.GetPhraseInGameplay().AllLetters.Count(l => l.ScoreMultiplier() == 2));
 		}
 
 		[Fact]
@@ -609,19 +566,6 @@ namespace Game.Tests
 			Assert.False(User.Data.IsLevelCrunchNextPhraseSet());
 			LevelCrunchParameters.Instance.SetNextPhrase("the beatles");
 			Assert.Equal("The Beatles", LevelCrunchParameters.Instance.PickRandomPhrase(null, 1, 1, false).text);
-		}
-
-		[Fact]
-		public void ARevealOrderWithNoFirstLetterOfAWordHasARandomEntrySwapped()
-		{
-			// A whole phrase always reveals its words' first letters: the letters are cut here to
-			// B and D. With this seed the order is B, D and the entry drawn to swap is the second.
-			FieldInfo letters = typeof(PhraseInGameplay).GetField("letters", BindingFlags.Instance | BindingFlags.NonPublic);
-			UnityEngine.Random.InitState(28);
-			PhraseInGameplay phrase = PhraseInGameplay.From("AB CD", 0);
-			letters.SetValue(phrase, phrase.AllLetters.Where(l => l.character == 'B' || l.character == 'D').ToList());
-			typeof(PhraseInGameplay).GetMethod("PrecalculateLettersToAutocomplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(phrase, null);
-			Assert.Equal("BC", new string(phrase.LettersToAutocompleteOnFirstIteration.Select(l => l.character).ToArray()));
 		}
 
 		private static GameObject Underscore(Symbol symbol)

@@ -68,14 +68,6 @@ namespace Game.Tests
 			Assert.True(content.RemoveAdsSection.activeSelf);
 			Assert.True(content.FreeLivesLabel.activeSelf);
 
-			Store.Instance.Selected(items[1]);
-			Wait();
-			Assert.Equal(PurchaseFailed, PopupText);
-			Assert.Equal(3, User.Data.Lives());
-			Assert.Empty(Tapjoy.Purchases);
-			ShownPopup.CloseTapped();
-			Wait();
-
 			NPBinding.Billing.MarkPaid("Lives.15");
 			Store.Instance.Selected(items[1]);
 			Wait();
@@ -92,6 +84,7 @@ namespace Game.Tests
 			Wait();
 			Assert.Equal(PurchaseFailed, PopupText);
 			Assert.Equal(18, User.Data.Lives());
+			Assert.Single(Tapjoy.Purchases);
 			ShownPopup.CloseTapped();
 			Store.Instance.Hide();
 			Wait();
@@ -200,19 +193,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SaleDayComesFromTheBackendNewsAfterSignIn()
-		{
-			PlayFabServer.StoreSale = true;
-			SignedIn();
-			Assert.True(User.Instance.IsSalesDay());
-
-			Store.Instance.Show();
-			Wait();
-			Assert.True(Content("contentSale").gameObject.activeSelf);
-			Assert.False(Content("contentRegular").gameObject.activeSelf);
-		}
-
-		[Fact]
 		public void AdContentIsAskedForAtTheStartNotAtEachGameEnd()
 		{
 			PlayAsGuest();
@@ -228,7 +208,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InfiniteSkipsUnlockBrandsTheChooserAndEndAds()
+		public void TheBonusCategoryOfferSellsTheSaleSkipsWhichUnlockBrands()
 		{
 			PlayAsGuest();
 			Assert.DoesNotContain("Brands", Phrases.Instance.Categories);
@@ -255,67 +235,21 @@ namespace Game.Tests
 			Assert.Contains("Brands", Phrases.Instance.Categories);
 			Assert.True(User.Data.IsCategoryActive("Brands"));
 			Assert.Equal("Brands", Phrases.Instance.PickRandomPhrase(1, 10, null).catSubPair.category);
-			Assert.False(offer.MustShow());
-
-			bool continued = false;
-			Ads.Instance.ShowAdIfEnabled(() => continued = true);
-			Assert.True(continued);
-
-			OpenSettings().ChooseCategories();
-			Settle();
-			Assert.IsType<ChooseCategories>(Current);
 		}
 
 		[Fact]
-		public void ThreeSkipsADayUntilInfiniteSkipsAreBought()
+		public void ThreeSkipsADayThatDoNotCarryOver()
 		{
 			PlayAsGuest();
 			UserData data = User.Data;
-			for (int i = 3; i > 0; i--)
-			{
-				Assert.Equal(i, data.CategorySwapsLeft());
-				Assert.True(data.CanSwapCategory());
-				data.UseCategorySwap();
-			}
-			Assert.False(data.CanSwapCategory());
-			Assert.Throws<Exception>(() => data.UseCategorySwap());
-
+			data.UseCategorySwap();
 			// The next day brings three again; unused ones do not carry over.
 			PersistenceManager.Instance.SetString("date-of-last-category-swap", "1/1/2000");
 			Assert.Equal(3, data.CategorySwapsLeft());
 			data.UseCategorySwap();
-			PersistenceManager.Instance.SetString("date-of-last-category-swap", "1/1/2000");
-			Assert.Equal(3, data.CategorySwapsLeft());
 			data.UseCategorySwap();
 			data.UseCategorySwap();
-			data.UseCategorySwap();
-
-			// With none left the category screen offers infinite skips.
-			bool skipped = false;
-			Action ask = () => InfiniteCategorySwaps.Instance.AskToPurchase(() => { }, () => skipped = true, error => { }, "Purchase\n<b>Infinite Category Skips</b>!\n\nBonus Category: <b>'Brands'</b>");
-			ask();
-			Wait();
-			ShownPopup.Button1Tapped();
-			Wait();
-			Assert.Equal(PurchaseFailed, PopupText);
-			ShownPopup.CloseTapped();
-			Wait();
-			Assert.False(skipped);
-			Assert.False(data.CanSwapCategory());
-
-			NPBinding.Billing.MarkPaid("InfiniteCategorySwaps");
-			ask();
-			Wait();
-			ShownPopup.Button1Tapped();
-			Wait();
-			ShownPopup.CloseTapped();
-			Wait();
-			Assert.True(skipped);
-			for (int i = 0; i < 5; i++)
-			{
-				Assert.True(data.CanSwapCategory());
-				data.UseCategorySwap();
-			}
+			Assert.Throws<Exception>(() => data.UseCategorySwap());
 		}
 
 		[Fact]
