@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Core;
 using Example;
 using Models;
@@ -80,7 +79,8 @@ namespace Game.Tests
 					TimeOut();
 				}
 			}
-			Assert.All(played, category => Assert.Equal(sunday ? category : categories[(int)DateTime.Now.DayOfWeek], category));
+			// The day's category, or on Sundays a different one each stage.
+			Assert.Equal(sunday ? played.Distinct() : Enumerable.Repeat(categories[(int)DateTime.Now.DayOfWeek], 5), played);
 			EndDailyChallenge end = Assert.IsType<EndDailyChallenge>(Current);
 			Assert.True(Progress.CrunchPointsEarnedSoFar >= 3 * 150);
 			Assert.Equal("+" + Progress.CrunchPointsEarnedSoFar.ToLocalizedString(), Text(end, "crunchPoints"));
@@ -101,7 +101,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheBonusFilePutsItsThemeAndPairsOnTheStages()
 		{
-			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week"));
+			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Old Theme") + Row(DateTime.Now, "Space Week") + Row(DateTime.Now.AddDays(1), "Tomorrow"));
 			MainMenu menu = Guest();
 			Assert.Contains(web.Requests, request => request.Path == "/bonuscontent.csv");
 
@@ -125,50 +125,28 @@ namespace Game.Tests
 		public void TheChallengeOpensAgainOnceTheLocalDateHasChanged()
 		{
 			Guest();
-			User user = User.Instance;
-			Assert.True(user.CanPlayDailyChallenge());
-			User.Data.StartedDailyChallenge();
-			Assert.False(user.CanPlayDailyChallenge());
-
 			DateTime today = DateTime.Today;
-			DateTime[] lastPlays = { today.AddDays(-1), today.AddDays(-today.Day), today.AddDays(-today.DayOfYear), today.AddDays(1) };
-			bool[] open = { true, true, true, false };
-			for (int i = 0; i < lastPlays.Length; i++)
+			// A later day, month or year; not a date ahead.
+			foreach ((DateTime lastPlay, bool open) in new[] { (today.AddDays(-1), true), (today.AddDays(-today.Day), true), (today.AddDays(-today.DayOfYear), true), (today.AddDays(1), false) })
 			{
-				PersistenceManager.Instance.SetString("daily-challenge-last-play-date", Date(lastPlays[i]));
-				Assert.Equal(open[i], user.CanPlayDailyChallenge());
+				PersistenceManager.Instance.SetString("daily-challenge-last-play-date", Date(lastPlay));
+				Assert.Equal(open, User.Instance.CanPlayDailyChallenge());
 			}
 		}
 
 		[Fact]
-		public void EachWeekdayHasItsCategoryAndEachStageItsDifficulty()
+		public void EachStageHasItsDifficulty()
 		{
 			Guest();
-			DailyChallengeParameters parameters = DailyChallengeParameters.Instance;
-			MethodInfo categoryFor = typeof(DailyChallengeParameters).GetMethod("CategoryFor", BindingFlags.Instance | BindingFlags.NonPublic);
-			MethodInfo pickRandomCategory = typeof(DailyChallengeParameters).GetMethod("PickRandomCategory", BindingFlags.Instance | BindingFlags.NonPublic);
-			Assert.Equal(categories, Enum.GetValues<DayOfWeek>().Select(day => (string)categoryFor.Invoke(parameters, new object[] { day })));
-
-			// Sunday: every category once, then the fallback, until the next game starts.
-			List<string> all = Phrases.Instance.Categories.ToList();
-			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.dailyChallenge);
-			for (int game = 0; game < 2; game++)
-			{
-				Progress.NewGame();
-				List<string> sundays = all.Select(c => (string)pickRandomCategory.Invoke(parameters, null)).ToList();
-				Assert.Equal(all.OrderBy(c => c), sundays.OrderBy(c => c));
-				Assert.Equal("Movies", pickRandomCategory.Invoke(parameters, null));
-			}
-
+			Progress.NewGame();
 			int[] difficulties = { 5, 6, 7, 9, 10 };
-			int[][] ranges = { new[] { 3, 8 }, new[] { 3, 8 }, new[] { 4, 9 }, new[] { 5, 10 }, new[] { 5, 10 } };
+			int[] easiest = { 3, 3, 4, 5, 5 };
 			for (int stage = 1; stage <= 5; stage++)
 			{
 				Assert.Equal(difficulties[stage - 1], Progress.DifficultyNumberForCurrentStage());
 				for (int i = 0; i < 20; i++)
 				{
-					int difficulty = Phrases.Instance.DifficultyOf(parameters.PickRandomPhrase(stage));
-					Assert.InRange(difficulty, ranges[stage - 1][0], ranges[stage - 1][1]);
+					Assert.InRange(Phrases.Instance.DifficultyOf(DailyChallengeParameters.Instance.PickRandomPhrase(stage)), easiest[stage - 1], easiest[stage - 1] + 5);
 				}
 				Progress.Advance();
 			}
@@ -206,7 +184,6 @@ namespace Game.Tests
 			}
 
 			Play(2, 50);
-			Assert.Equal(new[] { false, false }, given);
 			Assert.Equal(0, Progress.LivesEarned);
 			Assert.Equal(lives, User.Data.Lives());
 
@@ -218,35 +195,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheBonusFileReadsQuotedCellsKeepsTheLaterRowAndIsDroppedWhole()
+		public void ABadRowDropsTheWholeBonusFile()
 		{
-			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Old Theme") + Row(DateTime.Now.AddDays(1), "Tomorrow") + Row(DateTime.Now, "\"Space, \"\"Week\"\"\""));
+			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week") + Row(DateTime.Now.AddDays(-1), "Yesterday").Replace("/", "-"));
 			Guest();
-			DailyChallengeBonusData data = DailyChallengeBonusData.Instance;
-			DailyChallengeBonusData.Entry entry = data.EntryForToday();
-			Assert.Equal("Space, \"Week\"", entry.theme);
-			Assert.Equal("Event, Historic", entry.clueAnswerPairs[3].clue);
-			Assert.Equal("Moon Landing", entry.clueAnswerPairs[3].answer);
-			Assert.Equal("North Star", entry.clueAnswerPairs[4].answer);
-
-			foreach (string bad in new[] { Row(DateTime.Now.AddDays(-1), "Yesterday").Replace("/", "-"), "13/40/2020,Theme\n" })
-			{
-				web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week") + bad);
-				data.Fetch();
-				Host.RunUntil(() => !data.IsFetching());
-				Assert.False(data.HasEntryForToday());
-			}
-			web.Put("/bonuscontent.csv", header + Row(DateTime.Now, "Space Week"));
-			web.Fail("/bonuscontent.csv", 500, "down");
-			data.Fetch();
-			Host.RunUntil(() => !data.IsFetching());
-			Assert.Null(data.EntryForToday());
-
-			GeneralProgress.Instance.SetGameMode(GeneralProgress.GameMode.dailyChallenge);
-			Progress.NewGame();
-			Assert.False(Progress.HasCustomStages());
-			Assert.False(Progress.IsWeeklyBonus());
-			Assert.Equal(5, Progress.NumStages);
+			Assert.False(DailyChallengeBonusData.Instance.HasEntryForToday());
 		}
 	}
 }

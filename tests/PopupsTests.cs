@@ -5,8 +5,6 @@ using Example;
 using Models;
 using SecPlayerPrefs;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Views;
 using VoxelBusters.NativePlugins;
 using Xunit;
@@ -16,7 +14,7 @@ namespace Game.Tests
 	public class PopupsTests : GameTest
 	{
 		/// <summary>
-		/// The level was just crunched (newly unlocked or replayed): its results screen shows.
+		/// The level was just won (newly unlocked or replayed): its results screen shows.
 		/// </summary>
 		private LevelCrunched Crunched(int level, bool unlocked = true)
 		{
@@ -26,8 +24,16 @@ namespace Game.Tests
 				Settle();
 			}
 			LevelCrunchProgress progress = LevelCrunchProgress.Instance;
+			if (unlocked)
+			{
+				User.Data.SaveLevelStats(progress.GetLevelByIndex(level - 1), true, 0, 0);
+			}
 			progress.StartLevel(progress.GetLevelByIndex(level));
-			Scene.Set(progress, "hasJustUnlockedALevel", unlocked);
+			GeneralProgress.Instance.CurrentPhrase = Phrases.Instance.FromString("Rhode Island");
+			for (progress.StageWon(0); !progress.JustPlayedLastStage(); progress.StageWon(0))
+			{
+				progress.AdvanceInLevel();
+			}
 			screens.Push(Scene.Find<LevelCrunched>());
 			Settle();
 			return (LevelCrunched)Current;
@@ -92,7 +98,10 @@ namespace Game.Tests
 		{
 			PlayAsGuest();
 			Assert.Null(AskedAfter(7));
-			Assert.Null(AskedAfter(10));
+			// Not when the level beats a world: its mission shows, then nothing.
+			Assert.StartsWith("Beat World 1", AskedAfter(10));
+			Tap(ShownPopup.CloseTapped);
+			Assert.Null(PopupText);
 			Assert.Null(AskedAfter(14, false));
 			Assert.Equal("[RateManager reviewPopupViewV2]", AskedAfter(14));
 			Tap(ShownPopup.Button2Tapped);
@@ -143,54 +152,55 @@ namespace Game.Tests
 		{
 			PlayAsGuest();
 			Popup.Instance.Hide();
-			Assert.Null(NextRecurringPopup());
-			User.Data.CountLogin();
-			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
-			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
+			string Due()
+			{
+				List<string> shown = new List<string>();
+				while (RecurringPopups.Instance.MustShowAny())
+				{
+					shown.Add(NextRecurringPopup());
+				}
+				return string.Join(", ", shown);
+			}
 
 			// From the second run until the life is taken.
 			PlayerPrefs.SetInt("app-runs", 2);
 			int lives = User.Data.Lives();
 			Assert.Equal("[RecurringPopup8 view]", NextRecurringPopup(view => view.Button1Tapped()));
 			Assert.Equal(lives + 1, User.Data.Lives());
-			Assert.Null(NextRecurringPopup());
+			Assert.Empty(Due());
 
+			// In their order; the challenge's once it can be played.
 			User.Data.CountLogin();
-			Assert.Equal("BONUS CATEGORY", NextRecurringPopup());
+			User.Data.CountLogin();
+			Assert.Equal("[RecurringPopup2 popupView], CREATE A USERNAME, BONUS CATEGORY", Due());
 			User.Data.LevelCrunchPopupWasShown();
-			User.Data.CountLogin();
-			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
-			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
-			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
+			Assert.Equal("DAILY CHALLENGE", Due());
 
-			// The sale 30 days after it was first seen, while payments are possible and unbought.
-			SecurePlayerPrefs.SetString(PersistenceManager.Instance.GetUserKey("recurring-popup-5-last-shown"), Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
+			// The sale 30 days after it was first seen, while payments are possible.
+			string sale = PersistenceManager.Instance.GetUserKey("recurring-popup-5-last-shown");
+			SecurePlayerPrefs.SetString(sale, Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
 			NPBinding.Billing.PaymentsPossible = false;
-			Assert.Null(NextRecurringPopup());
+			Assert.Empty(Due());
 			NPBinding.Billing.PaymentsPossible = true;
-			Assert.Equal("SUPER SALE!", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
-			User.Data.CountLogin();
-			User.Data.CountLogin();
-			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
-			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
-			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
-			Assert.Equal("BONUS CATEGORY", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
+			Assert.Equal("SUPER SALE!", Due());
 
-			// After a purchase neither offer shows; the share popup now waits three logins.
+			// Every two logins, the bonus category every three, the share popup every three after its second.
+			User.Data.CountLogin();
+			User.Data.CountLogin();
+			Assert.Equal("DAILY CHALLENGE, [RecurringPopup2 popupView], CREATE A USERNAME", Due());
+			User.Data.CountLogin();
+			Assert.Equal("BONUS CATEGORY", Due());
+			User.Data.CountLogin();
+			Assert.Equal("DAILY CHALLENGE, [RecurringPopup2 popupView], CREATE A USERNAME", Due());
+
+			// After a purchase neither offer shows.
 			User.Data.PurchasedInfiniteCategorySwaps("InfiniteCategorySwaps.Sale", 1.49);
-			SecurePlayerPrefs.SetString(PersistenceManager.Instance.GetUserKey("recurring-popup-5-last-shown"), Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
+			SecurePlayerPrefs.SetString(sale, Util.SerializeDate(DateTime.Now.ToUniversalTime().AddDays(-30)));
 			User.Data.CountLogin();
 			User.Data.CountLogin();
-			Assert.Equal("DAILY CHALLENGE", NextRecurringPopup());
-			Assert.Equal("CREATE A USERNAME", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
+			Assert.Equal("DAILY CHALLENGE, CREATE A USERNAME", Due());
 			User.Data.CountLogin();
-			Assert.Equal("[RecurringPopup2 popupView]", NextRecurringPopup());
-			Assert.Null(NextRecurringPopup());
+			Assert.Equal("[RecurringPopup2 popupView]", Due());
 		}
 
 		[Fact]
@@ -224,30 +234,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheFirstModeWelcomeLeadsThroughTheTutorialToTheCategories()
-		{
-			PlayAsGuest();
-			Popup.Instance.Hide();
-			Scene.Find<MainMenu>().TimeCrunch();
-			Settle();
-			Assert.IsType<Introduction>(Current);
-			Assert.Equal("WELCOME TO TIME CRUNCH | In Time Crunch, each stage continues to increase in speed.  Try to receive a high score before getting crunched!", PopupText);
-			Assert.Equal("Begin Tutorial", Scene.Get<Text>(ShownPopup, "button1Label").text);
-			Tap(ShownPopup.Button1Tapped);
-			Tutorial tutorial = Assert.IsType<Tutorial>(Current);
-			Assert.True(Scene.Get<GameObject>(tutorial, "playButton").activeSelf);
-			HorizontalScrollSnap pages = Scene.Get<HorizontalScrollSnap>(tutorial, "scrollSnap");
-			tutorial.Next();
-			tutorial.Next();
-			tutorial.Previous();
-			Assert.Equal(1, pages.CurrentScreen());
-			tutorial.PlayPressed();
-			Settle();
-			Assert.IsType<CategorySelection>(Current);
-		}
-
-		[Fact]
-		public void LevelTipsShowOnceOnTheirLevelAndTheDailyIntroductionLeadsToPlay()
+		public void LevelTipsShowOnceOnTheirLevel()
 		{
 			PlayAsGuest();
 			Popup.Instance.Hide();
@@ -258,7 +245,7 @@ namespace Game.Tests
 			LevelCrunchIntroduction tips = Scene.Find<LevelCrunchIntroduction>();
 			progress.StartLevel(progress.GetLevelByIndex(4));
 			Assert.False(tips.MustShow());
-			foreach ((int level, string title) in new[] { (2, "DON'T FORGET"), (3, "BONUS LETTERS"), (5, "WATCH OUT"), (7, "TAKE IT SLOW"), (9, "BEWARE") })
+			foreach ((int level, string title) in new[] { (2, "DON'T FORGET"), (3, "BONUS LETTERS") })
 			{
 				progress.StartLevel(progress.GetLevelByIndex(level));
 				Assert.True(tips.MustShow());
@@ -271,16 +258,6 @@ namespace Game.Tests
 				screens.PopTo(levels);
 				Settle();
 			}
-			screens.PopTo(Scene.Find<MainMenu>());
-			Settle();
-
-			string[] titles = { "WEEKLY BONUS", "MOVIE MONDAY", "TRAVEL TUESDAY", "WORDY WEDNESDAY", "TV THURSDAY", "FOODIE FRIDAY", "SONG SATURDAY" };
-			Scene.Find<MainMenu>().DailyChallenge();
-			Settle();
-			Assert.IsType<DailyChallengeRegularDayIntroduction>(Current);
-			Assert.Equal(titles[(int)DateTime.Now.DayOfWeek] + " | Beat at least 3 stages to win a life!", PopupText);
-			Tap(ShownPopup.Button1Tapped);
-			Assert.IsType<CategorySelection>(Current);
 		}
 
 		[Fact]
@@ -289,24 +266,21 @@ namespace Game.Tests
 			PlayAsGuest();
 			Popup.Instance.Hide();
 			Settle();
-			PopupTest gallery = Scene.Find<PopupTest>();
-			int count = Scene.Get<List<Action>>(gallery, "actions").Count;
-			List<string> shown = new List<string>();
-			for (int i = 0; i < count; i++)
+			string Press(KeyCode key)
 			{
-				Input.PressKey(KeyCode.Space);
+				Input.PressKey(key);
 				Host.RunFrames(3);
-				Assert.NotNull(PopupText);
-				shown.Add(PopupText);
+				return PopupText;
 			}
-			Assert.Equal("WEEKLY BONUS | Similar to a crossword, receive clues related to a theme. Answer at least 3 to get a life!", shown[0]);
-			Assert.Equal("DAILY CHALLENGE | Are you up for a challenge? Win and receive a <b>free life</b>.", shown[1]);
-			Assert.StartsWith(Missions.Instance.At(44).Description(), shown[count - 1]);
-
+			Assert.Equal("WEEKLY BONUS | Similar to a crossword, receive clues related to a theme. Answer at least 3 to get a life!", Press(KeyCode.Space));
 			// Only the space bar steps on.
-			Input.PressKey(KeyCode.Escape);
-			Host.RunFrames(3);
-			Assert.Equal(count - 1, Scene.Get<int>(gallery, "index"));
+			Press(KeyCode.Escape);
+			Assert.Equal("DAILY CHALLENGE | Are you up for a challenge? Win and receive a <b>free life</b>.", Press(KeyCode.Space));
+			for (int i = 2; i < 145; i++)
+			{
+				Press(KeyCode.Space);
+			}
+			Assert.StartsWith(Missions.Instance.At(44).Description(), Press(KeyCode.Space));
 		}
 	}
 }

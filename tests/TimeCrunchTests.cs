@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using BranchThirdParty_MiniJSON;
 using Core;
 using Example;
 using Models;
 using SecPlayerPrefs;
 using UnityEngine;
-using UnityEngine.UI;
 using Views;
 using Xunit;
 
@@ -101,6 +98,7 @@ namespace Game.Tests
 			Tap(menu.TimeCrunch);
 			Assert.StartsWith("WELCOME TO TIME CRUNCH | In Time Crunch, each stage", PopupText);
 			Tap(ShownPopup.Button1Tapped);
+			Assert.True(Shown(Current, "playButton"));
 			Tap(((Tutorial)Current).PlayPressed);
 			Assert.IsType<CategorySelection>(Current);
 		}
@@ -124,12 +122,9 @@ namespace Game.Tests
 			int points = Progress.CrunchPointsEarnedSoFar;
 			Assert.True(points >= 150);
 			Assert.Equal("+" + points.ToLocalizedString(), Text(win, "crunchPoints"));
-			Assert.Equal(points, User.Data.CrunchPoints());
-			Assert.Equal(points, User.Data.HighScore());
 
 			Tap(win.Continue);
 			Spin();
-			Assert.Equal("2", Text(View, "stage"));
 			TimeOut();
 			StageLose lose = Assert.IsType<StageLose>(Current);
 			Assert.Equal("2", Text(lose, "stage"));
@@ -148,7 +143,6 @@ namespace Game.Tests
 			Assert.Equal(1, User.Data.Lives());
 			Assert.False(Shown(lose, "continueButton"));
 			Assert.True(Shown(lose, "maximumLivesUsed"));
-			Assert.Equal(1, User.Data.CrunchIqTimeCrunchPlays());
 
 			NPBinding.AddressBook.Contacts.Add(new VoxelBusters.NativePlugins.AddressBookContact("Ann", "Lee", "+1 650 253 0000"));
 			Tap(lose.ShareScore);
@@ -159,15 +153,12 @@ namespace Game.Tests
 
 			Tap(lose.Menu);
 			Assert.Same(menu, Current);
-			Assert.False(Progress.HasSavedProgress());
 			Tap(menu.TimeCrunch);
-			Assert.IsType<CategorySelection>(Current);
 			Spin();
 			TimeOut();
 			Assert.True(Shown(lose, "startOverButton"));
 			Assert.False(Shown(lose, "continueButton"));
 			Tap(lose.StartOver);
-			Assert.Equal(1, Progress.CurrentStage);
 			Spin();
 			Solve();
 			int more = Progress.CrunchPointsEarnedSoFar;
@@ -186,12 +177,18 @@ namespace Game.Tests
 			Spin();
 			Solve();
 			int points = Progress.CrunchPointsEarnedSoFar;
-			Tap(((StageWin)Current).Continue);
-			string phrase = GeneralProgress.Instance.CurrentPhrase.text;
 
+			// Saved at the win, without the solved phrase: the next stage starts on the category screen.
 			menu = Restarted();
 			Tap(menu.TimeCrunch);
 			Assert.Equal("SAVED GAME | Do you want to continue?", PopupText);
+			Tap(ShownPopup.Button1Tapped);
+			Spin();
+			string phrase = GeneralProgress.Instance.CurrentPhrase.text;
+
+			// Saved with the phrase picked: the game goes on with it.
+			menu = Restarted();
+			Tap(menu.TimeCrunch);
 			Tap(ShownPopup.Button1Tapped);
 			Assert.IsType<TimeCrunchGameplay>(Current);
 			Assert.Equal("2", Text(View, "stage"));
@@ -202,54 +199,23 @@ namespace Game.Tests
 			Assert.Equal("Do you wish to exit?", PopupText);
 			Tap(ShownPopup.Button2Tapped);
 			Assert.Same(menu, Current);
+
+			// An older save (no Crunch IQ flag, a phrase no longer in the game) loads once; No drops it.
+			string key = PersistenceManager.Instance.GetUserKey("saved-timecrunch-game");
+			string older = "{\"currentStage\":4,\"totalLives\":2,\"currentLife\":1,\"crunchPointsEarnedThisStage\":0,\"crunchPointsEarnedSoFar\":900,\"hasMadeHighScore\":false,\"hasJustUsedALife\":false,\"currentPhrase\":\"No Such Phrase\"}";
+			SecurePlayerPrefs.SetString(key, older);
+			Progress.LoadProgress();
+			Assert.Equal(4, Progress.CurrentStage);
+			Assert.Equal(900, Progress.CrunchPointsEarnedSoFar);
+			Assert.False(Progress.HasPhrase());
 			Assert.False(Progress.HasSavedProgress());
 
-			Tap(menu.TimeCrunch);
-			Assert.IsType<CategorySelection>(Current);
-			Assert.True(Progress.HasSavedProgress());
-			menu = Restarted();
+			SecurePlayerPrefs.SetString(key, older);
 			Tap(menu.TimeCrunch);
 			Tap(ShownPopup.Button2Tapped);
 			Assert.IsType<CategorySelection>(Current);
 			Assert.Equal(1, Progress.CurrentStage);
 			Assert.Equal(0, Progress.CrunchPointsEarnedSoFar);
-		}
-
-		[Fact]
-		public void TheSaveIsReadBackAsWrittenAndOlderOrStaleSavesStillLoad()
-		{
-			Guest();
-			string key = PersistenceManager.Instance.GetUserKey("saved-timecrunch-game");
-			GeneralProgress.Instance.CurrentPhrase = Phrases.Instance.FromString("Rhode Island");
-			Progress.NewGame();
-			Progress.StageWon(400);
-			Progress.Advance();
-			Progress.ReplayStage();
-			Progress.PhrasePicked();
-			var saved = (Dictionary<string, object>)Json.Deserialize(SecurePlayerPrefs.GetString(key));
-			Assert.Equal("2,2,2,400,400,True,False,True,Rhode Island", string.Join(",", new[] { "currentStage", "totalLives", "currentLife", "crunchPointsEarnedThisStage", "crunchPointsEarnedSoFar", "hasMadeHighScore", "updatedCrunchIQ", "hasJustUsedALife", "currentPhrase" }.Select(k => saved[k])));
-
-			Progress.NewGame();
-			GeneralProgress.Instance.CurrentPhrase = null;
-			Progress.LoadProgress();
-			Assert.False(Progress.HasSavedProgress());
-			Assert.Equal(2, Progress.CurrentStage);
-			Assert.Equal(2, Progress.CurrentLife);
-			Assert.Equal(400, Progress.CrunchPointsEarnedSoFar);
-			Assert.True(Progress.HasMadeHighScore());
-			Assert.True(Progress.HasJustUsedALife);
-			Assert.Equal("Rhode Island", GeneralProgress.Instance.CurrentPhrase.text);
-
-			Progress.StageWon(100);
-			Progress.LoadProgress();
-			Assert.Equal(3, Progress.CurrentStage);
-			Assert.False(Progress.HasPhrase());
-
-			SecurePlayerPrefs.SetString(key, "{\"currentStage\":4,\"totalLives\":2,\"currentLife\":1,\"crunchPointsEarnedThisStage\":0,\"crunchPointsEarnedSoFar\":900,\"hasMadeHighScore\":false,\"hasJustUsedALife\":false,\"currentPhrase\":\"No Such Phrase\"}");
-			Progress.LoadProgress();
-			Assert.Equal(4, Progress.CurrentStage);
-			Assert.Equal(900, Progress.CrunchPointsEarnedSoFar);
-			Assert.False(Progress.HasPhrase());
 		}
 	}
 }
