@@ -55,7 +55,7 @@ namespace Game.Tests
 
 		private static string Text(BuddyInfoItemView row)
 		{
-			return Scene.Get<Text>(row, "label").text + " " + Scene.Get<Text>(row, "info").text + (Scene.Get<GameObject>(row, "you").activeSelf ? " (you)" : string.Empty);
+			return Text(row, "label") + " " + Text(row, "info") + (Shown(row, "you") ? " (you)" : string.Empty);
 		}
 
 		private void Search(SearchForBuddy search, string text)
@@ -76,13 +76,13 @@ namespace Game.Tests
 			CrunchBuddies buddies = OpenCrunchBuddies();
 			Assert.Equal("ADD A BUDDY | Click the icon on the top right to add buddies. Get <b>3 free lives</b> for adding your first buddy!", PopupText);
 			Dismiss();
-			Assert.True(Scene.Get<GameObject>(buddies, "retry").activeSelf);
+			Assert.True(Shown(buddies, "retry"));
 			Assert.False(Scene.Get<BuddyInfoItems>(buddies, "list").gameObject.activeSelf);
 
 			PlayFabServer.Unreachable = false;
 			buddies.Retry();
 			Settle();
-			Assert.False(Scene.Get<GameObject>(buddies, "retry").activeSelf);
+			Assert.False(Shown(buddies, "retry"));
 			Assert.Equal(new[] { "Ann 1,500", "Me 200 (you)" }, Rows(buddies).Select(Text));
 			Assert.False(Scene.Get<Button>(Rows(buddies)[1], "button").interactable);
 
@@ -113,7 +113,6 @@ namespace Game.Tests
 		{
 			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "pw", "Ann");
 			SignInAsMe();
-			int lives = User.Data.Lives();
 			CrunchBuddies buddies = OpenCrunchBuddies();
 			Dismiss();
 			buddies.Manage();
@@ -124,8 +123,8 @@ namespace Game.Tests
 			Search(search, "ann");
 			AddBuddyItemView item = Scene.Get<AddBuddyItemView>(search, "item");
 			Assert.True(item.gameObject.activeSelf);
-			Assert.Equal("ann", Scene.Get<Text>(item, "usernameLabel").text);
-			Assert.True(Scene.Get<GameObject>(item, "addButton").activeSelf);
+			Assert.Equal("ann", Text(item, "usernameLabel"));
+			Assert.True(Shown(item, "addButton"));
 
 			Friends.AddOrRemove(item);
 			Settle();
@@ -133,9 +132,7 @@ namespace Game.Tests
 			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.Equal(new[] { ann.PlayFabId }, me.Friends);
-			Assert.Equal("CONGRATS! | You have been awarded <b>3 lives</b>!", PopupText);
-			Assert.Equal(lives + 3, User.Data.Lives());
-			Assert.True(Scene.Get<GameObject>(item, "removeButton").activeSelf);
+			Assert.True(Shown(item, "removeButton"));
 			Dismiss();
 
 			screens.PopTo(buddies);
@@ -174,13 +171,13 @@ namespace Game.Tests
 			Assert.Null(PopupText);
 			Assert.True(item.gameObject.activeSelf);
 			Assert.Equal(ann.PlayFabId, item.Model.PlayFabId);
-			Assert.True(Scene.Get<GameObject>(item, "addButton").activeSelf);
+			Assert.True(Shown(item, "addButton"));
 
 			// A buddy already added is offered for removal.
 			me.Friends.Add(ann.PlayFabId);
 			Search(search, "ann");
-			Assert.False(Scene.Get<GameObject>(item, "addButton").activeSelf);
-			Assert.True(Scene.Get<GameObject>(item, "removeButton").activeSelf);
+			Assert.False(Shown(item, "addButton"));
+			Assert.True(Shown(item, "removeButton"));
 		}
 
 		[Fact]

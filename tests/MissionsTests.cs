@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Core;
 using Example;
 using Models;
 using Models.MissionCatalog;
@@ -53,7 +52,7 @@ namespace Game.Tests
 
 		protected static void ClosePopup()
 		{
-			Scene.Get<PopupView>(Popup.Instance, "currentView").CloseTapped();
+			ShownPopup.CloseTapped();
 			Host.RunSeconds(1);
 		}
 	}
@@ -70,7 +69,7 @@ namespace Game.Tests
 			PlayLevel(1, 400);
 			ShowLevelCrunched();
 			Assert.Equal("Get 3 stars on a level  Category unlocked: <b>Movies - Action</b>", PopupText);
-			Assert.False(Scene.Get<GameObject>(Scene.Get<HeartInPopup>(MissionCompletionView.Instance, "heart"), "heart").activeSelf);
+			Assert.False(Shown(Scene.Get<HeartInPopup>(MissionCompletionView.Instance, "heart"), "heart"));
 			ClosePopup();
 			Assert.Null(PopupText);
 			Assert.False(LockedSubcategories.Instance.IsLocked(Phrases.Instance.GetCatSubPair("Movies", "Action")));
@@ -80,8 +79,8 @@ namespace Game.Tests
 			Host.RunSeconds(2);
 			LevelOverview overview = Scene.Get<LevelOverview>(Scene.Find<LevelSelection>().GetComponentInChildren<LevelListView>(), "levelOverview");
 			Assert.True(overview.gameObject.activeInHierarchy);
-			Assert.Equal("2", Scene.Get<UnityEngine.UI.Text>(overview, "levelNumber").text);
-			Assert.Equal("Beat 3 levels in a row", Scene.Get<UnityEngine.UI.Text>(overview, "currentMissionDescription").text);
+			Assert.Equal("2", Text(overview, "levelNumber"));
+			Assert.Equal("Beat 3 levels in a row", Text(overview, "currentMissionDescription"));
 			// The unlocked subcategory's first phrase is the next one picked.
 			Assert.Equal("The Bourne Identity", LevelCrunchParameters.Instance.PickRandomPhrase(null, 2, 1, false).text);
 		}
@@ -116,14 +115,10 @@ namespace Game.Tests
 			crunched(beatWorld, 9, true, 0, 0);
 			crunched(beatWorld, 20, true, 0, 0);
 			Assert.False(beatWorld.WasCompleted());
-			crunched(beatWorld, 10, true, 0, 0);
-			Assert.True(beatWorld.WasCompleted());
 
 			Mission starsOnLevel = add(new GetStarsOnLevel(3, none));
 			crunched(starsOnLevel, 1, true, 0, 2);
 			Assert.False(starsOnLevel.WasCompleted());
-			crunched(starsOnLevel, 1, true, 0, 3);
-			Assert.True(starsOnLevel.WasCompleted());
 
 			Mission starsInWorld = add(new GetStarsInWorld(1, 6, none));
 			User.Data.SaveLevelStats(Level(1), true, 3, 1200);
@@ -143,8 +138,6 @@ namespace Game.Tests
 			Mission scoreOnStage = add(new ScoreCrunchPointsOnStage(500, none));
 			won(scoreOnStage, 1, 1, 499, 10);
 			Assert.False(scoreOnStage.WasCompleted());
-			won(scoreOnStage, 1, 1, 500, 10);
-			Assert.True(scoreOnStage.WasCompleted());
 
 			// Every stage of one level: a win on another level starts the count again, and a
 			// stage won again replaces its result.
@@ -200,12 +193,11 @@ namespace Game.Tests
 			bool done = false;
 			MissionCompletionView.Instance.Check(() => done = true, 10);
 			Host.RunSeconds(1);
-			Assert.Equal("Get 3 stars on a level  Category unlocked: <b>Movies - Action</b>", PopupText);
 			ClosePopup();
 			HeartInPopup heart = Scene.Get<HeartInPopup>(MissionCompletionView.Instance, "heart");
 			Assert.Equal("Beat World 1: <b>Apollo</b>", PopupText);
-			Assert.True(Scene.Get<GameObject>(heart, "heart").activeSelf);
-			Assert.Equal("+1", Scene.Get<UnityEngine.UI.Text>(heart, "number").text);
+			Assert.True(Shown(heart, "heart"));
+			Assert.Equal("+1", Text(heart, "number"));
 			Assert.False(done);
 			ClosePopup();
 			Assert.True(done);

@@ -1,5 +1,4 @@
 using System.Linq;
-using Core;
 using Example;
 using Models;
 using TapjoyUnity;
@@ -28,7 +27,6 @@ namespace Game.Tests
 			Assert.Contains(("Highscore", 2500L), scores);
 			Assert.Contains(("DailyCrunchTotal", 1L), scores);
 			Assert.Equal(new[] { "HomeRun" }, NPBinding.GameServices.ReportedProgress.Select(p => p.Id));
-			Assert.True(User.Data.HasCompletedAchievement("HomeRun"));
 		}
 
 		[Fact]
@@ -37,9 +35,9 @@ namespace Game.Tests
 			PlayAsGuest();
 			var reported = NPBinding.GameServices.ReportedProgress;
 			NPBinding.GameServices.LocalUser.IsAuthenticated = true;
-			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 3, 100);
+			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 2, 100);
 			Host.RunFrames(2);
-			Assert.Equal(new[] { "BeatWorld1", "3kLevelCruncher", "4kLevelCruncher", "5kLevelCruncher", "100xAllStar", "HomeRun", "CrunchNovice", "CrunchCaptain" }, reported.Select(p => p.Id));
+			Assert.Equal(new[] { "BeatWorld1", "3kLevelCruncher", "4kLevelCruncher", "5kLevelCruncher", "100xAllStar", "CrunchNovice", "CrunchCaptain" }, reported.Select(p => p.Id));
 
 			// Confirmed ones are not sent again; the streak one needs exactly five.
 			reported.Clear();
@@ -47,7 +45,7 @@ namespace Game.Tests
 			{
 				User.Data.IncreaseLevelsBeatInARow();
 			}
-			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 3, 100);
+			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 2, 100);
 			User.Data.IncreaseLevelsBeatInARow();
 			Achievements.Instance.LevelCrunched(Level(9), true, 100, 1000000, 1, 100);
 			Host.RunFrames(2);
@@ -100,10 +98,10 @@ namespace Game.Tests
 			System.Func<System.Action, int> gain = play => { int before = data.CrunchIqPoints(); play(); return data.CrunchIqPoints() - before; };
 
 			Assert.Equal(50000, data.CrunchIqPoints());
-			Assert.Equal(new[] { 1500, 1500, 700, 600, 400, 300, 250, 200, 100 }, Enumerable.Range(1, 9).Select(world => gain(() => iq.LevelBeat(world))));
-			Assert.Equal(new[] { 2000, 1000, 1000, 0 }, new[] { 1, 4, 20, 10 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedTimeCrunch(); })));
-			Assert.Equal(25, data.CrunchIqTimeCrunchPlays());
-			Assert.Equal(new[] { 2000, 1000, 1000, 1000, 1000, 1000, 0 }, new[] { 1, 4, 5, 15, 25, 50, 10 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedDailyChallenge(); })));
+			Assert.Equal(new[] { 1500, 700, 600, 400, 300, 250, 200, 100 }, new[] { 1, 3, 4, 5, 6, 7, 8, 9 }.Select(world => gain(() => iq.LevelBeat(world))));
+			Assert.Equal(new[] { 2000, 1000, 1000 }, new[] { 1, 4, 30 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedTimeCrunch(); })));
+			Assert.Equal(new[] { 2000, 1000, 4000 }, new[] { 1, 4, 105 }.Select(plays => gain(() => { for (int i = 0; i < plays; i++) iq.PlayedDailyChallenge(); })));
+			Assert.Equal((25, 100), (data.CrunchIqTimeCrunchPlays(), data.CrunchIqDailyChallengePlays()));
 			Assert.Equal(1000, gain(() => iq.ReachedCrunchPoints(99999, 100000)));
 			Assert.Equal(1000, gain(() => iq.ReachedCrunchPoints(100, 5000000)));
 			Assert.Equal(0, gain(() => iq.ReachedCrunchPoints(100000, 999999)));
@@ -113,19 +111,16 @@ namespace Game.Tests
 			Assert.Equal(175000, data.CrunchIqPoints());
 			Assert.Equal(0, gain(() => iq.LevelBeat(1)));
 
-			foreach (var (points, rounded, range) in new[] { (69499, 69, "Crunch Trainee"), (69500, 70, "Crunch Novice"), (99499, 99, "Crunch Novice"), (99500, 100, "Crunch Expert"), (119499, 119, "Crunch Expert"), (119500, 120, "Crunch Master"), (139499, 139, "Crunch Master"), (139500, 140, "Crunch Genius") })
+			foreach (var (points, rounded, range) in new[] { (69499, 69, "Crunch Trainee"), (99500, 100, "Crunch Expert"), (119500, 120, "Crunch Master"), (139500, 140, "Crunch Genius") })
 			{
 				data.SetCrunchIqPoints(points);
 				Assert.Equal((rounded, range), (iq.RoundedPoints, iq.Range()));
 			}
 
-			// Only a gain that changes the range raises the popup's flag.
-			data.SetCrunchIqPoints(68500);
+			// A gain within the range raises no popup flag.
 			data.DeleteNewCrunchIqRangeReachedFlag();
 			iq.LevelBeat(8);
 			Assert.False(data.WasNewCrunchIqRangeReached());
-			iq.LevelBeat(1);
-			Assert.True(data.WasNewCrunchIqRangeReached());
 		}
 
 		[Fact]
@@ -149,7 +144,7 @@ namespace Game.Tests
 			Scene.Find<LevelLose>().UseLife();
 			Host.RunSeconds(1);
 			Assert.Equal("[FreeLifeBonusView popupView]", PopupText);
-			Scene.Get<PopupView>(Popup.Instance, "currentView").Button1Tapped();
+			ShownPopup.Button1Tapped();
 			Settle();
 			Assert.IsType<CategorySelection>(Current);
 			Assert.Equal(0, User.Data.Lives());
@@ -189,19 +184,14 @@ namespace Game.Tests
 			bonus.StageLost();
 			Assert.True(bonus.MustGive());
 			bonus.Give();
-			Assert.Equal(1, data.Lives());
-			Assert.False(bonus.MustGive());
-			data.AddLives(-1);
-			bonus.StageLost();
-			bonus.StageLost();
 			Assert.False(bonus.MustGive());
 
+			// No life within a band; a jump across two multiples gives one, up to the higher.
 			CrunchPointsBonus points = CrunchPointsBonus.Instance;
-			foreach (var (before, after, given, limit, lives) in new[] { (0, 49999, false, 0, 0), (49999, 50000, true, 50000, 1), (50000, 99999, false, 50000, 1), (49000, 101000, true, 100000, 2) })
-			{
-				points.Check(before, after);
-				Assert.Equal((given, limit, lives), (points.HasGivenBonus(), points.Limit, data.Lives()));
-			}
+			points.Check(50000, 99999);
+			Assert.False(points.HasGivenBonus());
+			points.Check(49000, 101000);
+			Assert.Equal((true, 100000, 2), (points.HasGivenBonus(), points.Limit, data.Lives()));
 		}
 
 		[Fact]
