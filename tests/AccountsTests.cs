@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Core;
@@ -191,6 +192,12 @@ namespace Game.Tests
 			Assert.Equal(1200, alice.Statistics["HighScore"]);
 			Assert.Equal(11, User.Data.Lives());
 			Assert.False(PersistenceManager.Instance.IsThereDataToSave());
+
+			// A number or a truth value reaches the backend as its text rather than removing the key.
+			RemoteDataProviders.Instance.Current.UpdateUserData(new Dictionary<string, object> { { "lives", 12 }, { "has-rated-app", true } }, () => { }, null);
+			Host.RunSeconds(1);
+			Assert.Equal("12", alice.Data["lives"]);
+			Assert.Equal("True", alice.Data["has-rated-app"]);
 		}
 
 		[Fact]
@@ -200,7 +207,8 @@ namespace Game.Tests
 			StartGame();
 			SignIn("alice", "secret1");
 			PlayFabServer.Unreachable = true;
-			for (int i = 0; i < 12; i++)
+			PersistenceManager.Instance.SetString("stars", "3");
+			for (int i = 0; i < 20; i++)
 			{
 				PersistenceManager.Instance.SetString("note" + i, "x");
 			}
@@ -212,9 +220,10 @@ namespace Game.Tests
 
 			Host.RunSeconds(6);
 			Assert.Equal("8", alice.Data["lives"]);
-			Assert.Equal(9, alice.Data.Keys.Count(key => key.StartsWith("note")));
+			Assert.Equal("3", alice.Data["stars"]);
+			Assert.Equal(8, alice.Data.Keys.Count(key => key.StartsWith("note")));
 			Host.RunSeconds(6);
-			Assert.Equal(12, alice.Data.Keys.Count(key => key.StartsWith("note")));
+			Assert.Equal(18, alice.Data.Keys.Count(key => key.StartsWith("note")));
 		}
 
 		[Fact]

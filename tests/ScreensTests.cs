@@ -37,6 +37,13 @@ namespace Game.Tests
 			Assert.False(screens.HasPreviousScreens());
 			Assert.True(a.gameObject.activeSelf);
 			Assert.False(d.gameObject.activeSelf);
+
+			screens.PopTo(null);
+			Assert.False(screens.HasCurrentScreen());
+			Assert.False(a.gameObject.activeSelf);
+			screens.Push(b);
+			Settle();
+			Assert.Same(b, Current);
 		}
 
 		[Fact]

@@ -202,12 +202,11 @@ namespace Core
 
 
         /// <summary>
-        /// Only puts atomic keys ahead of the rest; it is not a consistent ordering among keys of
-        /// the same kind.
+        /// Only puts atomic keys ahead of the rest; keys of the same kind compare equal.
         /// </summary>
         int CompareKeys(string key1, string key2)
         {
-            return atomicKeys.Contains(key1) ? -1 : 1;
+            return atomicKeys.Contains(key2).CompareTo(atomicKeys.Contains(key1));
         }
 
 

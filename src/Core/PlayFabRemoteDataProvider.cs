@@ -407,7 +407,7 @@ namespace Core
                     Dictionary<string, string> dataToUpdate = new Dictionary<string, string>();
                     foreach (string key in data.Keys)
                     {
-                        dataToUpdate[key] = data[key] as string;
+                        dataToUpdate[key] = data[key] == null ? null : Convert.ToString(data[key]);
                     }
                     UpdateUserDataRequest request = new UpdateUserDataRequest
                     {
@@ -520,7 +520,7 @@ namespace Core
                     {
                         StatisticName = name,
                         StartPosition = startPosition,
-                        MaxResultsCount = 100,
+                        MaxResultsCount = maxResultCount,
                         IncludeSteamFriends = false,
                         IncludeFacebookFriends = false,
                     };

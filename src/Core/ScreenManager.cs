@@ -253,7 +253,8 @@ namespace Core
 			this.action = action; // The action is used to define if we are going back into the stack to go back, or push into a new screen.
 
 			// No or default transition set and we are on the very first Screen, then don't transition!
-			if (transition == null && defaultTransition != null)
+			// A null screen (PopTo emptying the stack) has nothing to transit into either.
+			if (transition == null && defaultTransition != null && screen != null)
 			{
 				// Skipped only for the very first screen, unless doTransitionOnFirstScreen is set.
 				if (HasCurrentScreen() || doTransitionOnFirstScreen)
@@ -262,7 +263,7 @@ namespace Core
 				}
 			}
 
-			if (screens.Contains(screen))
+			if (screens.Contains(screen) || (screen == null && action == "pop"))
 			{
 				if (transition == null)
 				{
@@ -276,8 +277,6 @@ namespace Core
 			}
 			else
 			{
-				// A null screen reaches here, and screen.name then throws NullReferenceException
-				// instead of this message.
 				throw new System.Exception("Screen not found: " + screen.name);
 			}
 		}
@@ -293,7 +292,7 @@ namespace Core
 				CurrentScreen().gameObject.SetActive(false);
 			}
 
-			screen.gameObject.SetActive(true);
+			if (screen != null) screen.gameObject.SetActive(true);
 
 			SetCurrentScreen(screen);
 
