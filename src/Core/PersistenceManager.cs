@@ -152,14 +152,19 @@ namespace Core
 
 
         /// <summary>
-        /// Stops syncing before the user id is cleared; pending changes already written by Save
-        /// stay in storage under the old user's key.
+        /// Stops syncing before the user id is cleared; pending changes, written by Save first if
+        /// not yet written, stay in storage under the old user's key.
         /// </summary>
         public void SignedOut()
         {
             if (userId != null)
             {
                 synchronizer.SignedOut();
+            }
+
+            if (isDirty)
+            {
+                Save();
             }
 
             userId = null;

@@ -32,6 +32,10 @@ namespace Core
         /// </summary>
         int syncsLeft;
         bool wereThereAnyFailures;
+        /// <summary>
+        /// Counts sign-outs, so replies to a batch sent before one no longer count.
+        /// </summary>
+        int signOuts;
 
         List<string> atomicKeys;
 
@@ -59,13 +63,13 @@ namespace Core
 
 
         /// <summary>
-        /// Stops the loop and any pending wait; replies that arrive later still reach the
-        /// callbacks.
+        /// Stops the loop and any pending wait; replies that arrive later are ignored.
         /// </summary>
         public void SignedOut()
         {
             StopAllCoroutines();
             syncsLeft = 0;
+            signOuts++;
         }
 
 
@@ -100,6 +104,8 @@ namespace Core
                 var userData = Take(persistenceManager.UserDataToSync(), maxDataUpdatesPerRequest);
                 var statistics = Take(persistenceManager.StatisticsToSync(), maxDataUpdatesPerRequest);
 
+                int signOutsBefore = signOuts;
+
                 // Counted before either request starts, so a reply arriving at once cannot drop it
                 // below the real number.
                 syncsLeft = 0;
@@ -110,8 +116,8 @@ namespace Core
                 {
                     remoteDataProvider.UpdateUserDataWithCommands(userData, result =>
                     {
-                        UserDataUpdated(userData, result);
-                    }, UserDataUpdateFailed);
+                        if (signOuts == signOutsBefore) UserDataUpdated(userData, result);
+                    }, (error, message) => { if (signOuts == signOutsBefore) UserDataUpdateFailed(error, message); });
                 }
 
                 if (statistics.Count > 0)
@@ -127,8 +133,8 @@ namespace Core
                     {
                         // Reports the original values rather than the converted ones, which then
                         // become the remote snapshot.
-                        StatisticsUpdated(statistics);
-                    }, StatisticsUpdateFailed);
+                        if (signOuts == signOutsBefore) StatisticsUpdated(statistics);
+                    }, (error, message) => { if (signOuts == signOutsBefore) StatisticsUpdateFailed(error, message); });
                 }
 
 

@@ -125,16 +125,18 @@ namespace Core
 
 		/// <summary>
 		/// After 2 seconds onSuccess runs unless the cancel or "Fail" button stopped the owner's
-		/// coroutines first.
+		/// coroutines first; a tap whose hide fade ends after onSuccess ran does nothing.
 		/// </summary>
 		public IEnumerator SimulatedOnlineRequestInternal(MonoBehaviour owner, string processingMessage, string confirmationTitle, Action onSuccess, Action onFail, Action onCancel)
 		{
 			Action cancelCallback = null;
+			bool succeeded = false;
 
 			if (onCancel != null)
 			{
 				cancelCallback = () =>
 				{
+					if (succeeded) return;
 					// Stops every coroutine on the owner, not only this request.
 					owner.StopAllCoroutines();
 					onCancel();
@@ -143,6 +145,7 @@ namespace Core
 
 			Processing(processingMessage, cancelCallback, "Fail", () =>
 			{
+				if (succeeded) return;
 				owner.StopAllCoroutines();
 				onFail();
 			});
@@ -150,6 +153,7 @@ namespace Core
 			yield return new WaitForSeconds(2);
 
 			// The processing popup is not hidden here; onSuccess has to handle that itself.
+			succeeded = true;
 			onSuccess();
 		}
 

@@ -105,6 +105,8 @@ namespace Core
 				throw new System.Exception("There are no previous screens.");
 			}
 
+			// Refused before the pop target is written, so a running change keeps its own targets.
+			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
 			// Index Count - 2 is the screen right below the current one; with 3 screens that is
 			// index 1.
 			targetPopScreen = screenStack[screenStack.Count - 2];
@@ -124,6 +126,7 @@ namespace Core
 				throw new System.Exception("There are not enough previous screens.");
 			}
 
+			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
 			targetPopScreen = screenStack[screenStack.Count - 1 - amount];
 
 			Set(targetPopScreen, "pop", transition);
@@ -140,6 +143,7 @@ namespace Core
 				throw new System.Exception("There are no previous screens.");
 			}
 
+			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
 			targetPopScreen = screen;
 
 			Set(targetPopScreen, "pop", transition);
@@ -159,6 +163,7 @@ namespace Core
 				throw new System.Exception("There are no previous screens.");
 			}
 
+			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
 			targetPopScreen = targetScreen;
 			screenToAddAfterPopTo = newScreen;
 

@@ -48,7 +48,8 @@ namespace Core
 				yield return null;
 			}
 
-			// The last offset is kept; the position is not reset when the shake ends normally.
+			// Back to where the shake started, so the next shake does not start from an offset.
+			transform.localPosition = startPosition;
 			isRunning = false;
 
 			if(callback != null)
