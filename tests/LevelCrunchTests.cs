@@ -339,6 +339,8 @@ namespace Game.Tests
 			ShownPopup.Button1Tapped();
 			Host.RunSeconds(2);
 			Assert.Equal(1, Phrase.NumberOfHiddenLetters());
+			// The bar times that one letter, plus the time to crunch.
+			Assert.Equal(Scene.Get<Timer>(View, "showLetterTimer").TotalTime() + 5, Scene.Get<Timer>(Bar, "guessPhraseTimer").TotalTime(), 3);
 			Assert.Equal(3, User.Data.Lives());
 			Assert.True(User.Data.HasUsedFreeShowMoreLetters());
 			// The offer is made once per phrase.

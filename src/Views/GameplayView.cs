@@ -164,13 +164,13 @@ namespace Views
       // Shows lettersToShow letters, one per tick, then calls AllLettersAutocompleted.
       showLetterTimer.Initialize(SecondsPerLetter(), AllLettersAutocompleted, lettersToShow, ShowOneLetter);
       showLetterTimer.Run();
-      timeBar.GameStarted(TimeForFirstTimer());
+      timeBar.GameStarted(TimeForFirstTimer(lettersToShow));
     }
 
-    float TimeForFirstTimer()
+    float TimeForFirstTimer(int lettersToShow)
     {
       // For example, 0.5 seconds per letter with 8 letters gives a 4 second bar.
-      return SecondsPerLetter() * NumberOfLettersToShowOnFirstIteration();
+      return SecondsPerLetter() * lettersToShow;
     }
 
     int NumberOfLettersToShowOnFirstIteration()
