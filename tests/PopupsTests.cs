@@ -162,9 +162,15 @@ namespace Game.Tests
 				return string.Join(", ", shown);
 			}
 
-			// From the second run until the life is taken.
+			// From the second run until the life is taken; closed, it lets the caller go on.
 			PlayerPrefs.SetInt("app-runs", 2);
 			int lives = User.Data.Lives();
+			bool closed = false;
+			RecurringPopups.Instance.ShowFirst(() => closed = true);
+			Settle();
+			Assert.True(Shown(ShownPopup, "closeContainer"));
+			Tap(ShownPopup.CloseTapped);
+			Assert.True(closed);
 			Assert.Equal("[RecurringPopup8 view]", NextRecurringPopup(view => view.Button1Tapped()));
 			Assert.Equal(lives + 1, User.Data.Lives());
 			Assert.Empty(Due());

@@ -30,7 +30,7 @@ public class RecurringPopup8 : RecurringPopup
 
     private void ShowPopup(Action callback)
     {
-        Popup.Instance.Show(Popup.Type.Alert2, null, null, false, null, yesText : string.Empty, yesCallback : GetLife, noText : string.Empty, view : view);
+        Popup.Instance.Show(Popup.Type.Alert2, null, null, false, callback, yesText : string.Empty, yesCallback : GetLife, noText : string.Empty, view : view);
     }
 
     private void GetLife()
