@@ -126,9 +126,10 @@ namespace Views {
 		}
 
 		public void PlayUnlockAnimationFor(Models.Level level, Action callback) {
-			// Calls back straight away when no cell holds the level, so the chain never stalls.
-			if(items.Any(item => item.GetLevel() == level)) {
-				var levelItem = items.First(i => i.GetLevel() == level);
+			// Calls back straight away when no shown cell holds the level, so the chain never
+			// stalls: a hidden cell cannot run the animation.
+			if(items.Any(item => item.gameObject.activeSelf && item.GetLevel() == level)) {
+				var levelItem = items.First(i => i.gameObject.activeSelf && i.GetLevel() == level);
 				levelItem.PlayUnlockAnimation(callback);
 			} else {
 				callback();
