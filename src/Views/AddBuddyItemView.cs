@@ -25,8 +25,12 @@ namespace Views
 
     public void Initialize(AddBuddyItem model)
     {
+      // A reused cell leaves the model it showed before, so only the bound model calls it back.
+      if (this.model != null)
+      {
+        this.model.onUpdate.RemoveListener(OnUpdate);
+      }
       this.model = model;
-      // Reused cells add a listener each time a model is bound; earlier models keep theirs.
       this.model.onUpdate.AddListener(OnUpdate);
 
       usernameLabel.text = this.model.Username;
@@ -44,8 +48,7 @@ namespace Views
     /// </summary>
     void ScrollCellIndex(int index)
     {
-      model = list.DataFor(index);
-      Initialize(model);
+      Initialize(list.DataFor(index));
     }
 
     public AddBuddyItem Model

@@ -145,6 +145,11 @@ namespace Views
 
 		public void Initialize(ContactItem model)
 		{
+			// A reused cell leaves the model it showed before, so only the bound model calls it back.
+			if (this.model != null)
+			{
+				this.model.onUpdate.RemoveListener(OnUpdate);
+			}
 			this.model = model;
 			this.model.onUpdate.AddListener(OnUpdate);
 			letterContainer.SetActive(model.IsLetter);
@@ -175,8 +180,7 @@ namespace Views
 
 		void ScrollCellIndex(int index)
 		{
-			model = items.DataFor(index);
-			Initialize(model);
+			Initialize(items.DataFor(index));
 		}
 
 		public void Toggled(bool value)
@@ -260,9 +264,14 @@ namespace Views
 						currentLetter = c;
 					}
 
-					Add(new ContactItem(entry, '\0', contactsToDisable != null && contactsToDisable.Contains(entry)));
+					bool disable = contactsToDisable != null && contactsToDisable.Contains(entry);
+					Add(new ContactItem(entry, '\0', disable));
 					position++;
-					totalUsers++;
+					// Disabled contacts can't be selected, so "all selected" counts only the others.
+					if (!disable)
+					{
+						totalUsers++;
+					}
 				}
 			}
 			CompleteLetterPositions();

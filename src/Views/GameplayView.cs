@@ -105,14 +105,15 @@ namespace Views
       phraseView.Initialize(phrase, minBlankLettersLeft);
       points.text = Util.ToLocalizedString(crunchPoints);
       crunchPhraseButton.Reset();
+      // The saved score is cleared per phrase so a score kept by a previous continue isn't reused,
+      // and before the stars reset, which skip a saved score.
+      wasScoreSaved = false;
+      savedScore = 0;
       // Passing true shows the reset star progress immediately rather than animated.
       UpdateCurrentScore(0, true);
       hasSubmittedAlready = false;
       alreadyShownMoreLettersPopup = false;
       wereAllLettersAutocompletedBeforePressingCrunch = false;
-      // The saved score is cleared per phrase so a score kept by a previous continue isn't reused.
-      wasScoreSaved = false;
-      savedScore = 0;
     }
 
     void InitializePlatform()

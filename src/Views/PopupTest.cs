@@ -238,8 +238,8 @@ namespace Views
     public void NextPopup()
     {
       // index starts at -1, so the first press raises it to 0 and runs the first entry. Each press
-      // advances by exactly one, and nothing ever rewinds it.
-      ++index;
+      // advances by exactly one, and the press after the last entry starts over at the first.
+      index = (index + 1) % actions.Count;
       actions[index](); 
     }
     

@@ -168,8 +168,7 @@ namespace Views
 			var pushManager = Core.PushNotificationsManager.Instance;
 			var notificationsShouldBeOn = model.NotificationsEnabled && pushManager.HasRegisteredAlready() && pushManager.AreNotificationsAllowed();
 
-			// Turning off is silent, but turning on assigns isOn directly, which does fire the
-			// toggle's change handler.
+			// Both ways are silent, so the toggle's change handler does not fire.
 			if (notifications.isOn)
 			{
 				if (!notificationsShouldBeOn)
@@ -178,7 +177,7 @@ namespace Views
 			else
 			{
 				if (notificationsShouldBeOn)
-					notifications.isOn = true;
+					notifications.SetSilently(true);
 			}
 		}
 
