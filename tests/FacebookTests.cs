@@ -101,6 +101,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASignUpAfterASignOutListsNoneOfTheFormerAccountsBuddies()
+		{
+			PlayFabAccount ann = PlayFabServer.CreateAccount("ann", "ann@mail.example", "secret1", "ann");
+			PlayFabServer.CreateAccount("bea", "bea@mail.example", "secret1", "bea").Friends.Add(ann.PlayFabId);
+			StartGame();
+			SignIn("bea", "secret1");
+			Assert.Equal(new[] { "bea", "ann" }, Buddies());
+			screens.Pop();
+			Settle();
+			((Stats)Current).SignOut();
+			Tap(ShownPopup.Button1Tapped);
+
+			// No request is pending when the sign-up ends: the former account's board still goes.
+			((SignInOptions)Current).SignUpWithFacebook();
+			Settle();
+			Scene.Get<InputField>(Current, "username").text = "sam";
+			((CompleteProfile)Current).Submit();
+			Settle();
+			Assert.Equal(new[] { "sam" }, Buddies());
+		}
+
+		/// <summary>
+		/// From the main menu, Stats and its Crunch Buddies: the names listed.
+		/// </summary>
+		private string[] Buddies()
+		{
+			Dismiss();
+			screens.Push(Scene.Find<Stats>());
+			Settle();
+			Dismiss();
+			((Stats)Current).CrunchBuddies();
+			Settle();
+			Dismiss();
+			return Current.GetComponentsInChildren<BuddyInfoItemView>().Where(row => row.gameObject.activeInHierarchy).Select(row => row.Model.Label).ToArray();
+		}
+
+		[Fact]
 		public void AddFromFacebookLinksTheAccountListsFacebookFriendsAndAddsOne()
 		{
 			PlayFabAccount alice = PlayFabServer.CreateAccount("alice", "alice@mail.example", "secret1", "alice");

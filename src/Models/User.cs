@@ -308,6 +308,8 @@ namespace Models
 			}
 			else
 			{
+				Singleton<Leaderboards>.Instance.Clear();
+				Singleton<Popup>.Instance.Hide();
 				callback();
 			}
 		}
