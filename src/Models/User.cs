@@ -144,7 +144,7 @@ namespace Models
 
 		private void FetchFacebookProfile(Action<IDictionary<string, object>> callback)
 		{
-			FB.API("/me?fields=email,gender,age_range", HttpMethod.GET, result => callback.Invoke(result.ResultDictionary), new Dictionary<string,string>());
+			FB.API("/me?fields=email,gender,age_range", HttpMethod.GET, result => callback.Invoke(result.ResultDictionary ?? new Dictionary<string, object>()), new Dictionary<string,string>());
 		}
 
 		// Sign in public functions
