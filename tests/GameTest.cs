@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Core;
 using Example;
@@ -120,6 +121,23 @@ namespace Game.Tests
 			Scene.Get<InputField>(Current, "password").text = password;
 			((Views.SignIn)Current).SignInWithUsernameAndPassword();
 			Settle();
+		}
+
+		/// <summary>
+		/// Runs the action on a device whose decimal separator is a comma (de-DE).
+		/// </summary>
+		protected static void OnAGermanDevice(Action action)
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				action();
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		protected static string Text(object view, string field)

@@ -509,7 +509,8 @@ namespace Game.Tests
 
 			Level one = Progress.GetLevelByIndex(1);
 			Assert.Equal(new[] { 1, 3 }, new[] { 600, 1200 }.Select(one.StarsFor));
-			LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\nLevel 1\t\t1.5k,3k,4500\t1-5\t3\t1,2,3", 6, 1, '\t'));
+			// A device whose decimal separator is a comma reads "1.5k" as 1500 too.
+			OnAGermanDevice(() => LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\nLevel 1\t\t1.5k,3k,4500\t1-5\t3\t1,2,3", 6, 1, '\t')));
 			Assert.Equal(new[] { 1500, 3000, 4500 }, Enumerable.Range(0, 3).Select(one.PointsForStars));
 		}
 

@@ -212,6 +212,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TimeCrunchTablesReadDotDecimalsOnAGermanDeviceAndEndAboveANoteRow()
+		{
+			OnAGermanDevice(() =>
+			{
+				StartGame();
+				Assert.Equal(0.95f, TimeCrunchParameters.Instance.SecondsPerLetter(2));
+				PutTabs();
+				// The tab's last stage serves every later stage; a note sits below the table.
+				web.Put(variablesTab + "533643754", "Stage\tSeconds\tDifficulty\tNumber\nStage 1\t1\t1-4\t2\nStage 2+\t0.9\t1-5\t3\n\tLater stages as stage 2");
+				Assert.Equal("loaded", Download());
+				Assert.Equal(0.9f, TimeCrunchParameters.Instance.SecondsPerLetter(3));
+			});
+		}
+
+		[Fact]
 		public void AFailedOrMalformedTabPutsEveryTableBackToItsDefaults()
 		{
 			StartGame();

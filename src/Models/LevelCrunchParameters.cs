@@ -86,7 +86,7 @@ namespace Models
                 int res;
                 if (item.Contains("k"))
                 {
-                    float value = float.Parse(item.Replace("k", string.Empty));
+                    float value = float.Parse(item.Replace("k", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
                     res = Mathf.RoundToInt(value * 1000);
                 }
                 else

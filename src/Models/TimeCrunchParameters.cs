@@ -16,7 +16,7 @@ namespace Models
 
         private Dictionary<int, StageParameters> parameters;
         /// <summary>
-        /// Only the final row sets this, and if that row is blank it stays at its old value.
+        /// The table's last row sets this: the final one, or the one above a row with a blank label.
         /// </summary>
         private int lastDefinedStage;
 
@@ -40,13 +40,13 @@ namespace Models
                 int stage = int.Parse(name.Replace("+", string.Empty));
 
                 StageParameters value = new StageParameters();
-                value.secondsPerLetter = float.Parse(csv[i, 1]);
+                value.secondsPerLetter = float.Parse(csv[i, 1], System.Globalization.CultureInfo.InvariantCulture);
                 var difficultyMinMax = IntegersToListOfInts(csv[i, 2].Split('-'));
                 value.phraseDifficultyMin = difficultyMinMax[0];
                 value.phraseDifficultyMax = difficultyMinMax[1];
                 value.difficultyNumber = int.Parse(csv[i, 3]);
 
-                if (i == csv.RowCount() - 1)
+                if (i == csv.RowCount() - 1 || string.IsNullOrEmpty(csv[i + 1, 0]))
                 {
                     lastDefinedStage = stage;
                 }
