@@ -545,11 +545,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NoMoreThanThreeDoubleLettersUntilThreeTripleOnes()
+		public void TheFirstMultiplierFallsOnAShuffledLetterAndNoMoreThanThreeDoubleLettersUntilThreeTripleOnes()
 		{
 			StartGame();
 			PhraseView view = Scene.Get<PhraseView>(View, "phraseView");
 			PowerupBuilder builder = Scene.Get<PowerupBuilder>(Scene.Get<PowerupSelectorLevelCrunch>(Scene.Find<LevelCrunchGameplay>(), "powerupSelector"), "scoreMultiplierBuilder");
+			// The same reveal order of "Toy Story" with ten seeds for the pick: its one multiplier
+			// falls on more than one letter.
+			HashSet<int> picked = new HashSet<int>();
+			for (int seed = 0; seed < 10; seed++)
+			{
+				UnityEngine.Random.InitState(1);
+				view.Initialize(new Phrases.Phrase("Toy Story", null), 0);
+				UnityEngine.Random.InitState(seed);
+				builder.PickLetterFrom(view.GetPhraseInGameplay());
+				picked.Add(view.GetPhraseInGameplay().AllLetters.Single(l => l.ScoreMultiplier() > 1).position);
+			}
+			Assert.True(picked.Count > 1);
+
 			// With this seed four of the five letters draw a double: the fourth gets a triple.
 			UnityEngine.Random.InitState(3);
 			view.Initialize(new Phrases.Phrase("Chicken Tikka Masala Whole Wheat Bread", null), 4);

@@ -62,7 +62,7 @@ namespace Models.Powerups
 
             // phase 0: autocomplete letter
             if (powerupPlaces.Any(letter => lettersToAutocomplete.Contains(letter)))
-                AddLetterAndRemoveNeighbors(powerupPlaces.First(letter => lettersToAutocomplete.Contains(letter)), result, places, lettersToAutocomplete);
+                AddLetterAndRemoveNeighbors(places.First(letter => lettersToAutocomplete.Contains(letter)), result, places, lettersToAutocomplete);
             else
                 return false;
 
