@@ -39,13 +39,14 @@ namespace Game.Tests
 			Host.RunFrames(2);
 			Assert.Equal(new[] { "BeatWorld1", "3kLevelCruncher", "4kLevelCruncher", "5kLevelCruncher", "100xAllStar", "CrunchNovice", "CrunchCaptain" }, reported.Select(p => p.Id));
 
-			// Confirmed ones are not sent again; the streak one needs exactly five.
+			// Confirmed ones are not sent again; the streak one needs five, once confirmed not six.
 			reported.Clear();
 			for (int i = 0; i < 5; i++)
 			{
 				User.Data.IncreaseLevelsBeatInARow();
 			}
 			Achievements.Instance.LevelCrunched(Level(10), true, 5200, 1000000, 2, 100);
+			Host.RunFrames(2);
 			User.Data.IncreaseLevelsBeatInARow();
 			Achievements.Instance.LevelCrunched(Level(9), true, 100, 1000000, 1, 100);
 			Host.RunFrames(2);

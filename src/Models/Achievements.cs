@@ -101,9 +101,9 @@ namespace Models
 
     private void LevelWon(bool wasJustUnlocked)
     {
-      // Compares with == 5, so a streak that skips past 5 without a just-unlocked win at exactly 5
-      // never earns this.
-      if (!WasReported("OnARoll") && wasJustUnlocked && userData.LevelsBeatInARow() == 5)
+      // Any just-unlocked win at a streak of 5 or more earns this, so a report that failed at 5
+      // is sent again on a later win.
+      if (!WasReported("OnARoll") && wasJustUnlocked && userData.LevelsBeatInARow() >= 5)
       {
         Report("OnARoll");
       }

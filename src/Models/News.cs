@@ -90,12 +90,13 @@ namespace Models
 
     private void RequestSucceeded(JsonObject data)
     {
-      // A null response is handled as a failure so the retry interval is used.
+      // A null response is handled as a failure so the retry interval is used; a response that
+      // arrives after sign-out stopped the check is dropped.
       if (data == null)
       {
         RequestFailed(null, null);
       }
-      else
+      else if (isChecking)
       {
         isChecking = false;
         requestSucceeded = true;

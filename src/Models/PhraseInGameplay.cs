@@ -454,8 +454,8 @@ namespace Models
             }
 
             // Makes sure at least one word's first letter is in the order, by swapping an entry
-            // for the first letter of its word.
-            if (lettersWithoutRepeats.Intersect(firstLetters).Count() == 0)
+            // for the first letter of its word. A phrase with no letters has none to swap in.
+            if (firstLetters.Count > 0 && lettersWithoutRepeats.Intersect(firstLetters).Count() == 0)
             {
                 int i = UnityEngine.Random.Range(0, lettersWithoutRepeats.Count);
                 Symbol currentLetter = lettersWithoutRepeats[i];
