@@ -511,7 +511,8 @@ namespace Game.Tests
 
 			Level one = Progress.GetLevelByIndex(1);
 			Assert.Equal(new[] { 1, 3 }, new[] { 600, 1200 }.Select(one.StarsFor));
-			LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\nLevel 1\t\t1.5k,3k,4500\t1-5\t3\t1,2,3", 6, 1, '\t'));
+			// A device whose decimal separator is a comma reads "1.5k" as 1500 too.
+			OnAGermanDevice(() => LevelCrunchParameters.Instance.LoadFrom(new CSV("Level\tNotes\tStars\tDifficulty\tStages\tNumbers\nLevel 1\t\t1.5k,3k,4500\t1-5\t3\t1,2,3", 6, 1, '\t')));
 			Assert.Equal(new[] { 1500, 3000, 4500 }, Enumerable.Range(0, 3).Select(one.PointsForStars));
 		}
 
@@ -546,11 +547,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NoMoreThanThreeDoubleLettersUntilThreeTripleOnes()
+		public void TheFirstMultiplierFallsOnAShuffledLetterAndNoMoreThanThreeDoubleLettersUntilThreeTripleOnes()
 		{
 			StartGame();
 			PhraseView view = Scene.Get<PhraseView>(View, "phraseView");
 			PowerupBuilder builder = Scene.Get<PowerupBuilder>(Scene.Get<PowerupSelectorLevelCrunch>(Scene.Find<LevelCrunchGameplay>(), "powerupSelector"), "scoreMultiplierBuilder");
+			// The same reveal order of "Toy Story" with ten seeds for the pick: its one multiplier
+			// falls on more than one letter.
+			HashSet<int> picked = new HashSet<int>();
+			for (int seed = 0; seed < 10; seed++)
+			{
+				UnityEngine.Random.InitState(1);
+				view.Initialize(new Phrases.Phrase("Toy Story", null), 0);
+				UnityEngine.Random.InitState(seed);
+				builder.PickLetterFrom(view.GetPhraseInGameplay());
+				picked.Add(view.GetPhraseInGameplay().AllLetters.Single(l => l.ScoreMultiplier() > 1).position);
+			}
+			Assert.True(picked.Count > 1);
+
 			// With this seed four of the five letters draw a double: the fourth gets a triple.
 			UnityEngine.Random.InitState(3);
 			view.Initialize(new Phrases.Phrase("Chicken Tikka Masala Whole Wheat Bread", null), 4);
