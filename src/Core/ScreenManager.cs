@@ -106,7 +106,7 @@ namespace Core
 			}
 
 			// Refused before the pop target is written, so a running change keeps its own targets.
-			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
+			RefuseWhileTransitioning(screenStack[screenStack.Count - 2]);
 			// Index Count - 2 is the screen right below the current one; with 3 screens that is
 			// index 1.
 			targetPopScreen = screenStack[screenStack.Count - 2];
@@ -126,7 +126,7 @@ namespace Core
 				throw new System.Exception("There are not enough previous screens.");
 			}
 
-			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
+			RefuseWhileTransitioning(screenStack[screenStack.Count - 1 - amount]);
 			targetPopScreen = screenStack[screenStack.Count - 1 - amount];
 
 			Set(targetPopScreen, "pop", transition);
@@ -143,7 +143,7 @@ namespace Core
 				throw new System.Exception("There are no previous screens.");
 			}
 
-			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
+			RefuseWhileTransitioning(screen);
 			targetPopScreen = screen;
 
 			Set(targetPopScreen, "pop", transition);
@@ -163,7 +163,7 @@ namespace Core
 				throw new System.Exception("There are no previous screens.");
 			}
 
-			if (IsTransitioning()) throw new System.Exception("Can't change screens while a transition taking place.");
+			RefuseWhileTransitioning(newScreen);
 			targetPopScreen = targetScreen;
 			screenToAddAfterPopTo = newScreen;
 
@@ -244,16 +244,23 @@ namespace Core
 		}
 
 		/// <summary>
-		/// This method does all the magic, it receives the next screen to transit into, the screen manager action (push or pop), and the transition.
+		/// Only one change at a time; stack fields such as targetPopScreen are shared, so
+		/// overlapping calls would corrupt them. The pops ask before they write their targets.
 		/// </summary>
-		private void Set(Screen screen, string action = "", Transition transition = null)
+		private void RefuseWhileTransitioning(Screen screen)
 		{
-			// Only one change at a time; stack fields such as targetPopScreen are shared, so
-			// overlapping calls would corrupt them.
 			if (IsTransitioning())
 			{
 				throw new System.Exception("Can't change screens while a transition taking place. From: " + (HasCurrentScreen() ? CurrentScreen().name + " to " + (screen != null ? screen.name : string.Empty) : string.Empty));
 			}
+		}
+
+		/// <summary>
+		/// This method does all the magic, it receives the next screen to transit into, the screen manager action (push or pop), and the transition.
+		/// </summary>
+		private void Set(Screen screen, string action = "", Transition transition = null)
+		{
+			RefuseWhileTransitioning(screen);
 
 			this.action = action; // The action is used to define if we are going back into the stack to go back, or push into a new screen.
 
