@@ -64,7 +64,7 @@ namespace Core
 
 		public void Show(Popup.Type type, string title, string message = null, bool showSpinner = false, Action onClose = null, string button1Label = "", Action onTapButton1 = null, string button2Label = "", Action onTapButton2 = null)
 		{
-			int num = (message == null) ? -1 : message.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Length;
+			int messageLength = (message == null) ? -1 : message.Replace("<b>", string.Empty).Replace("</b>", string.Empty).Length;
 			gameObject.SetActive(true);
 			GetComponent<CanvasGroup>().alpha = 0f;
 			StopPendingProcesses();
@@ -99,7 +99,7 @@ namespace Core
 					default:
 						// Length is counted with bold tags removed. A 70-character message gets
 						// 52; one of 62 or fewer gets 62.
-						this.message.fontSize = ((num > 62) ? 52 : 62);
+						this.message.fontSize = ((messageLength > 62) ? 52 : 62);
 						break;
 					}
 					messageContainer.SetActive(true);
@@ -176,7 +176,7 @@ namespace Core
 			{
 				// Short, single-paragraph messages with no visible buttons get taller padding
 				// (145) than the rest (90).
-				if (message != null && num <= 62 && !message.Contains("\n\n") && buttonsContainer != null && !buttonsContainer.activeSelf)
+				if (message != null && messageLength <= 62 && !message.Contains("\n\n") && buttonsContainer != null && !buttonsContainer.activeSelf)
 				{
 					((LayoutGroup)layoutGroup).padding = new RectOffset(0, 0, 145, 145);
 				}
