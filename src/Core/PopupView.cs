@@ -91,15 +91,15 @@ namespace Core
 					switch (type)
 					{
 					case Popup.Type.SmallFontSize:
-						this.message.fontSize = 52;
+						this.message.fontSize = smallFontSize;
 						break;
 					case Popup.Type.BigFontSize:
-						this.message.fontSize = 62;
+						this.message.fontSize = bigFontSize;
 						break;
 					default:
 						// Length is counted with bold tags removed. A 70-character message gets
 						// 52; one of 62 or fewer gets 62.
-						this.message.fontSize = ((messageLength > 62) ? 52 : 62);
+						this.message.fontSize = ((messageLength > upperLimitForBigFontSize) ? smallFontSize : bigFontSize);
 						break;
 					}
 					messageContainer.SetActive(true);
@@ -176,7 +176,7 @@ namespace Core
 			{
 				// Short, single-paragraph messages with no visible buttons get taller padding
 				// (145) than the rest (90).
-				if (message != null && messageLength <= 62 && !message.Contains("\n\n") && buttonsContainer != null && !buttonsContainer.activeSelf)
+				if (message != null && messageLength <= upperLimitForBigFontSize && !message.Contains("\n\n") && buttonsContainer != null && !buttonsContainer.activeSelf)
 				{
 					((LayoutGroup)layoutGroup).padding = new RectOffset(0, 0, 145, 145);
 				}
