@@ -189,14 +189,14 @@ namespace Core
 			// flashes at full opacity with its new content before the animation begins.
 			Util.DoNextFrame(this, delegate
 			{
-				anim.Play("Zoom with fade");
+				anim.Play(fadeAnimationName);
 				StartCoroutine(EnableInputWhenAnimationEnds());
 			});
 		}
 
 		private IEnumerator EnableInputWhenAnimationEnds()
 		{
-			while (anim.IsPlaying("Zoom with fade"))
+			while (anim.IsPlaying(fadeAnimationName))
 			{
 				yield return null;
 			}
@@ -217,7 +217,7 @@ namespace Core
 				{
 					fade.time = fade.length;
 				}
-				anim.Play("Zoom with fade");
+				anim.Play(fadeAnimationName);
 				inputBlocker.SetActive(value: true);
 				StartCoroutine(DisableWhenAnimationEndsAndCall(callback));
 			}
@@ -225,7 +225,7 @@ namespace Core
 
 		private IEnumerator DisableWhenAnimationEndsAndCall(Action callback)
 		{
-			while (anim.IsPlaying("Zoom with fade"))
+			while (anim.IsPlaying(fadeAnimationName))
 			{
 				yield return null;
 			}
