@@ -178,11 +178,11 @@ namespace Core
 				// (145) than the rest (90).
 				if (message != null && messageLength <= upperLimitForBigFontSize && !message.Contains("\n\n") && buttonsContainer != null && !buttonsContainer.activeSelf)
 				{
-					((LayoutGroup)layoutGroup).padding = new RectOffset(0, 0, 145, 145);
+					layoutGroup.padding = new RectOffset(0, 0, 145, 145);
 				}
 				else
 				{
-					((LayoutGroup)layoutGroup).padding = new RectOffset(0, 0, 90, 90);
+					layoutGroup.padding = new RectOffset(0, 0, 90, 90);
 				}
 			}
 			// The fade starts a frame later, and alpha stays 0 until then, so the popup never
