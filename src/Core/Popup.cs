@@ -95,7 +95,7 @@ namespace Core
 
 			// With showCancel set and no callback, an empty action is passed, presumably so
 			// the close button still appears; false passes null.
-			Singleton<Popup>.Instance.Show(type, title, message, showSpinner: false, callback: showCancel ? callback != null ? callback : () => { } : (Action)null, yesText: buttonText, yesCallback: onButton);
+			Singleton<Popup>.Instance.Show(type, title, message, showSpinner: false, callback: showCancel ? callback != null ? callback : () => { } : null, yesText: buttonText, yesCallback: onButton);
 		}
 
 		private IEnumerator AlertWhenHidden(Action alert)
