@@ -118,9 +118,9 @@ namespace Core
 			Singleton<Popup>.Instance.Show(type, title, message, false, onClose, button1Label, button1Callback, button2Label, button2Callback, view);
 		}
 
-		public void SimulatedOnlineRequest(MonoBehaviour owner, string processingTitle, string confirmationTitle, Action onSuccess, Action onFail, Action onCancel = null)
+		public void SimulatedOnlineRequest(MonoBehaviour owner, string processingMessage, string confirmationTitle, Action onSuccess, Action onFail, Action onCancel = null)
 		{
-			owner.StartCoroutine(SimulatedOnlineRequestInternal(owner, processingTitle, confirmationTitle, onSuccess, onFail, onCancel));
+			owner.StartCoroutine(SimulatedOnlineRequestInternal(owner, processingMessage, confirmationTitle, onSuccess, onFail, onCancel));
 		}
 
 		/// <summary>
