@@ -25,13 +25,13 @@ public class TutorialAnimations : MonoBehaviour {
             // Window is ±(pageWidth + 827) / 2 around -i * pageWidth; pageWidth 1000 keeps screen
             // 1 active for offsetMin.x from -1913.5 to -86.5.
             float screenRight = screenLeft + leftRightMargins + cropLeftRight;
-            float screenLef2 = screenLeft - leftRightMargins - cropLeftRight;
+            float screenLeftLimit = screenLeft - leftRightMargins - cropLeftRight;
 
             float recoffmin = rect.offsetMin.x;
-            bool rev = ((recoffmin >= screenLef2) && (recoffmin <= screenRight));
-            screen[i].SetBool("go", rev);
+            bool isInView = ((recoffmin >= screenLeftLimit) && (recoffmin <= screenRight));
+            screen[i].SetBool("go", isInView);
             // "come" always mirrors "go", so each screen gets exactly one true flag per frame.
-            screen[i].SetBool("come", !rev);
+            screen[i].SetBool("come", !isInView);
         }            
 
 	}
