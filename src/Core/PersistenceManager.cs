@@ -295,10 +295,10 @@ namespace Core
         {
             if (dataSent.ContainsKey(addLivesCommandKey) && localUserData.ContainsKey(addLivesCommandKey))
             {
-                var sentRemainder = Convert.ToInt32(localUserData[addLivesCommandKey]);
+                var owedAmount = Convert.ToInt32(localUserData[addLivesCommandKey]);
                 var sentAmount = Convert.ToInt32(dataSent[addLivesCommandKey]);
 
-                var newRemainder = sentRemainder - sentAmount;
+                var newRemainder = owedAmount - sentAmount;
                 if (newRemainder != 0)
                 {
                     localUserData[addLivesCommandKey] = newRemainder.ToString();
