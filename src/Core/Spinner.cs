@@ -22,8 +22,8 @@ namespace Core
 		{
 			// Angle counts from enabling, so speed is degrees per second and re-enabling restarts
 			// the turn from zero.
-			float t = (Time.time - startTime) * speed;
-			rotatingObject.transform.localEulerAngles = new Vector3(0, 0f, t);
+			float angle = (Time.time - startTime) * speed;
+			rotatingObject.transform.localEulerAngles = new Vector3(0, 0f, angle);
 		}
 	}
 }
