@@ -16,7 +16,7 @@ namespace Models.Powerups
             this.color = color;
         }
 
-        public Color32 Color_()
+        public Color32 GetColor()
         {
             return color;
         }
