@@ -20,7 +20,7 @@ namespace Game.Tests
 		private static Keyboard Keys => Scene.Get<Keyboard>(View, "keyboard");
 		private static TimeBar Bar => Scene.Get<TimeBar>(View, "timeBar");
 		private static LevelCrunchProgress Progress => LevelCrunchProgress.Instance;
-		private static string Hidden => new string(Phrase.AllLetters.Where(l => l.State_ == Symbol.State.Hidden).Select(l => l.character).ToArray());
+		private static string Hidden => new string(Phrase.AllLetters.Where(l => l.CurrentState == Symbol.State.Hidden).Select(l => l.character).ToArray());
 
 		/// <summary>
 		/// Signs in as a guest, marks the levels before the given one completed and opens the level
@@ -309,10 +309,10 @@ namespace Game.Tests
 			Text character = Scene.Get<Text>(SymbolViewOf(flashing), "character");
 			Host.RunUntil(() => character.gameObject.activeSelf);
 			Assert.Equal(4 / 3f, Time.time - third, 0.05f);
-			Assert.Equal(Symbol.State.Hidden, flashing.State_);
+			Assert.Equal(Symbol.State.Hidden, flashing.CurrentState);
 			Host.RunSeconds(2.5f);
 			Assert.False(character.gameObject.activeSelf);
-			Assert.Equal(Symbol.State.Hidden, flashing.State_);
+			Assert.Equal(Symbol.State.Hidden, flashing.CurrentState);
 
 			// The multiplier counts only while its letter is hidden: revealed, it scores once.
 			Assert.Equal(1, multiplied.ScoreMultiplier());

@@ -65,7 +65,7 @@ namespace Game.Tests
 			view.CrunchPhrase();
 			Keyboard keyboard = Scene.Get<Keyboard>(view, "keyboardIphone");
 			Host.RunUntil(() => keyboard.IsOpen() && !Scene.Get<GameObject>(keyboard, "inputBlocker").activeSelf);
-			foreach (PhraseInGameplay.Symbol letter in view.GetPhraseInGameplay().Symbols().Where(s => s.Type_ == PhraseInGameplay.Symbol.Type.Letter && s.State_ == PhraseInGameplay.Symbol.State.Hidden).ToList())
+			foreach (PhraseInGameplay.Symbol letter in view.GetPhraseInGameplay().Symbols().Where(s => s.SymbolType == PhraseInGameplay.Symbol.Type.Letter && s.CurrentState == PhraseInGameplay.Symbol.State.Hidden).ToList())
 			{
 				keyboard.Letter(letter.character.ToString());
 			}

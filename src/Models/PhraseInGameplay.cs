@@ -117,12 +117,12 @@ namespace Models
                     type = Type.Special;
             }
 
-            public Type Type_
+            public Type SymbolType
             {
                 get { return type; }
             }
 
-            public State State_
+            public State CurrentState
             {
                 get { return state; }
                 set { state = value; }
@@ -273,7 +273,7 @@ namespace Models
                 // The symbols are copied because From clears and reuses its buffer after each
                 // word.
                 this.symbols = new List<Symbol>(symbols);
-                this.letters = symbols.FindAll(symbol => symbol.Type_ == Symbol.Type.Letter);
+                this.letters = symbols.FindAll(symbol => symbol.SymbolType == Symbol.Type.Letter);
             }
 
             public Symbol FirstLetter()
@@ -376,7 +376,7 @@ namespace Models
 
         void FindLetters()
         {
-            letters = symbols.FindAll(symbol => symbol.Type_ == Symbol.Type.Letter);
+            letters = symbols.FindAll(symbol => symbol.SymbolType == Symbol.Type.Letter);
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace Models
             List<Symbol> letters = new List<Symbol>();
             if (editableLetters == null)
             {
-                letters = this.letters.FindAll(letter => letter.State_ == Symbol.State.Hidden);
+                letters = this.letters.FindAll(letter => letter.CurrentState == Symbol.State.Hidden);
             } else
             {
                 if (hasMarkedUnderscoresAlready)
@@ -540,17 +540,17 @@ namespace Models
 
         public int NumberOfHiddenLetters()
         {
-            return letters.FindAll(letter => letter.State_ == Symbol.State.Hidden).Count;
+            return letters.FindAll(letter => letter.CurrentState == Symbol.State.Hidden).Count;
         }
 
         public int HiddenOrEditableLetterCount()
         {
-            return letters.Where(letter => letter.State_ == Symbol.State.Hidden || IsEditable(letter)).Count();
+            return letters.Where(letter => letter.CurrentState == Symbol.State.Hidden || IsEditable(letter)).Count();
         }
 
         public int NumberOfAutocompletedLetters()
         {
-            return letters.FindAll(letter => letter.State_ == Symbol.State.Autocompleted).Count;
+            return letters.FindAll(letter => letter.CurrentState == Symbol.State.Autocompleted).Count;
         }
 
         /// <summary>
@@ -560,7 +560,7 @@ namespace Models
         /// </summary>
         public void PrepareToType(bool typeFullPhrases)
         {
-            autocompletedLetters = letters.FindAll(letter => letter.State_ == Symbol.State.Autocompleted);
+            autocompletedLetters = letters.FindAll(letter => letter.CurrentState == Symbol.State.Autocompleted);
             if (typeFullPhrases)
             {
                 foreach (Symbol letter in autocompletedLetters)
@@ -568,7 +568,7 @@ namespace Models
                     letter.Erase();
                 }
             }
-            editableLetters = new List<Symbol>(letters.FindAll(letter => letter.State_ == Symbol.State.Hidden));
+            editableLetters = new List<Symbol>(letters.FindAll(letter => letter.CurrentState == Symbol.State.Hidden));
             SetCursorPosition(0);
         }
 
@@ -609,7 +609,7 @@ namespace Models
         /// </summary>
         public void Erase()
         {
-            if (isAboutToStartEditing && CurrentLetter.State_ != Symbol.State.Hidden)
+            if (isAboutToStartEditing && CurrentLetter.CurrentState != Symbol.State.Hidden)
             {
                 CurrentLetter.Erase();
             }
@@ -627,7 +627,7 @@ namespace Models
         {
             foreach (Symbol letter in editableLetters)
             {
-                if (letter.State_ == Symbol.State.Typed)
+                if (letter.CurrentState == Symbol.State.Typed)
                     letter.Erase();
             }
 
@@ -666,14 +666,14 @@ namespace Models
         /// </summary>
         public void AutocompleteFirstHiddenLetter()
         {
-            Symbol symbol = editableLetters.Find(l => l.State_ == Symbol.State.Hidden);
+            Symbol symbol = editableLetters.Find(l => l.CurrentState == Symbol.State.Hidden);
             this.Select(symbol);
             this.Type(symbol.character);
         }
 
         public void MarkAutocompletedLetters(Color32 color)
         {
-            foreach (Symbol letter in letters.FindAll(letter => letter.State_ == Symbol.State.Autocompleted))
+            foreach (Symbol letter in letters.FindAll(letter => letter.CurrentState == Symbol.State.Autocompleted))
             {
                 letter.MarkCharacter(color);
             }
@@ -692,7 +692,7 @@ namespace Models
                 correctlyTypedLettersBeforeMarkingWrongLetters = new List<Symbol>();
             foreach (Symbol letter in letters)
             {
-                if (letter.State_ == Symbol.State.Typed)
+                if (letter.CurrentState == Symbol.State.Typed)
                 {
                     if (letter.typedCharacter == letter.character)
                     {
@@ -715,7 +715,7 @@ namespace Models
         /// </summary>
         public void RecalculateLettersToAutocomplete()
         {
-            lettersToAutocomplete = new Queue<Symbol>(lettersToAutocomplete.Where(letter => letter.State_ == Symbol.State.Hidden));
+            lettersToAutocomplete = new Queue<Symbol>(lettersToAutocomplete.Where(letter => letter.CurrentState == Symbol.State.Hidden));
         }
 
         public void UnmarkAllUnderscores()

@@ -49,8 +49,8 @@ namespace Views
             this.gameObject.SetActive(true);
             markCharacter.gameObject.SetActive(false);
 
-            var isSpace = this.symbol.Type_ == PhraseInGameplay.Symbol.Type.Space;
-            var isSpecial = this.symbol.Type_ == PhraseInGameplay.Symbol.Type.Special;
+            var isSpace = this.symbol.SymbolType == PhraseInGameplay.Symbol.Type.Space;
+            var isSpecial = this.symbol.SymbolType == PhraseInGameplay.Symbol.Type.Special;
             // Letters start hidden behind the underscore; spaces and special characters show as
             // they are.
             this.character.gameObject.SetActive(isSpace || isSpecial);
