@@ -76,14 +76,14 @@ namespace Models
 
 		public int StarsFor(int crunchPoints)
 		{
-			int num = 0;
+			int stars = 0;
 			for (int i = 0; i < 3; i++)
 			{
 				// Counts the three thresholds reached, giving 0 to 3. With thresholds 100, 200 and
 				// 300, a score of 250 gives 2.
-				num += ((crunchPoints >= Singleton<LevelCrunchParameters>.Instance.PointsForStars(index, i)) ? 1 : 0);
+				stars += ((crunchPoints >= Singleton<LevelCrunchParameters>.Instance.PointsForStars(index, i)) ? 1 : 0);
 			}
-			return num;
+			return stars;
 		}
 
 		public int PointsForStars(int stars)
