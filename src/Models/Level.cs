@@ -91,11 +91,10 @@ namespace Models
 			return Singleton<LevelCrunchParameters>.Instance.PointsForStars(index, stars);
 		}
 
-		public bool IsLastStage(int index)
+		public bool IsLastStage(int stage)
 		{
-			// The parameter hides the field. It is a stage number, and the last stage equals
-			// StageCount.
-			return index == StageCount;
+			// The last stage equals StageCount.
+			return stage == StageCount;
 		}
 
 		public bool IsLastInWorld()
