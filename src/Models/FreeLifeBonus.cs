@@ -14,7 +14,7 @@ namespace Models
       {
         if (userData.Lives() == 0)
         {
-          if (userData.StagesLostInARowWithZeroLives() < 2)
+          if (userData.StagesLostInARowWithZeroLives() < losesInARow)
           {
             userData.IncrementStagesLostInARowWithZeroLives();
           }
@@ -29,7 +29,7 @@ namespace Models
     public bool MustGive()
     {
       // Can be true only once, since Give marks the bonus as given.
-      return !userData.HasGivenFreeLifeBonus() && userData.StagesLostInARowWithZeroLives() == 2;
+      return !userData.HasGivenFreeLifeBonus() && userData.StagesLostInARowWithZeroLives() == losesInARow;
     }
 
     public void Give()
