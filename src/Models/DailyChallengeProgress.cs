@@ -231,7 +231,7 @@ namespace Models
 		{
 			get
 			{
-				return (bonus != null) ? bonus.clueAnswerPairs.Count : 5;
+				return (bonus != null) ? bonus.clueAnswerPairs.Count : numStagesOnRegularDays;
 			}
 		}
 	}
