@@ -25,9 +25,8 @@ namespace Models
             // Sunday picks a random category that has not been used yet; the other days use a
             // fixed category.
             var category = dayOfWeek == DayOfWeek.Sunday ? PickRandomCategory() : CategoryFor(dayOfWeek);
-            var phrase = Phrases.Instance.PickRandomPhrase(MinimumPhraseDifficultyForStage(stage), MaximumPhraseDifficultyForStage(stage)
+            return Phrases.Instance.PickRandomPhrase(MinimumPhraseDifficultyForStage(stage), MaximumPhraseDifficultyForStage(stage)
                 , null, p => p.catSubPair.category == category);
-            return phrase;
         }
 
         public void ClearUsedCategories()

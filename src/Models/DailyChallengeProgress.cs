@@ -201,8 +201,7 @@ namespace Models
 			// Stages are 1-based, so stage 1 reads entry 0. Only valid when HasCustomStages is
 			// true.
 			DailyChallengeBonusData.ClueAnswerPair clueAnswerPair = bonus.clueAnswerPairs[currentStage - 1];
-			Phrases.Phrase result = new Phrases.Phrase(clueAnswerPair.answer, new Phrases.CatSubPair(bonus.theme, clueAnswerPair.clue));
-			return result;
+			return new Phrases.Phrase(clueAnswerPair.answer, new Phrases.CatSubPair(bonus.theme, clueAnswerPair.clue));
 		}
 
 		public int DifficultyNumberForCurrentStage()

@@ -94,8 +94,7 @@ namespace Models
             // An empty region falls back to the US file; regions not listed get the default file.
             string playerCountryCode = PreciseLocale.GetRegion().ToUpper();
             string countryCode = !string.IsNullOrEmpty(playerCountryCode) ? playerCountryCode : defaultCountryCode;
-            string name = FileNameFor(countryCode);
-            return name;
+            return FileNameFor(countryCode);
         }
 
         string FileNameFor(string countryCode)
