@@ -88,9 +88,9 @@ namespace Models
                 entry.theme = csv[i, 1];
                 entry.clueAnswerPairs = new List<ClueAnswerPair>();
 
-                const int num = 5;
+                const int pairsPerRow = 5;
                 // Each row holds a date and a theme, then 5 clue/answer pairs in columns 2-11.
-                for (int j = 0; j < num; ++j)
+                for (int j = 0; j < pairsPerRow; ++j)
                 {
                     int index = 2 + 2 * j;
                     var pair = new ClueAnswerPair();
