@@ -63,10 +63,10 @@ namespace Models
             var catArray = categories.ToArray();
             if (catArray.Length == 0) return fallbackCategory;
 
-            int rand = UnityEngine.Random.Range(0, catArray.Length);
-            var ret = catArray[rand];
-            usedCategories.Add(ret);
-            return ret;
+            int index = UnityEngine.Random.Range(0, catArray.Length);
+            var category = catArray[index];
+            usedCategories.Add(category);
+            return category;
         }
 
         int MinimumPhraseDifficultyForStage(int stage)
