@@ -55,7 +55,7 @@ namespace Models
                 }
                 int level = int.Parse(csv[i, 0].Split(' ')[1]);
                 // Star thresholds may use a "k" suffix, so "1.5k,3k" becomes 1500 and 3000.
-                parameter.pointsForStars = KilosToListOfFloats(csv[i, 2].Split(','));
+                parameter.pointsForStars = KilosToListOfInts(csv[i, 2].Split(','));
                 // Column 3 holds a range such as "2-7"; both ends are inclusive.
                 var difficultyMinMax = IntegersToListOfInts(csv[i, 3].Split('-'));
                 parameter.phraseDifficultyMin = difficultyMinMax[0];
@@ -78,7 +78,7 @@ namespace Models
             return result;
         }
 
-        private List<int> KilosToListOfFloats(string[] list)
+        private List<int> KilosToListOfInts(string[] list)
         {
             List<int> result = new List<int>();
             foreach (var item in list)
