@@ -83,16 +83,16 @@ namespace Models
             List<int> result = new List<int>();
             foreach (var item in list)
             {
-                int res;
+                int points;
                 if (item.Contains("k"))
                 {
                     float value = float.Parse(item.Replace("k", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
-                    res = Mathf.RoundToInt(value * 1000);
+                    points = Mathf.RoundToInt(value * 1000);
                 }
                 else
-                    res = int.Parse(item);
+                    points = int.Parse(item);
 
-                result.Add(res);
+                result.Add(points);
             }
             return result;
         }
