@@ -165,7 +165,7 @@ namespace Models
                     start = minDifficulty;
                     end = minDifficulty + 4;
                 }
-                else if (stage == StagesForLevel(level) - 0)
+                else if (stage == StagesForLevel(level))
                 {
                     start = maxDifficulty - 2;
                     end = maxDifficulty;
