@@ -203,14 +203,14 @@ namespace Models {
 			// The per-level beat event is sent only for the first 30 levels; the other events
 			// below are sent for every level.
 			if (wasBeat && levelIndex <= 30) {
-				TapjoyUnity.Tapjoy.TrackEvent ("level-beat-" + levelIndex, (long)0);
+				TapjoyUnity.Tapjoy.TrackEvent ("level-beat-" + levelIndex, 0L);
 			}
-			TapjoyUnity.Tapjoy.TrackEvent (null,"level-crunched", "Level " + levelIndex, RangeForCrunchPointsEarned (crunchPoints) + " Crunch Points", (long)0);
-			TapjoyUnity.Tapjoy.TrackEvent (null,"stars-received", "Level " + levelIndex, stars + " Stars", (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent (null,"level-crunched", "Level " + levelIndex, RangeForCrunchPointsEarned (crunchPoints) + " Crunch Points", 0L);
+			TapjoyUnity.Tapjoy.TrackEvent (null,"stars-received", "Level " + levelIndex, stars + " Stars", 0L);
 			if (wasBeat) {
 				// The lives event is sent only when the level was newly unlocked, with singular
 				// wording for exactly one life.
-				TapjoyUnity.Tapjoy.TrackEvent (null,"level-crunched-lives-used", "Level " + levelIndex, livesUsedThisLevel + " " + (livesUsedThisLevel == 1 ? "Life" : "Lives"), (long)0);
+				TapjoyUnity.Tapjoy.TrackEvent (null,"level-crunched-lives-used", "Level " + levelIndex, livesUsedThisLevel + " " + (livesUsedThisLevel == 1 ? "Life" : "Lives"), 0L);
 			}
 		}
 
@@ -370,9 +370,9 @@ namespace Models {
 		{
 			crunchPointsEarnedThisStage = 0;
 			hasJustUnlockedALevel = false;
-			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-lost-level-crunch", "Level " + CurrentLevel.Index, "Stage " + CurrentStage + "/" + CurrentLevel.StageCount, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-lost-level-crunch", "Level " + CurrentLevel.Index, "Stage " + CurrentStage + "/" + CurrentLevel.StageCount, 0L);
 			Phrases.CatSubPair catSub = GeneralProgress.Instance.CurrentPhrase.catSubPair;
-			TapjoyUnity.Tapjoy.TrackEvent(null, "phrase-lost", catSub.category, catSub.subCategory, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null, "phrase-lost", catSub.category, catSub.subCategory, 0L);
 			UpdateDifficultyStepUpAfterLosing ();
 			// Any loss ends the winning streak that the difficulty step-up depends on.
 			userData.ResetLevelsBeatInARow ();
@@ -395,7 +395,7 @@ namespace Models {
 			this.livesUsedThisLevel++;
 			hasUsedOneLifeInCurrentLevel = true;
 			userData.AddLives(-1);
-			TapjoyUnity.Tapjoy.TrackEvent(null,"life-used-level-crunch", "Level " + CurrentLevel.Index, "Stage " + CurrentStage + "/" + CurrentLevel.StageCount, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null,"life-used-level-crunch", "Level " + CurrentLevel.Index, "Stage " + CurrentStage + "/" + CurrentLevel.StageCount, 0L);
 		}
 
 		/// <summary>

@@ -59,7 +59,7 @@ namespace Models {
 		{
 			hasMadeHighScore = AddPoints(crunchPoints);
 			GeneralProgress.Instance.StageWon (crunchPoints);
-			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-won-time-crunch", "Stage " + CurrentStage, null, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-won-time-crunch", "Stage " + CurrentStage, null, 0L);
 			// Totals are read around SaveTimeCrunchStageWonStats so that bonus thresholds crossed
 			// by this stage can be detected.
 			int totalCrunchPointsBefore = userData.CrunchPoints ();
@@ -78,9 +78,9 @@ namespace Models {
 		public void StageLost()
 		{
 			crunchPointsEarnedThisStage = 0;
-			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-lost-time-crunch", "Stage " + CurrentStage, null, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null,"stage-lost-time-crunch", "Stage " + CurrentStage, null, 0L);
 			Phrases.CatSubPair catSub = GeneralProgress.Instance.CurrentPhrase.catSubPair;
-			TapjoyUnity.Tapjoy.TrackEvent(null, "phrase-lost", catSub.category, catSub.subCategory, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null, "phrase-lost", catSub.category, catSub.subCategory, 0L);
 			Achievements.Instance.TimeCrunchStageLost(CurrentStage);
 			FreeLifeBonus.Instance.StageLost();
 			// CrunchIQ is told at most once per game, and only after reaching stage 2 or later.
@@ -115,7 +115,7 @@ namespace Models {
 			userData.AddLives (-1);
 			currentLife++;
 			hasJustUsedALife = true;
-			TapjoyUnity.Tapjoy.TrackEvent(null,"life-used-time-crunch", "Stage " + CurrentStage, null, (long)0);
+			TapjoyUnity.Tapjoy.TrackEvent(null,"life-used-time-crunch", "Stage " + CurrentStage, null, 0L);
 		}
 
 		public void ClearLifeUsedFlag() {
