@@ -33,7 +33,7 @@ namespace Models
     {
       User.Data.AddLives(crunchPointsBonusLivesToAward);
       // The highest multiple reached: 123000 points gives a limit of 100000.
-      limit = Mathf.FloorToInt((float)currentCrunchPoints / (float)crunchPointsBonusInterval) * crunchPointsBonusInterval;
+      limit = Mathf.FloorToInt((float)currentCrunchPoints / crunchPointsBonusInterval) * crunchPointsBonusInterval;
 
       // tracking tapjoy event 'crunch-points-free-life' to know that user earned a free life just for crunching points
       TapjoyUnity.Tapjoy.TrackEvent(
