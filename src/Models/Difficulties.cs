@@ -33,10 +33,10 @@ namespace Models
             parameters = new Dictionary<int, List<Range>>();
             for (int i = 0; i < csv.RowCount(); i++)
             {
-                int myDifficulty = int.Parse(csv[i, 0]);
-                if (parameters.ContainsKey(myDifficulty) == false)
+                int difficulty = int.Parse(csv[i, 0]);
+                if (parameters.ContainsKey(difficulty) == false)
                 {
-                    parameters[myDifficulty] = new List<Range>();
+                    parameters[difficulty] = new List<Range>();
                 }
 
                 string constraints = csv[i, 1];
@@ -68,7 +68,7 @@ namespace Models
                 Range r = new Range();
                 r.minCharacters = minVal; r.maxCharacters = maxVal; r.lettersLeftBlank = blanks;
                 // Ranges are checked in file order, so the first match wins when they overlap.
-                parameters[myDifficulty].Add(r);
+                parameters[difficulty].Add(r);
             }            
         }
 
