@@ -583,8 +583,8 @@ namespace Models {
 			return level == levels[levels.Count - 1];
 		}
 
-		public void SetNext(World group) {
-			levels[levels.Count - 1].SetNext(group.Levels[0]);
+		public void SetNext(World next) {
+			levels[levels.Count - 1].SetNext(next.Levels[0]);
 		}
 
 		public int EarnedStars {
