@@ -18,12 +18,12 @@ namespace Models
 
     public void Read(System.Action onSuccess, System.Action onFailure)
     {
-      // The contact list is kept only when access is authorized; before a successful read, list is
+      // The contact list is kept only when access is authorized; before a successful read, contacts is
       // null and All throws.
       NPBinding.AddressBook.ReadContacts((authorizationStatus, contactList) => {
         if (authorizationStatus == eABAuthorizationStatus.AUTHORIZED)
         {
-          list = contactList;
+          contacts = contactList;
           onSuccess();
         }
         else
@@ -38,7 +38,7 @@ namespace Models
       get
       {
         // Contacts whose normalized name is null or empty are dropped.
-        return list.Where(contact => !string.IsNullOrEmpty(Util.NormalizedNameOf(contact))).ToArray();
+        return contacts.Where(contact => !string.IsNullOrEmpty(Util.NormalizedNameOf(contact))).ToArray();
       }
     }
 
@@ -91,7 +91,7 @@ namespace Models
 
     #region Private
 
-    private AddressBookContact[] list;
+    private AddressBookContact[] contacts;
 
     private const string defaultCountryCode = "US";
 
