@@ -163,8 +163,8 @@ namespace Models
 
     public void IncreaseLevelsBeatInARow()
     {
-      var lastValue = 1 + LevelsBeatInARow();
-      PersistenceManager.Instance.SetInt(levelsBeatInARowKey, lastValue);
+      var newValue = 1 + LevelsBeatInARow();
+      PersistenceManager.Instance.SetInt(levelsBeatInARowKey, newValue);
     }
 
     public void ResetLevelsBeatInARow()
