@@ -25,9 +25,8 @@ namespace Models
             // Sunday picks a random category that has not been used yet; the other days use a
             // fixed category.
             var category = dayOfWeek == DayOfWeek.Sunday ? PickRandomCategory() : CategoryFor(dayOfWeek);
-            var phrase = Phrases.Instance.PickRandomPhrase(MinimumPhraseDifficultyForStage(stage), MaximumPhraseDifficultyForStage(stage)
+            return Phrases.Instance.PickRandomPhrase(MinimumPhraseDifficultyForStage(stage), MaximumPhraseDifficultyForStage(stage)
                 , null, p => p.catSubPair.category == category);
-            return phrase;
         }
 
         public void ClearUsedCategories()
@@ -64,10 +63,10 @@ namespace Models
             var catArray = categories.ToArray();
             if (catArray.Length == 0) return fallbackCategory;
 
-            int rand = UnityEngine.Random.Range(0, catArray.Length);
-            var ret = catArray[rand];
-            usedCategories.Add(ret);
-            return ret;
+            int index = UnityEngine.Random.Range(0, catArray.Length);
+            var category = catArray[index];
+            usedCategories.Add(category);
+            return category;
         }
 
         int MinimumPhraseDifficultyForStage(int stage)
