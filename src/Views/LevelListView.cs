@@ -53,7 +53,7 @@ namespace Views {
 			var activeRows = rows.Count(r => r.activeSelf);
 			// Cells run 4 to a row; for example index 9 is row 2, which is 1 from the bottom when
 			// 4 rows are active.
-			var row = index / 4;
+			var row = index / itemsPerRow;
 
 
 			// Waits until LateUpdate so the layout built by UpdateGrid has settled before
