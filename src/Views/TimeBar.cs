@@ -325,8 +325,8 @@ namespace Views
             float newTotalTime = showLetterTimerTimeLeft + lowTimeTime + 2/speed;
 
             float oldTimeLeft = guessPhraseTimer.TimeLeft();
-            float speedNN = oldTimeLeft / newTotalTime;
-            guessPhraseTimer.SetSpeed(speedNN);
+            float timerSpeed = oldTimeLeft / newTotalTime;
+            guessPhraseTimer.SetSpeed(timerSpeed);
 
             float newLowTime = guessPhraseTimer.TimeLeft() - (lowTimeTime);
             // If less than 0.2 s would remain before low time, it is clamped to 0.1 s so the
