@@ -32,10 +32,10 @@ namespace Views {
 		private void CheckNotificationsPopup(Action callback) {
 			// Asks about notifications once, right after level 2 is unlocked, and only if they are
 			// still off.
-			var wasUnlocked = model.JustUnlockedALevel() && 
+			var mustAskForNotifications = model.JustUnlockedALevel() && 
 				model.CurrentLevel.Index == 2 && 
 				!Core.Singleton<Core.PushNotificationsManager>.Instance.AreNotificationsAllowed();
-			if(wasUnlocked) {
+			if(mustAskForNotifications) {
 				Core.Singleton<Core.Popup>.Instance.Confirmation(
 					Core.Popup.Type.Alert2,
 					"Stay in the Loop",
@@ -69,14 +69,14 @@ namespace Views {
 			// Asks for a rating at levels 6, 10, 14 and so on ((index - 2) % 4 == 0 with index >=
 			// 6), at most once per session, never after rating and never on the same unlock as
 			// beating a world.
-			var wasUnlocked = !rateManager.HasRatedYet()
+			var mustAskToRate = !rateManager.HasRatedYet()
 				&& !rateManager.WasAskedToRateThisSession()
 				&& model.JustUnlockedALevel()
 				&& !model.JustBeatAWorld()
 				&& model.CurrentLevel.Index >= 6
 				&& (model.CurrentLevel.Index - 2) % 4 == 0;
 
-			if(wasUnlocked) {
+			if(mustAskToRate) {
 				var index = model.CurrentLevel.Index;
 				// The first ask, at level 6, checks whether the player enjoys the app; later asks
 				// go straight to a rating request.
