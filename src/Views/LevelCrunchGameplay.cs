@@ -33,13 +33,13 @@ namespace Views
                 // The step is read once and used for both the blank count and max difficulty, so
                 // both reflect the same step.
                 int difficultyStep = progress.DifficultyStepUp();
-                int numbersOfLetterLeft = Singleton<LevelCrunchParameters>.Instance.LettersLeftBlank(progress.CurrentLevel.Index, progress.CurrentStage, phrase.Length, difficultyStep);
+                int blankLetters = Singleton<LevelCrunchParameters>.Instance.LettersLeftBlank(progress.CurrentLevel.Index, progress.CurrentStage, phrase.Length, difficultyStep);
                 // Step 0 gives the base difficulty, so gameplay can range from it up to the
                 // stepped value.
                 int minDifficulty = Singleton<LevelCrunchParameters>.Instance.DifficultyNumberFor(progress.CurrentLevel.Index, progress.CurrentStage, 0);
                 int maxDifficulty = Singleton<LevelCrunchParameters>.Instance.DifficultyNumberFor(progress.CurrentLevel.Index, progress.CurrentStage, difficultyStep);
 
-                gameplayView.Initialize(phrase, numbersOfLetterLeft, progress.CrunchPointsEarnedSoFarInThisLevel, minDifficulty, maxDifficulty, difficultyStep);
+                gameplayView.Initialize(phrase, blankLetters, progress.CrunchPointsEarnedSoFarInThisLevel, minDifficulty, maxDifficulty, difficultyStep);
                 powerupSelector.SelectFor(gameplayView.GetPhraseInGameplay(), progress.CurrentLevel.Index, progress.CurrentStage);
             }
         }

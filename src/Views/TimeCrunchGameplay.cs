@@ -34,13 +34,13 @@ namespace Views
                 var phrase = Singleton<GeneralProgress>.Instance.CurrentPhrase;
                 // The blank count and difficulty read HasJustUsedALife, so the flag must be
                 // cleared only after both calls.
-                int numbersOfLetterLeft = Singleton<TimeCrunchParameters>.Instance.LettersLeftBlank(progress.CurrentStage, phrase.Length, progress.HasJustUsedALife);
+                int blankLetters = Singleton<TimeCrunchParameters>.Instance.LettersLeftBlank(progress.CurrentStage, phrase.Length, progress.HasJustUsedALife);
                 int difficulty = Singleton<TimeCrunchParameters>.Instance.DifficultyNumberFor(progress.CurrentStage, progress.HasJustUsedALife);
                 progress.ClearLifeUsedFlag();
 
                 // Min and max difficulty are the same here and the step is 0, because timed mode
                 // has no difficulty step-up.
-                gameplayView.Initialize(phrase, numbersOfLetterLeft, progress.CrunchPointsEarnedSoFar, difficulty, difficulty, 0);
+                gameplayView.Initialize(phrase, blankLetters, progress.CrunchPointsEarnedSoFar, difficulty, difficulty, 0);
                 powerupSelector.SelectFor(gameplayView.GetPhraseInGameplay());
             }
         }
