@@ -55,11 +55,11 @@ namespace Views {
 			);
 
 			var twitterMessage = "I beat level " + model.CurrentLevel.Index + " on <appName>!\nCan you solve this?: <imageUrl>\nDownload here: <appUrl>";
-			var sMSMessage = "I just beat level " + model.CurrentLevel.Index + " on <appName>! See if you can out-smart me <userName>\n<appUrl>";
+			var smsMessage = "I just beat level " + model.CurrentLevel.Index + " on <appName>! See if you can out-smart me <userName>\n<appUrl>";
 
 			Core.Singleton<ShareView>.Instance.ShareWithDefaultMethod(
 				twitterMessage,
-				sMSMessage,
+				smsMessage,
 				Core.Singleton<Core.BranchIoManager>.Instance.Url,
 				() => container.SetReentering(true),
 				() => Shared(eventToTrackWhenShared),
