@@ -38,15 +38,15 @@ namespace Views
 
       // Reads the screen's own settings, not this header's fields; SetScreen must run before the
       // first Update.
-      var canGoBack = screen.CanGoBack();
-      back.SetActive(canGoBack);
+      var screenCanGoBack = screen.CanGoBack();
+      back.SetActive(screenCanGoBack);
 
-      var showStoreButton = screen.ShowStoreButton();
-      store.SetActive(showStoreButton);
+      var screenShowsStoreButton = screen.ShowStoreButton();
+      store.SetActive(screenShowsStoreButton);
 
       // Escape is ignored during transitions and while a popup is up, so it never stacks
       // navigations or skips a popup.
-      if (canGoBack
+      if (screenCanGoBack
           && Input.GetKeyDown(KeyCode.Escape)
           && !screenManager.IsTransitioning()
           && !Singleton<Popup>.Instance.IsShowing())
