@@ -295,11 +295,9 @@ namespace Views
 
         private void SendInviteFailed(IRestResponse response)
         {
-            // The name message here hides the field of the same name; the outgoing text is left
-            // unchanged.
             D.Log("Send invite failed: " + response.Content);
-            var message = DebugToggles.Instance.showPlivoDebugInformation ? "Invitations could not be sent.\n\nNumbers: " + PlivoManager.Instance.CreateListFrom(GetDestinationPhoneNumbers()) + "\n\nResponse: " + response.Content : "Invitations could not be sent. Please check your contact's\nphone numbers.";
-            popup.Alert(Popup.Type.Alert1, "ERROR", message, onShareFailed, null, null, true);
+            var alertMessage = DebugToggles.Instance.showPlivoDebugInformation ? "Invitations could not be sent.\n\nNumbers: " + PlivoManager.Instance.CreateListFrom(GetDestinationPhoneNumbers()) + "\n\nResponse: " + response.Content : "Invitations could not be sent. Please check your contact's\nphone numbers.";
+            popup.Alert(Popup.Type.Alert1, "ERROR", alertMessage, onShareFailed, null, null, true);
         }
 
         private string RangeForNumberOfContactsSelected(int amount)
