@@ -482,13 +482,12 @@ namespace Views
     }
 
     /// <summary>
-    /// The parameter index hides the field of the same name, so this method never moves the press
-    /// position. It only picks which mission to show. m1 to m44 pass 1 to 44 straight through to
-    /// Missions.At.
+    /// This never moves the press position. It only picks which mission to show. m1 to m44 pass 1
+    /// to 44 straight through to Missions.At.
     /// </summary>
-    void MissionPopupViewShow(int index)
+    void MissionPopupViewShow(int number)
     {
-      var m = Models.Missions.Instance.At(index);
+      var m = Models.Missions.Instance.At(number);
           
       Core.Popup.Instance.Show(
         Core.Popup.Type.SmallFontSize,
