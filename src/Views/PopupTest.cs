@@ -790,12 +790,12 @@ namespace Views
     
     void p16a()
     {
-      int serversWins = 3;
-      int serversLives = 9;
-      // The friend count picks "friend" or "friends" from serversWins > 1. With 3 this reads "3
+      int installs = 3;
+      int livesAwarded = 9;
+      // The friend count picks "friend" or "friends" from installs > 1. With 3 this reads "3
       // friends ... 9 lives", and p16b's value of 1 reads "1 friend ... 3 lives". The word "lives"
-      // is not switched on serversLives.
-      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(serversWins) + " friend" + (serversWins > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(serversLives) + " lives</b>!", () => { }, null, null, true);
+      // is not switched on livesAwarded.
+      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(installs) + " friend" + (installs > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(livesAwarded) + " lives</b>!", () => { }, null, null, true);
     }
 
     /// <summary>
@@ -803,9 +803,9 @@ namespace Views
     /// </summary>
     void p16b()
     {
-      int serversWins = 1;
-      int serversLives = 3;
-      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(serversWins) + " friend" + (serversWins > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(serversLives) + " lives</b>!", () => { }, null, null, true);
+      int installs = 1;
+      int livesAwarded = 3;
+      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(installs) + " friend" + (installs > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(livesAwarded) + " lives</b>!", () => { }, null, null, true);
     }
 
     void p17()
