@@ -82,7 +82,7 @@ namespace Views
 			this.JustAskedToRateThisSession();
 			this.userData.AskedToRateApp();
 			Tapjoy.TrackEvent("rate-popup-show");
-            ((Component) popupView).GetComponent<RateHeart>().Enable(true);
+            popupView.GetComponent<RateHeart>().Enable(true);
 			Popup.Instance.Show(Popup.Type.Positive, null, null, false, null, null, delegate {
 				Tapjoy.TrackEvent("rate-popup-button-yes");
 				this.Rate("Pop Up");
