@@ -31,7 +31,7 @@ namespace Views
 
         private void GoToNextScreen()
         {
-            PhraseCrunchScreen screenToGo = showTutorial ? (PhraseCrunchScreen)tutorialScreen : nextScreen;
+            PhraseCrunchScreen screenToGo = showTutorial ? tutorialScreen : nextScreen;
 
             // The tutorial is given nextScreen so it can continue there when finished.
             if(showTutorial)
