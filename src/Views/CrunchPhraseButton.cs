@@ -25,11 +25,11 @@ namespace Views
       isInteractable = false;
     }
 
-    void Set(GameObject obj)
+    void Set(GameObject shown)
     {
       // Exactly one of normal and broken is ever active.
-      normal.SetActive(obj == normal);
-      broken.SetActive(obj == broken);
+      normal.SetActive(shown == normal);
+      broken.SetActive(shown == broken);
     }
 
     public void Awake()
