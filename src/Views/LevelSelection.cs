@@ -144,7 +144,7 @@ namespace Views {
 			}, addDelay);
 		}
 
-		private void SetAndDo(GameObject obj, System.Action callback, bool addDelay = true) {
+		private void SetAndDo(GameObject listView, System.Action callback, bool addDelay = true) {
 			// During unlock sequences the overlay is owned by the caller and must stay up until
 			// the animation ends.
 			if(!justUnlockedALevel && !justUnlockedAWorld) {
@@ -155,7 +155,7 @@ namespace Views {
 				worldListView.gameObject.SetActive(false);
 				levelListView.gameObject.SetActive(false);
 
-				obj.SetActive(true);
+				listView.SetActive(true);
 
 				if(!justUnlockedALevel && !justUnlockedAWorld) {
 					modalOverlay.SetActive(false);
