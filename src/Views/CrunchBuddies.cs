@@ -78,9 +78,9 @@ namespace Views
 
     void ShowView(LeaderboardView view)
     {
-      foreach (var view_ in views)
+      foreach (var tabView in views)
       {
-        view_.gameObject.SetActive(false);
+        tabView.gameObject.SetActive(false);
       }
       view.gameObject.SetActive(true);
       // currentView must already be set to the view being shown, because Selected is called on the
