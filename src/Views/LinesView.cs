@@ -161,13 +161,13 @@ namespace Views
             var lineLengths = new List<int>();
             foreach (var line in layout)
             {
-                var s = 0;
+                var lineLength = 0;
                 foreach (var word in line)
                 {
-                    s += word.SymbolCount();
+                    lineLength += word.SymbolCount();
                 }
-                s += line.Count - 1;
-                lineLengths.Add(s);
+                lineLength += line.Count - 1;
+                lineLengths.Add(lineLength);
             }
             var maxLength = lineLengths.Max();
             var result = 0;
