@@ -10,8 +10,6 @@ namespace Views {
 		/// </summary>
 		private bool isFirstRun = true;
 
-		public BranchPopupView() {}
-
 		public bool MustShow() {
 			return isFirstRun && Core.Singleton<Core.BranchIoManager>.Instance.Credits() > 0;
 		}

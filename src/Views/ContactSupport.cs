@@ -5,9 +5,6 @@ using VoxelBusters.NativePlugins;
 
 namespace Views {
     public class ContactSupport : Singleton<ContactSupport> {
-        public ContactSupport() : base() {
-        }
-
         public void Show(Action callback = null) {
             // Falls back to an alert naming the support address when no mail account can send.
             if (NPBinding.Sharing.IsMailServiceAvailable()) {

@@ -8,9 +8,6 @@ namespace Views {
         [SerializeField] private Text number;
         [SerializeField] private PhraseCrunchScreen crunchIqScreen;
 
-        public CrunchIqIcon() : base() {
-        }
-
         /// <summary>
         /// Refreshed on every enable, so the score shown is current when the icon reappears.
         /// </summary>

@@ -7,9 +7,6 @@ namespace Views {
     public class CrunchPointsBonusView : Singleton<CrunchPointsBonusView> {
         [SerializeField] private PopupView view;
 
-        public CrunchPointsBonusView() : base() {
-        }
-
         /// <summary>
         /// Shows a popup when the bonus was given, else runs the callback at once; either way it
         /// runs once.

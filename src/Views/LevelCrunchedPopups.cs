@@ -13,8 +13,6 @@ namespace Views {
 
 		private Models.LevelCrunchProgress model;
 
-		public LevelCrunchedPopups() {}
-
 		public void Awake() {
 			model = Core.Singleton<Models.LevelCrunchProgress>.Instance;
 		}

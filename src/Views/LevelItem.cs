@@ -17,8 +17,6 @@ namespace Views {
 		
 		private Models.Level level;
 
-		public LevelItem() {}
-
 		/// <summary>
 		/// Fills the cell from the level and resets any unlock animation left over from earlier
 		/// use.

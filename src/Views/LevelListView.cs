@@ -26,8 +26,6 @@ namespace Views {
 		private Models.UserData userData;
 		private Action actionToDoOnLateUpdate;
 
-		public LevelListView() {}
-
 		public void Awake() {
 			userData = Models.User.Data;
 		}

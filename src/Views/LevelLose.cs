@@ -13,8 +13,6 @@ namespace Views {
 		
 		private Models.LevelCrunchProgress model;
 
-		public LevelLose() : base() {}
-
 		public void Awake() {
 			model = Core.Singleton<Models.LevelCrunchProgress>.Instance;
 		}

@@ -19,8 +19,6 @@ namespace Views {
 		private bool selectLevelAfterTransition;
 		private Models.Level levelToSelectAfterTransition;
 
-		public LevelSelection() {}
-
 		public void JustUnlockedALevel() {
 			justUnlockedALevel = true;
 		}

@@ -22,10 +22,6 @@ namespace Views
     [SerializeField]
     Button button;
 
-    public StoreButton()
-    {
-    }
-
     public void OnEnable()
     {
       var storeIsAvailable = Singleton<BillingManager>.Instance.CanMakePayments();

@@ -27,8 +27,6 @@ namespace Views
     bool showPlayButton;
     PhraseCrunchScreen nextScreen;
 
-    public Tutorial() {}
-
     /// <summary>
     /// Call before the screen is enabled; OnEnable reads showPlayButton. A null nextScreen makes
     /// End pop back instead.

@@ -20,8 +20,6 @@ namespace Views {
 
 		private Models.World world;
 
-		public WorldItem() {}
-
 		public void Set(Models.World world) {
 			this.world = world;
 			UpdateInfo();

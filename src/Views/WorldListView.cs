@@ -9,8 +9,6 @@ namespace Views {
 		[SerializeField] private ScrollRect scroll;
 		[SerializeField] private List<WorldItem> items;
 
-		public WorldListView() {}
-
 		public void OnEnable() {
 			UpdateGrid();
 		}
