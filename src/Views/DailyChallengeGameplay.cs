@@ -20,7 +20,7 @@ namespace Views
       progress = Singleton<DailyChallengeProgress>.Instance;
     }
 
-    public new void OnEnable()
+    public void OnEnable()
     {
       // Returning from the store must not reinitialize a running stage; the store's hide handler
       // resumes it instead.
