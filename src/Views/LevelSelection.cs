@@ -19,8 +19,6 @@ namespace Views {
 		private bool selectLevelAfterTransition;
 		private Models.Level levelToSelectAfterTransition;
 
-		public LevelSelection() {}
-
 		public void JustUnlockedALevel() {
 			justUnlockedALevel = true;
 		}
@@ -144,7 +142,7 @@ namespace Views {
 			}, addDelay);
 		}
 
-		private void SetAndDo(GameObject obj, System.Action callback, bool addDelay = true) {
+		private void SetAndDo(GameObject listView, System.Action callback, bool addDelay = true) {
 			// During unlock sequences the overlay is owned by the caller and must stay up until
 			// the animation ends.
 			if(!justUnlockedALevel && !justUnlockedAWorld) {
@@ -155,7 +153,7 @@ namespace Views {
 				worldListView.gameObject.SetActive(false);
 				levelListView.gameObject.SetActive(false);
 
-				obj.SetActive(true);
+				listView.SetActive(true);
 
 				if(!justUnlockedALevel && !justUnlockedAWorld) {
 					modalOverlay.SetActive(false);

@@ -482,13 +482,12 @@ namespace Views
     }
 
     /// <summary>
-    /// The parameter index hides the field of the same name, so this method never moves the press
-    /// position. It only picks which mission to show. m1 to m44 pass 1 to 44 straight through to
-    /// Missions.At.
+    /// This never moves the press position. It only picks which mission to show. m1 to m44 pass 1
+    /// to 44 straight through to Missions.At.
     /// </summary>
-    void MissionPopupViewShow(int index)
+    void MissionPopupViewShow(int number)
     {
-      var m = Models.Missions.Instance.At(index);
+      var m = Models.Missions.Instance.At(number);
           
       Core.Popup.Instance.Show(
         Core.Popup.Type.SmallFontSize,
@@ -791,12 +790,12 @@ namespace Views
     
     void p16a()
     {
-      int serversWins = 3;
-      int serversLives = 9;
-      // The friend count picks "friend" or "friends" from serversWins > 1. With 3 this reads "3
+      int installs = 3;
+      int livesAwarded = 9;
+      // The friend count picks "friend" or "friends" from installs > 1. With 3 this reads "3
       // friends ... 9 lives", and p16b's value of 1 reads "1 friend ... 3 lives". The word "lives"
-      // is not switched on serversLives.
-      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(serversWins) + " friend" + (serversWins > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(serversLives) + " lives</b>!", () => { }, null, null, true);
+      // is not switched on livesAwarded.
+      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(installs) + " friend" + (installs > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(livesAwarded) + " lives</b>!", () => { }, null, null, true);
     }
 
     /// <summary>
@@ -804,9 +803,9 @@ namespace Views
     /// </summary>
     void p16b()
     {
-      int serversWins = 1;
-      int serversLives = 3;
-      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(serversWins) + " friend" + (serversWins > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(serversLives) + " lives</b>!", () => { }, null, null, true);
+      int installs = 1;
+      int livesAwarded = 3;
+      Core.Popup.Instance.Alert(Core.Popup.Type.Positive, "CONGRATS!", Core.Util.ToLocalizedString(installs) + " friend" + (installs > 1 ? "s" : string.Empty) + " installed Phrase Crunch through your share link!\n\nYou have been awarded <b>" + Core.Util.ToLocalizedString(livesAwarded) + " lives</b>!", () => { }, null, null, true);
     }
 
     void p17()
